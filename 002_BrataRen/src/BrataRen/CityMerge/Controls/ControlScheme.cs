@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace BrataRen.CityMerge.Controls
+{
+	/// <summary>
+	/// Holds no state or behaviour.
+	/// </summary>
+	class ControlScheme
+	{
+		public ControlScheme()
+		{
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using RSG;
+
+namespace BrataRen.Framework.ConfigABTest
+{
+
+    public class ConfigABTestBackend : Backend
+    {
+        public ConfigABTestBackend (Action success, Action<Exception> fail, Action<float> progress = null) : base (progress)
+        {
+            // FIRST RUN
+            if (ConfigABTestUtil.IsFirstRun)
+            {
+                // The variant is merged after the server config, so test values win over config
+                // values for keys both contain.
+                Request (ConfigABTestUtil.ConfigEP)
+                    .Then (s => ConfigABTestUtil.HandleGameConfig (s))
+                    .Then (s => Request (ConfigABTestUtil.GetABTestRegisterEP (), ConfigABTestUtil.GetRegisterPostData ()))
+                    .Then (s => ConfigABTestUtil.HandleABTestRegister (s))
+                    .Then (s => Request (ConfigABTestUtil.GetABTestNotifyEP (), ConfigABTestUtil.GetNotifyPostData ()))
+                    .Then (s => ConfigABTestUtil.HandleABTestNotify (s))
+                    .Then (a => success ())
+                    .Catch (fail);
+            }
+            // IS A/B TESTING
+            else if (ConfigABTestUtil.IsABTesting)
+            {
+                // Status is checked first, and if it throws the config is not fetched. Here the
+                // config is merged last, so its values overwrite variant values for shared keys.
+                Request (ConfigABTestUtil.GetStatusPostUrl ())
+                    .Then (s => ConfigABTestUtil.HandleABTestStatus (s))
+                    .Then (s => Request (ConfigABTestUtil.ConfigEP))
+                    .Then (s => ConfigABTestUtil.HandleGameConfig (s))
+                    .Then (a => success ())
+                    .Catch (fail);
+            }
+            // CONFIGURATION ONLY
+            else
+            {
+                Request (ConfigABTestUtil.ConfigEP)
+                    .Then (s => ConfigABTestUtil.HandleGameConfig (s))
+                    .Then (a => success ())
+                    .Catch (fail);
+            }
+        }
+    }
+}
