@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames), Application
+// (persistentDataPath is the folder the host chooses), Debug (writes to standard error) and
+// SceneManager/Scene (a load takes effect on the next frame).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            deltaTime = dt;
+            time += dt;
+        }
+
+        internal static void Reset() { time = deltaTime = 0f; frameCount = 0; }
+    }
+
+    public static class Application
+    {
+        private static string dataPath;
+
+        /// <summary>Where saved data lives: set by the host, else $CITYMERGE_DATA, else ./save.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = dataPath ?? Environment.GetEnvironmentVariable("CITYMERGE_DATA") ?? "save";
+                Directory.CreateDirectory(path);
+                return path;
+            }
+            set { dataPath = value; }
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) { Write("", message); }
+
+        public static void LogWarning(object message) { Write("warning: ", message); }
+
+        public static void LogError(object message) { Write("error: ", message); }
+
+        public static void LogException(Exception exception) { Write("exception: ", exception); }
+
+        private static void Write(string prefix, object message) { Console.Error.WriteLine(prefix + message); }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public int buildIndex { get; internal set; }
+    }
+
+    public static class SceneManager
+    {
+        public static void LoadScene(int sceneBuildIndex) { StandIn.Player.LoadScene(sceneBuildIndex); }
+
+        public static Scene GetActiveScene() { return new Scene { buildIndex = StandIn.Player.activeScene }; }
+    }
+}

@@ -1,0 +1,33 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void LoaderHidesItsRootLoadsTheGameSceneAndLogsTheVersionOnce()
+        {
+            string data = Game.Start();
+            GameObject loadingRoot = Game.Find("LoadingSceneRoot");
+            Player.Run(0.9f);
+            Assert.True(loadingRoot.activeInHierarchy);
+            Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+
+            Player.Run(0.2f);
+            Assert.False(loadingRoot.activeSelf);
+            Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+            Assert.True(loadingRoot == null);
+            JArray versions = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "version.log")))["appVersions"];
+            Assert.Equal("2.7.2", (string)Assert.Single(versions)["version"]);
+
+            Game.Start(data);
+            Player.Run(1.1f);
+            Assert.Single((JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "version.log")))["appVersions"]);
+        }
+    }
+}
