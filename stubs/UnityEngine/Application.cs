@@ -26,6 +26,9 @@ namespace UnityEngine
     {
         private static string dataPath;
 
+        /// <summary>The host is a player, not the editor.</summary>
+        public static bool isEditor { get { return false; } }
+
         /// <summary>Where saved data lives: set by the host, else $CITYMERGE_DATA, else ./save.</summary>
         public static string persistentDataPath
         {
@@ -41,6 +44,8 @@ namespace UnityEngine
 
     public static class Debug
     {
+        public static bool isDebugBuild { get { return false; } }
+
         public static void Log(object message) { Write("", message); }
 
         public static void LogWarning(object message) { Write("warning: ", message); }

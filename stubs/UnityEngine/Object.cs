@@ -40,6 +40,38 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t) { if (!ReferenceEquals(obj, null)) Player.QueueDestroy(obj, t); }
 
+        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Cloning.Clone(original, parent);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T clone = Instantiate(original, null);
+            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return clone;
+        }
+
+        /// <summary>The active components of type T in the loaded scenes.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (GameObject go in Player.Objects)
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is T match && !c.isDestroyed && (!(c is Behaviour b) || b.enabled)) found.Add(match);
+            return found.ToArray();
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            T[] found = FindObjectsOfType<T>();
+            return found.Length > 0 ? found[0] : null;
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -55,16 +87,24 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name)
+        public GameObject(string name) : this(name, true) { }
+
+        /// <summary>A prefab is kept out of the scene: it never runs, and Instantiate copies it in.</summary>
+        internal GameObject(string name, bool inScene)
         {
             this.name = name;
+            isPrefab = !inScene;
             AddComponent<Transform>();
-            Player.Register(this);
+            if (inScene) Player.Register(this);
         }
+
+        internal readonly bool isPrefab;
 
         public Transform transform { get { return (Transform)components[0]; } }
 
         public GameObject gameObject { get { return this; } }
+
+        public string tag { get; set; } = "Untagged";
 
         public bool activeSelf { get { return active; } }
 
@@ -73,7 +113,7 @@ namespace UnityEngine
             get
             {
                 Transform parent = transform.parent;
-                return active && !isDestroyed && (parent == null || parent.gameObject.activeInHierarchy);
+                return active && !isDestroyed && !isPrefab && (parent == null || parent.gameObject.activeInHierarchy);
             }
         }
 
@@ -104,6 +144,39 @@ namespace UnityEngine
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            T[] found = GetComponentsInChildren<T>(includeInactive);
+            return found.Length > 0 ? found[0] : default(T);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            Collect(transform, includeInactive, found);
+            return found.ToArray();
+        }
+
+        private static void Collect<T>(Transform t, bool includeInactive, List<T> found)
+        {
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+            foreach (Component c in t.gameObject.components)
+                if (!c.isDestroyed && c is T match) found.Add(match);
+            foreach (Transform child in t.children) Collect(child, includeInactive, found);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
     }
 
     public class Component : Object
@@ -115,6 +188,16 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 
     public class Transform : Component
@@ -128,13 +211,44 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        /// <summary>World position: the parents' positions added up (the game's hierarchies are not scaled or rotated).</summary>
+        public Vector3 position
+        {
+            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
+            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+        }
+
+        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+
+        public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = new Quaternion { eulerAngles = value }; } }
+
+        public Transform Find(string n)
+        {
+            foreach (Transform child in children)
+                if (child.name == n) return child;
+            return null;
+        }
+
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
 
-        public void SetParent(Transform newParent)
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            Vector3 world = position;
+            Reparent(newParent);
+            if (worldPositionStays) position = world;
+        }
+
+        public void SetParent(Transform newParent) { SetParent(newParent, true); }
+
+        private void Reparent(Transform newParent)
         {
             bool before = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
@@ -146,6 +260,8 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
+        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
+
         private bool isEnabled = true;
 
         public bool enabled

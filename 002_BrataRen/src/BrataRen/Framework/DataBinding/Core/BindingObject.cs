@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Serialization;
 using BrataRen.Framework.DataBinding.Utils;
 
 namespace BrataRen.Framework.DataBinding.Core

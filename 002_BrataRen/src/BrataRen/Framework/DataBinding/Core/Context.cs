@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using BrataRen.CityMerge.Level;
 using BrataRen.CityMerge.WorldArea;
 using UnityEngine;
-using UnityEngine.Experimental.PlayerLoop;
 
 namespace BrataRen.Framework.DataBinding.Core
 {
