@@ -89,13 +89,18 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
+        /// <summary>With RectTransform among the components, as on a canvas, it is the object's transform.</summary>
+        public GameObject(string name, params Type[] components) : this(name, true, components) { }
+
         /// <summary>A prefab is kept out of the scene: it never runs, and Instantiate copies it in.</summary>
-        internal GameObject(string name, bool inScene)
+        internal GameObject(string name, bool inScene, params Type[] components)
         {
             this.name = name;
             isPrefab = !inScene;
-            AddComponent<Transform>();
+            AddComponent(Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform));
             if (inScene) Player.Register(this);
+            foreach (Type type in components)
+                if (type != typeof(RectTransform) && type != typeof(Transform)) AddComponent(type);
         }
 
         internal readonly bool isPrefab;

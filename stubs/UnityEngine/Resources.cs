@@ -8,6 +8,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -167,14 +168,15 @@ namespace UnityEngine
         /// <summary>Builds a prefab, kept out of the scene, from its JSON description.</summary>
         internal static GameObject Prefab(JObject json, Transform parent)
         {
-            var go = new GameObject((string)json["name"] ?? "Prefab", false);
+            bool rect = json["components"]?.Any(c => (string)c["type"] == typeof(RectTransform).FullName) == true;
+            var go = new GameObject((string)json["name"] ?? "Prefab", false, rect ? new[] { typeof(RectTransform) } : new Type[0]);
             go.transform.SetParent(parent, false);
             if (json["active"] != null && !(bool)json["active"]) go.SetActive(false);
             foreach (JObject child in (JArray)json["children"] ?? new JArray()) Prefab(child, go.transform);
             foreach (JObject c in (JArray)json["components"] ?? new JArray())
             {
                 Type type = FindType((string)c["type"]);
-                Component component = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+                Component component = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
                 if (c["fields"] is JObject f) Populate(component, f);
             }
             return go;
@@ -215,7 +217,7 @@ namespace UnityEngine
 
         private static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name);
+            var copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
             copy.SetActive(false);
             map[source] = copy;
             map[source.transform] = copy.transform;
@@ -236,7 +238,9 @@ namespace UnityEngine
 
         private static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in AssetSerialization.Fields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
+            // As Unity's serializer does, a null string comes out of a copy as an empty one.
+            foreach (FieldInfo f in AssetSerialization.Fields(from.GetType()))
+                f.SetValue(to, f.FieldType == typeof(string) ? f.GetValue(from) ?? "" : CopyValue(f.GetValue(from), map));
             if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;
         }
 
