@@ -1,0 +1,17 @@
+namespace BrataRen.CityMerge
+{
+    /// <summary>
+    /// A pair of values.
+    /// </summary>
+    public class GGTuple<T1, T2>
+    {
+        public T1 Item1;
+        public T2 Item2;
+
+        public GGTuple(T1 item1, T2 item2)
+        {
+            Item1 = item1;
+            Item2 = item2;
+        }
+    }
+}

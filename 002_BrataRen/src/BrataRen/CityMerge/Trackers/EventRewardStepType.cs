@@ -1,0 +1,7 @@
+namespace BrataRen.CityMerge.Trackers
+{
+    public enum EventRewardStepType
+    {
+        Claim
+    }
+}

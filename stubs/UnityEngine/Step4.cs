@@ -1,0 +1,18 @@
+// Stand-in for the Unity engine: the engine types the game's entity components and data files use.
+namespace UnityEngine
+{
+    /// <summary>Animation is not drawn here: an Animator only takes its triggers.</summary>
+    public class Animator : Behaviour { }
+}
+
+namespace UnityEngine
+{
+    /// <summary>A rectangle as data files give it: position and size.</summary>
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+    }
+}
