@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: assets and Resources.Load. The game's data files live in a
 // Resources folder beside the program: a TextAsset is a .json/.txt/.bytes file, a ScriptableObject
 // asset or a prefab is a .json file of its serialized fields (a prefab: name, active, components
-// with their type and fields, children), and art (Sprite, AudioClip, Texture2D) is a blank
+// with their type and fields, children; a field naming "./Child" refers to that child), and art (Sprite, AudioClip, Texture2D) is a blank
 // placeholder named after its path. Object.Instantiate copies a GameObject as Unity does: the
 // serialized fields are copied and references inside the copied hierarchy point at the copies.
 using System;
@@ -134,11 +134,21 @@ namespace UnityEngine
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
+                if (reader.Value is string child && child.StartsWith("./")) return Child(child.Substring(2), objectType);
                 return reader.Value is string path ? Resources.Load(path, objectType) : null;
+            }
+
+            /// <summary>In a prefab, "./Name" is a child of the object whose component is being read.</summary>
+            private static object Child(string name, Type objectType)
+            {
+                Transform t = reading.transform.Find(name);
+                return t == null ? null : objectType == typeof(GameObject) ? t.gameObject : (object)t.GetComponent(objectType);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { writer.WriteValue(((Object)value).name); }
         }
+
+        private static GameObject reading;
 
         private static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new Resolver() });
 
@@ -171,12 +181,15 @@ namespace UnityEngine
             go.transform.SetParent(parent, false);
             if (json["active"] != null && !(bool)json["active"]) go.SetActive(false);
             foreach (JObject child in (JArray)json["children"] ?? new JArray()) Prefab(child, go.transform);
+            GameObject outer = reading;
             foreach (JObject c in (JArray)json["components"] ?? new JArray())
             {
+                reading = go;
                 Type type = FindType((string)c["type"]);
                 Component component = type == typeof(Transform) ? go.transform : go.AddComponent(type);
                 if (c["fields"] is JObject f) Populate(component, f);
             }
+            reading = outer;
             return go;
         }
 

@@ -3,6 +3,9 @@ namespace UnityEngine
 {
     /// <summary>Animation is not drawn here: an Animator only takes its triggers.</summary>
     public class Animator : Behaviour { }
+
+    /// <summary>Drawing is a no-op: a Material is a blank asset.</summary>
+    public class Material : Object { }
 }
 
 namespace UnityEngine

@@ -1,7 +1,6 @@
 using Game.Scripts.Utils;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace BrataRen.CityMerge
 {

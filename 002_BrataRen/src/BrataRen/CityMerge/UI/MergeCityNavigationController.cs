@@ -381,7 +381,7 @@ namespace BrataRen.CityMerge.UI
         private void ShowWinterEventEndPopup()
         {
             var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
-            WorldData worldData = playerData.NewWorldData[(int)WorldType.Third];
+            PlayerNewWorldData worldData = playerData.NewWorldData[(int)WorldType.Third];
             // The end popup shows only if the player earned any experience in the winter town.
             if (worldData.Exp > 0)
             {
