@@ -11,6 +11,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
+        public static float unscaledDeltaTime { get { return deltaTime; } }
 
         internal static void Advance(float dt)
         {
@@ -28,6 +29,11 @@ namespace UnityEngine
 
         /// <summary>The host is a player, not the editor.</summary>
         public static bool isEditor { get { return false; } }
+
+        public static string identifier { get { return "com.BrataRen.CityMerge"; } }
+
+        /// <summary>The stand-in servers run on this machine, so they are always reachable.</summary>
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         /// <summary>Where saved data lives: set by the host, else $CITYMERGE_DATA, else ./save.</summary>
         public static string persistentDataPath

@@ -13,11 +13,11 @@ namespace BrataRen.Framework.Services.Store
     {
         public Action failureCallback;
         public Action<SkuDetails[]> completionCallback;
-        public Action<Purchase[]> restoreCallback;
+        public Action<OnePF.Purchase[]> restoreCallback;
 
         string[] _productIDs;
 
-        public QueryInventory(string[] productIDs, Action<SkuDetails[]> completionCallback, Action<Purchase[]> restoreCallback, Action failureCallback)
+        public QueryInventory(string[] productIDs, Action<SkuDetails[]> completionCallback, Action<OnePF.Purchase[]> restoreCallback, Action failureCallback)
         {
             this.completionCallback = completionCallback;
             this.failureCallback = failureCallback;

@@ -21,7 +21,7 @@ namespace BrataRen.Framework.Services.Verification
         public override string GetApiUrl()
         {
             // Uses the same endpoint as GooglePlayVerifier.
-            return "https://iap.store-backend.example/android";
+            return StandIn.Servers.ServerSettings.VerificationUrl;
         }
 
         public override IReceipt createReceiptFromDictionary(Dictionary<string, string> dict)

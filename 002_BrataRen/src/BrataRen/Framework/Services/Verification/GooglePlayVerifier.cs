@@ -19,7 +19,7 @@ namespace BrataRen.Framework.Services.Verification
 
         public override string GetApiUrl()
         {
-            return "https://iap.store-backend.example/android";
+            return StandIn.Servers.ServerSettings.VerificationUrl;
         }
 
         public override IReceipt createReceiptFromDictionary(Dictionary<string, string> dict)

@@ -1,0 +1,9 @@
+namespace BrataRen.Framework.Services.UserService
+{
+    public interface IUserService
+    {
+        string GetUserID();
+
+        string GetIDFA();
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for the OpenIAB billing SDK (OnePF): a store that knows the products in billing.json
+// beside the program and takes no payment. A query answers with the details of the asked SKUs that
+// the store knows and no purchases; a purchase fails as a store without payment would. The events
+// are raised at once, from inside the call.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace OnePF
+{
+    public class Options { }
+
+    public class SkuDetails
+    {
+        public string Sku { get; set; }
+        public string Price { get; set; }
+        public string CurrencyCode { get; set; }
+    }
+
+    public class Purchase
+    {
+        public string OrderId { get; set; }
+        public string Sku { get; set; }
+        public int PurchaseState { get; set; }
+        public string OriginalJson { get; set; }
+        public string Signature { get; set; }
+    }
+
+    public class Inventory
+    {
+        private readonly List<SkuDetails> skus;
+        private readonly List<Purchase> purchases;
+
+        public Inventory(List<SkuDetails> skus, List<Purchase> purchases)
+        {
+            this.skus = skus;
+            this.purchases = purchases;
+        }
+
+        public List<SkuDetails> GetAllAvailableSkus() { return skus; }
+
+        public List<Purchase> GetAllPurchases() { return purchases; }
+    }
+
+    public static class OpenIABEventManager
+    {
+        public static event Action<Inventory> queryInventorySucceededEvent;
+        public static event Action<string> queryInventoryFailedEvent;
+        public static event Action<Purchase> purchaseSucceededEvent;
+        public static event Action<int, string> purchaseFailedEvent;
+
+        internal static void QuerySucceeded(Inventory inventory) { queryInventorySucceededEvent?.Invoke(inventory); }
+
+        internal static void QueryFailed(string error) { queryInventoryFailedEvent?.Invoke(error); }
+
+        internal static void PurchaseFailed(int code, string error) { purchaseFailedEvent?.Invoke(code, error); }
+    }
+
+    public static class OpenIAB
+    {
+        /// <summary>The billing response code of a purchase the store could not charge for.</summary>
+        public const int BILLING_RESPONSE_RESULT_ERROR = 6;
+
+        public static void queryInventory(string[] inAppSkus)
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "billing.json");
+            if (!File.Exists(file))
+            {
+                OpenIABEventManager.QueryFailed("Billing service unavailable");
+                return;
+            }
+            List<SkuDetails> catalogue = JsonConvert.DeserializeObject<List<SkuDetails>>(File.ReadAllText(file));
+            OpenIABEventManager.QuerySucceeded(new Inventory(catalogue.Where(s => inAppSkus.Contains(s.Sku)).ToList(), new List<Purchase>()));
+        }
+
+        public static void purchaseProduct(string sku, string developerPayload = "")
+        {
+            OpenIABEventManager.PurchaseFailed(BILLING_RESPONSE_RESULT_ERROR, "No payment method: " + sku + " was not bought");
+        }
+    }
+}
