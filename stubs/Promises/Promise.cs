@@ -41,13 +41,25 @@ namespace RSG
 
         public IPromise<T> Then(Action<T> onResolved)
         {
-            return Then(v =>
+            var result = new Promise<T>();
+            OnSettled(() =>
             {
-                onResolved(v);
-                var next = new Promise<T>();
-                next.Resolve(v);
-                return (IPromise<T>)next;
+                if (error != null)
+                {
+                    result.Reject(error);
+                    return;
+                }
+                try
+                {
+                    onResolved(value);
+                    result.Resolve(value);
+                }
+                catch (Exception e)
+                {
+                    result.Reject(e);
+                }
             });
+            return result;
         }
 
         public IPromise<U> Then<U>(Func<T, IPromise<U>> onResolved)

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Area730.Notifications;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Trackers;
+using BrataRen.DungeonRaiders.Shopping;
+using BrataRen.Framework.ConfigABTest;
+using BrataRen.Framework.Notification;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Advertising;
+using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.UserService;
+using Newtonsoft.Json.Linq;
+using StandIn.Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    public class ServicesTests
+    {
+        private class Probe : IProvider
+        {
+            public List<string> log;
+            public string name;
+            public void Awake() { log.Add(name + ".Awake"); }
+            public void Start() { log.Add(name + ".Start"); }
+            public void Destroy() { }
+        }
+
+        private static IDataStore NewStore() { return new MultiBackendDatabase(new PlayerPrefsDB(false)); }
+
+        private static UserProvider BootUser(IDataStore db, params KeyValuePair<Type, IProvider>[] more)
+        {
+            var user = new UserProvider();
+            user.RegisterProvider(db);
+            var map = new Dictionary<Type, IProvider> { { typeof(IDataStore), db }, { typeof(IUserService), user } };
+            foreach (var entry in more) map.Add(entry.Key, entry.Value);
+            ServiceLocator.Boot(map);
+            return user;
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            for (int frame = 0; frame < 300 && !done(); frame++) Player.Tick(1f / 30f);
+        }
+
+        [Fact]
+        public void BootAwakesEveryProviderBeforeStartingAnyAndUnregisteredServicesAreNull()
+        {
+            var log = new List<string>();
+            var first = new Probe { log = log, name = "first" };
+            ServiceLocator.Boot(new Dictionary<Type, IProvider> { { typeof(Probe), first }, { typeof(IProvider), new Probe { log = log, name = "second" } } });
+            Assert.Equal(new[] { "first.Awake", "second.Awake", "first.Start", "second.Start" }, log);
+            Assert.Same(first, ServiceLocator.Instance.GetService<Probe>());
+            Assert.Null(ServiceLocator.Instance.GetService<IDataStore>());
+        }
+
+        [Fact]
+        public void StoredValuesOfEachTypeSurviveARestartUnlessLeftUnpersisted()
+        {
+            string data = Game.Start();
+            IDataStore db = NewStore();
+            db.SetBool("b", true);
+            db.SetInt("i", 7);
+            db.SetFloat("f", 2.5f);
+            db.SetString("s", "text");
+            db.SetInt("unsaved", 1, false);
+
+            Game.Start(data);
+            db = NewStore();
+            Assert.True(db.GetBool("b"));
+            Assert.Equal(7, db.GetInt("i"));
+            Assert.Equal(2.5f, db.GetFloat("f"));
+            Assert.Equal("text", db.GetString("s", null));
+            Assert.False(db.HasKey("unsaved"));
+            Assert.Equal(3, db.GetInt("missing", 3));
+            Assert.Equal("none", db.GetString("missing", "none"));
+        }
+
+        [Fact]
+        public void UserIdIsMadeOnceStoredAndTheSameOnTheNextRun()
+        {
+            string data = Game.Start();
+            IDataStore db = NewStore();
+            string id = BootUser(db).GetUserID();
+            Assert.Matches("^[0-9a-f]{32}$", id);
+
+            Game.Start(data);
+            db = NewStore();
+            Assert.Equal(id, db.GetString("userService_UserId", null));
+            Assert.Equal(id, BootUser(db).GetUserID());
+        }
+
+        [Fact]
+        public void NotificationIsScheduledWithTitleTextAndDelayAndCancelledById()
+        {
+            Game.Start();
+            ContextInitializer.Initialize();
+            ServiceLocator.Boot(new Dictionary<Type, IProvider> { { typeof(INotification), new NotificationProvider() } });
+            var notifications = ServiceLocator.Instance.GetService<INotification>();
+            notifications.Add(7, "Crates", "Your crates are ready", 60000);
+            notifications.Notify(7);
+            var scheduled = Assert.Single(AndroidNotifications.Scheduled, n => n.id == 7);
+            Assert.Equal(("Crates", "Your crates are ready", 60000L), (scheduled.title, scheduled.body, scheduled.delay));
+
+            notifications.Cancel(7);
+            Assert.DoesNotContain(AndroidNotifications.Scheduled, n => n.id == 7);
+        }
+
+        [Fact]
+        public void ButtonClickSendsAnAnalyticsEventWithItsValues()
+        {
+            Game.Start();
+            var go = new GameObject("ShopButton");
+            go.AddComponent<Button>();
+            var tracker = go.AddComponent<ButtonTracker>();
+            tracker.type = "shop";
+            tracker.screen = "main";
+            Player.Tick(1f / 30f);
+            go.GetComponent<Button>().onClick.Invoke();
+
+            var sent = UnityEngine.Analytics.Analytics.Events.Last();
+            Assert.Equal("ui", sent.Key);
+            Assert.Equal("shop", sent.Value["type"]);
+            Assert.Equal("main", sent.Value["step"]);
+        }
+
+        [Fact]
+        public void ABConfigRunStoresTheConfigAndTestAndAFailingBackendTakesTheFailPath()
+        {
+            Game.Start();
+            ServerSettings.StartIfAsked();
+            IDataStore db = NewStore();
+            UserProvider user = BootUser(db, new KeyValuePair<Type, IProvider>(typeof(AnalyticsService), new AnalyticsService(null)));
+            var config = new ConfigABTestConfig
+            {
+                configEP = ServerSettings.ABTestUrl + "/config/", abtestEP = ServerSettings.ABTestUrl,
+                appVersion = VersionManager.APP_VERSION, appId = "citymerge", platformId = "android", requestType = RequestType.CONFIG_ABTEST
+            };
+            bool succeeded = false;
+            Exception failure = null;
+            new ConfigABTestProvider(config, user, db, () => succeeded = true, e => failure = e);
+            RunUntil(() => succeeded || failure != null);
+            Assert.Null(failure);
+            Assert.True(succeeded);
+            Assert.Equal(6, (int)JObject.Parse(db.GetString("saved_config", null))["crate_drop_seconds"]);
+            var register = JObject.Parse(db.GetString("abtest_register", null));
+            Assert.Equal(("crate_drop_test", "fast_drop"), ((string)register["test_key"], (string)register["variants"]["key"]));
+
+            config.abtestEP = ServerSettings.ABTestUrl + "/down";
+            succeeded = false;
+            new ConfigABTestProvider(config, user, db, () => succeeded = true, e => failure = e);
+            RunUntil(() => failure != null);
+            Assert.NotNull(failure);
+            Assert.False(succeeded);
+        }
+
+        [Fact]
+        public void VerificationServerRefusesTheReceiptAndTheVerifierReportsIt()
+        {
+            Game.Start();
+            ServerSettings.StartIfAsked();
+            BootUser(NewStore());
+            var item = new StoreItemData
+            {
+                id = "mergegems_removeads",
+                purchaseData = new OnePF.Purchase { Sku = "mergegems_removeads", OrderId = "GPA.0001", OriginalJson = "{}", Signature = "unsigned" }
+            };
+            bool? verified = null;
+            new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
+            RunUntil(() => verified != null);
+            Assert.False(verified);
+        }
+
+        [Fact]
+        public void MoPubAdapterRaisesTheAdEventsOfInitLoadAndShow()
+        {
+            Game.Start();
+            var ads = new MoPubAdapter(MoPubAdConfig.IDs, "BANNER", true, new[] { "INTERSTITIAL" }, new[] { "REWARDED_VID" });
+            var events = new List<AdEvent>();
+            ads.Awake();
+            foreach (AdEvent e in Enum.GetValues(typeof(AdEvent))) ads.AddListener(e, (fired, data) => events.Add(fired));
+            ads.Start();
+            Player.Tick(1f / 30f);
+            Assert.Equal(new[] { AdEvent.INTERSTITIAL_LOADED, AdEvent.REWARDED_LOADED }, events);
+
+            events.Clear();
+            ads.ShowInterstitial("INTERSTITIAL");
+            ads.ShowRewardedVideo("REWARDED_VID");
+            ads.ShowBanner();
+            Player.Tick(1f / 30f);
+            Assert.Equal(new[] { AdEvent.INTERSTITIAL_SHOWN, AdEvent.INTERSTITIAL_DISMISSED, AdEvent.REWARDED_SHOWN,
+                AdEvent.REWARDED_REWARD_RECEIVED, AdEvent.REWARDED_DISMISSED, AdEvent.BANNER_SHOWN }, events);
+            Assert.True(ads.IsBannerShown());
+            ads.Destroy();
+        }
+    }
+}
