@@ -1,9 +1,12 @@
 // The program: starts the player at scene 0 and reads typed commands from standard input.
 using System;
 using System.Globalization;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using Area730.Notifications;
+using StandIn.Servers;
 
 namespace CityMerge.Host
 {
@@ -13,6 +16,7 @@ namespace CityMerge.Host
         {
             for (int i = 0; i + 1 < args.Length; i++)
                 if (args[i] == "--data") Application.persistentDataPath = args[++i];
+            ServerSettings.StartIfAsked();
             Scenes.Register();
             Player.Start(0);
             string line;
@@ -56,6 +60,10 @@ namespace CityMerge.Host
             Console.WriteLine("scene " + SceneManager.GetActiveScene().buildIndex);
             foreach (GameObject go in Player.Objects)
                 if (go.transform.parent == null) ShowObject(go.transform, "  ");
+            foreach (Notification n in AndroidNotifications.Scheduled)
+                Console.WriteLine("notification " + n.id + " in " + n.delay / 1000 + " s: " + n.title + " - " + n.body);
+            foreach (var e in UnityEngine.Analytics.Analytics.Events)
+                Console.WriteLine("event " + e.Key + " " + JsonConvert.SerializeObject(e.Value));
         }
 
         private static void ShowObject(Transform t, string indent)

@@ -11,6 +11,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Advertising;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.Services.UserService;
 using Newtonsoft.Json.Linq;
 using StandIn.Servers;
@@ -199,5 +200,34 @@ namespace CityMerge.Tests
             Assert.True(ads.IsBannerShown());
             ads.Destroy();
         }
+
+#if STORE_PROVIDER
+        // Needs BrataRen.CityMerge.Data.DataProvider and Data/shop_data holding these two IAP items.
+        [Fact]
+        public void StoreFetchesTheCatalogueRefusesAnUnpaidPurchaseAndRestoresNothing()
+        {
+            Game.Start();
+            var store = new AndroidStoreAdapter();
+            store.RegisterProvider(new BrataRen.CityMerge.Data.DataProvider());
+            bool? fetched = null;
+            var restored = new List<string>();
+            store.FetchStoreItem(ok => fetched = ok, restored.Add);
+            Assert.True(fetched);
+            Assert.Empty(restored);
+            StoreItemData item = store.GetStoreItemWithID("mergegems_removeads");
+            Assert.Equal(("$2.99", "USD"), (item.priceText, item.currencyCode));
+
+            StoreError error = null;
+            bool granted = false;
+            store.PurchaseStoreItemWithID("mergegems_removeads", bought => granted = true, e => error = e, (bought, transaction) => { });
+            Assert.NotNull(error);
+            Assert.False(granted);
+            Assert.False(store.isPurchasingProduct);
+
+            StoreItemData[] restoredItems = null;
+            store.RestorePurchases((ok, items) => restoredItems = items);
+            Assert.Empty(restoredItems);
+        }
+#endif
     }
 }
