@@ -42,7 +42,7 @@ namespace CityMerge.Tests
             GGLogger.SetFilterRule("*.verbose=true");
             GGLogger.GetLogWriter("other").Verbose("now shown");
             Assert.Equal("now shown", collected.Pop().message);
-            Assert.Throws<System.Exception>(() => GGLogger.SetFilterRule("shop.items=maybe"));
+            Assert.Throws<System.Exception>(() => LoggerRuleProcessor.GetAffectedLogLevelsByRule("shop.items=maybe", "shop.items"));
             Assert.Throws<System.ArgumentException>(() => plugins.AddPlugin(new TestPlugin()));
             GGLogger.SetFilterRule("*.=true");
         }
