@@ -150,6 +150,14 @@ namespace UnityEngine
             return null;
         }
 
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component c in components)
+                if (!c.isDestroyed && c is T match) found.Add(match);
+            return found.ToArray();
+        }
+
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive)

@@ -28,7 +28,10 @@ namespace UnityEngine
         public string text { get; private set; }
     }
 
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        public Rect rect = new Rect { width = 100, height = 100 };
+    }
 
     public class AudioClip : Object { }
 

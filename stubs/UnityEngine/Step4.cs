@@ -17,5 +17,7 @@ namespace UnityEngine
         public float y;
         public float width;
         public float height;
+
+        public Vector2 size { get { return new Vector2(width, height); } }
     }
 }

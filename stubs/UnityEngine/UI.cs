@@ -16,10 +16,12 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
+        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
     {
+        public Vector2 size;
         public Sprite sprite;
         public Color color = Color.white;
     }

@@ -201,7 +201,6 @@ namespace CityMerge.Tests
             ads.Destroy();
         }
 
-#if STORE_PROVIDER
         // Needs BrataRen.CityMerge.Data.DataProvider and Data/shop_data holding these two IAP items.
         [Fact]
         public void StoreFetchesTheCatalogueRefusesAnUnpaidPurchaseAndRestoresNothing()
@@ -228,6 +227,5 @@ namespace CityMerge.Tests
             store.RestorePurchases((ok, items) => restoredItems = items);
             Assert.Empty(restoredItems);
         }
-#endif
     }
 }

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Game.Scripts.Const;
 using Game.Scripts.Controllers;
-using Game.Scripts.Controllers.Debugging;
 using Game.Scripts.Controllers.GAchievement;
 using Game.Scripts.Data;
 using Game.Scripts.Data.GAchievement;
 using BrataRen.CityMerge.Controllers;
-using BrataRen.CityMerge.Controllers.Audio;
 using BrataRen.CityMerge.Trackers;
-using BrataRen.CityMerge.Utils;
 using BrataRen.CityMerge.WorldArea;
 using JetBrains.Annotations;
 using UnityEngine;
