@@ -3,18 +3,13 @@ namespace BrataRen.CityMerge
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using DataBinding.Core;
     using Framework.DataBinding.Core;
     using Framework.Logger;
     using Framework.Pooling;
     using Framework.Services;
-    using Framework.Services.Audio;
     using Framework.Services.Database;
-    using Framework.Services.Messaging;
     using Data;
     using Game.Scripts.Controllers;
-    using Game.Scripts.Controllers.UI.Popups;
-    using Game.Scripts.MessagingConstants;
     using Game.Scripts.Utils;
     using Trackers;
     using UI.Views;

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using Entitas;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    public class DataTests
+    {
+        /// <summary>The data services as CityMergeServices boots and wires them.</summary>
+        public static DataProvider Boot(string data = null)
+        {
+            Game.Start(data);
+            IDataStore db = new MultiBackendDatabase(new PlayerPrefsDB(false));
+            var dataProvider = new DataProvider();
+            var stackable = new StackableService();
+            ServiceLocator.Boot(new Dictionary<Type, IProvider>
+            {
+                { typeof(IDataStore), db }, { typeof(DataProvider), dataProvider }, { typeof(StackableService), stackable }
+            });
+            dataProvider.RegisterProvider(db);
+            stackable.RegisterProvider(db);
+            Pools.sharedInstance.SetAllPools();
+            return dataProvider;
+        }
+
+        [Fact]
+        public void ProgressCurrencyAndDiscoveriesAreSavedAndReadBack()
+        {
+            DataProvider dataProvider = Boot();
+            var levelChanges = new List<(int, int, WorldType)>();
+            dataProvider.PlayerLevelChangeHandler += (oldLevel, level, world) => levelChanges.Add((oldLevel, level, world));
+
+            dataProvider.GainExperience(9, WorldType.First);
+            Assert.Equal(1, dataProvider.GetRealPlayerLevel(WorldType.First));
+            dataProvider.GainExperience(20, WorldType.First);
+            Assert.Equal(new[] { (1, 3, WorldType.First) }, levelChanges);
+            Assert.Equal(1, dataProvider.GetRealPlayerLevel(WorldType.Second));
+
+            dataProvider.AddSoftCurrency(150, WorldType.Second);
+            Assert.Equal(0, dataProvider.GetPlayerSoftCurrency(WorldType.First));
+            Assert.True(dataProvider.AddUnlockedBuilding("residential_2", WorldType.First));
+            Assert.False(dataProvider.AddUnlockedBuilding("residential_2", WorldType.First));
+            Assert.True(dataProvider.HasMetPurchaseConditionForBuildingId("residential_0"));
+            dataProvider.SetPlayerHardCurrency(5);
+            Assert.False(dataProvider.SpendHardCurrency(6));
+            Assert.True(dataProvider.SpendHardCurrency(4));
+            dataProvider.PersistPlayerData();
+
+            DataProvider next = Boot(Application.persistentDataPath);
+            Assert.Equal(150, next.GetPlayerSoftCurrency(WorldType.Second));
+            Assert.Equal(3, next.GetRealPlayerLevel(WorldType.First));
+            Assert.Equal(1, next.GetPlayerHardCurrency());
+            Assert.True(next.IsBuildingUnlocked("residential_2"));
+            Assert.False(next.IsBuildingUnlocked("residential_3"));
+        }
+
+        [Fact]
+        public void DoubleGoldTimeIsCappedCountsDownAndIsKept()
+        {
+            Boot();
+            var stackable = ServiceLocator.Instance.GetService<StackableService>();
+            stackable.AddStackableTime(28000, WorldType.First);
+            stackable.AddStackableTime(1200, WorldType.First);
+            Assert.Equal(28800, stackable.RemainingTime[0]);
+
+            Player.Run(3.5f);
+            Assert.InRange(stackable.RemainingTime[0], 28796f, 28798f);
+            Assert.True(stackable.EnableGoldProduction[0]);
+            Assert.False(stackable.EnableGoldProduction[2]);
+            stackable.SaveRemainingTime();
+            Player.Quit();
+
+            Boot(Application.persistentDataPath);
+            Assert.InRange(ServiceLocator.Instance.GetService<StackableService>().RemainingTime[0], 28796f, 28798f);
+        }
+
+        [Fact]
+        public void SavedBuildingsAndCratesBecomeEntitiesAndTheMapIsSaved()
+        {
+            DataProvider dataProvider = Boot();
+            var saved = new PlayerBuilding
+            {
+                Type = BuildingType.Residential, Level = 2, BuildingId = "residential_2",
+                GridPosition = new CityIntVector2(1, 2), CurrGenSpawnTimeRemaining = 3
+            };
+            Entity building = dataProvider.GetBuildingById("residential_2").CreateEntityFromPlayerBuilding(saved);
+            Assert.Equal(2, building.building.level);
+            Assert.Equal(Time.time + 3, building.softCurrencyGenerator.nextSoftCurrGenTime);
+            Assert.True(building.hasView && building.hasWorld && building.hasGrid && building.hasExperience);
+
+            var savedCrate = new PlayerBuilding
+            {
+                IsCrate = true, Type = BuildingType.Residential, Level = 1, CrateId = DataProvider.CRATE_NORMAL_RESIDENTIAL_ID,
+                WorldType = WorldType.Second, GridPosition = new CityIntVector2(0, 3)
+            };
+            Entity crate = dataProvider.GetCrateDataById(DataProvider.CRATE_NORMAL_RESIDENTIAL_ID).CrateEntityFromPlayerData(savedCrate);
+            Assert.Equal(1, crate.crate.buildingData.level);
+            Assert.True(crate.hasView && !crate.hasBuilding);
+
+            var worldManager = new WorldManager();
+            worldManager.Initialize();
+            worldManager.AddEntity(building);
+            worldManager.AddEntity(crate);
+            Assert.NotEqual(building.view.entityId, crate.view.entityId);
+
+            PlayerData reloaded = Boot(Application.persistentDataPath).GetSingleData<PlayerData>();
+            PlayerBuilding savedBuilding = Assert.Single(reloaded.NewWorldData[0].Buildings);
+            Assert.Equal("residential_2", savedBuilding.BuildingId);
+            Assert.True(Assert.Single(reloaded.NewWorldData[(int) crate.world.WorldType].Buildings).IsCrate);
+        }
+    }
+}
