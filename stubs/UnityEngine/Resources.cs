@@ -200,10 +200,16 @@ namespace UnityEngine
 
         private static Type FindType(string name)
         {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            var seen = new HashSet<string>();
+            var assemblies = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            while (assemblies.Count > 0)
             {
+                Assembly a = assemblies.Dequeue();
+                if (!seen.Add(a.FullName)) continue;
                 Type t = a.GetType(name);
                 if (t != null) return t;
+                foreach (AssemblyName reference in a.GetReferencedAssemblies())
+                    if (!seen.Contains(reference.FullName)) assemblies.Enqueue(Assembly.Load(reference));
             }
             throw new ArgumentException("No component type " + name);
         }

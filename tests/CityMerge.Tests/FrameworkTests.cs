@@ -109,6 +109,22 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void PoolingSystemPrefillsItsPoolsAndHandsOutInactiveObjects()
+        {
+            Game.Start();
+            var pools = Resources.Load<BrataRen.Framework.Pooling.PoolProvider>("PoolingSystem");
+            pools.Start();
+            GameObject first = pools.RequestGameObject("mergeFX");
+            Assert.True(first.activeSelf);
+            Assert.Equal("Effect_pool", first.transform.parent.name);
+            GameObject second = pools.RequestGameObject("mergeFX");
+            Assert.NotSame(first, second);
+            first.SetActive(false);
+            Assert.Same(first, pools.RequestGameObject("mergeFX"));
+            Assert.Null(pools.RequestGameObject("unknownFX"));
+        }
+
+        [Fact]
         public void ContextBuilderFillsNamedContexts()
         {
             ContextBuilder.Create().BeginContext("services").PutData("app", "city").PutData("app", "other").EndContext()
