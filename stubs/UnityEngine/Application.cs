@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames), Application
-// (persistentDataPath is the folder the host chooses), Debug (writes to standard error) and
-// SceneManager/Scene (a load takes effect on the next frame).
+// Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames and scaled by
+// timeScale), Application (a desktop player; persistentDataPath is the folder the host chooses),
+// Debug (writes to standard error) and SceneManager/Scene (a load takes effect on the next frame).
 using System;
 using System.IO;
 
@@ -11,15 +11,20 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float unscaledDeltaTime { get; private set; }
+        internal static float unscaledTime;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            deltaTime = dt;
-            time += dt;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
         }
 
-        internal static void Reset() { time = deltaTime = 0f; frameCount = 0; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = 0f; timeScale = 1f; frameCount = 0; }
     }
 
     public static class Application
@@ -28,6 +33,13 @@ namespace UnityEngine
 
         /// <summary>The host is a player, not the editor.</summary>
         public static bool isEditor { get { return false; } }
+
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+
+        public static string productName { get { return "CityMerge"; } }
+
+        /// <summary>The player opens no browser here: the address is logged.</summary>
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
         /// <summary>Where saved data lives: set by the host, else $CITYMERGE_DATA, else ./save.</summary>
         public static string persistentDataPath
@@ -41,6 +53,8 @@ namespace UnityEngine
             set { dataPath = value; }
         }
     }
+
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Debug
     {

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: the value types and math the game's code calls (Vector2, Vector3,
-// Quaternion, Color, Color32, Matrix4x4, Mathf), with Unity's arithmetic.
+// Vector4, Rect, Quaternion, Color, Color32, ColorUtility, Matrix4x4, Mathf, Random), with Unity's
+// arithmetic. Random draws from System.Random, which StandIn.Device.SeedRandom can seed.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -78,6 +80,49 @@ namespace UnityEngine
         {
             return new Quaternion { eulerAngles = Vector3.Lerp(a.eulerAngles, b.eulerAngles, t) };
         }
+
+        /// <summary>The rotation that turns Vector3.forward to <paramref name="forward"/>, with no roll.</summary>
+        public static Quaternion LookRotation(Vector3 forward)
+        {
+            float yaw = (float)System.Math.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+            float pitch = (float)System.Math.Atan2(-forward.y, System.Math.Sqrt(forward.x * forward.x + forward.z * forward.z)) * Mathf.Rad2Deg;
+            return Euler(pitch, yaw, 0);
+        }
+
+        /// <summary>Unity's Euler order: z degrees about the z axis, then x about x, then y about y.</summary>
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            Vector3 e = q.eulerAngles * Mathf.Deg2Rad;
+            float c = (float)System.Math.Cos(e.z), s = (float)System.Math.Sin(e.z);
+            v = new Vector3(v.x * c - v.y * s, v.x * s + v.y * c, v.z);
+            c = (float)System.Math.Cos(e.x); s = (float)System.Math.Sin(e.x);
+            v = new Vector3(v.x, v.y * c - v.z * s, v.y * s + v.z * c);
+            c = (float)System.Math.Cos(e.y); s = (float)System.Math.Sin(e.y);
+            return new Vector3(v.x * c + v.z * s, v.y, v.z * c - v.x * s);
+        }
+    }
+
+    public struct Vector4
+    {
+        public float x, y, z, w;
+
+        public static Vector4 zero { get { return new Vector4(); } }
+    }
+
+    public struct Rect
+    {
+        public float x, y, width, height;
+
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+
+        public float xMin { get { return x; } }
+        public float yMin { get { return y; } }
+        public float xMax { get { return x + width; } }
+        public float yMax { get { return y + height; } }
+        public Vector2 position { get { return new Vector2(x, y); } }
+        public Vector2 size { get { return new Vector2(width, height); } }
+
+        public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
     }
 
     public struct Matrix4x4
@@ -98,6 +143,20 @@ namespace UnityEngine
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
         public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+    }
+
+    public static class ColorUtility
+    {
+        /// <summary>Reads "#RRGGBB" or "#RRGGBBAA".</summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color();
+            string hex = htmlString != null && htmlString.StartsWith("#") ? htmlString.Substring(1) : "";
+            if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v)) return false;
+            if (hex.Length == 6) v = v << 8 | 0xFF;
+            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+            return true;
+        }
     }
 
     public struct Color32
@@ -137,5 +196,15 @@ namespace UnityEngine
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
+    }
+
+    public static class Random
+    {
+        internal static System.Random generator = new System.Random();
+
+        /// <summary>An int from min up to, not including, max; min when the range is empty.</summary>
+        public static int Range(int min, int max) { return max > min ? generator.Next(min, max) : min; }
+
+        public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: MonoBehaviour and coroutines (yield return null, WaitForSeconds,
-// WaitForEndOfFrame, a nested IEnumerator or Coroutine), resumed by StandIn.Player's frame loop.
+// WaitForEndOfFrame, WaitForSecondsRealtime, a nested IEnumerator or Coroutine), resumed by
+// StandIn.Player's frame loop.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -42,6 +43,27 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    /// <summary>Waits on unscaled time, frame by frame as a nested routine; the wait starts when first yielded.</summary>
+    public sealed class WaitForSecondsRealtime : IEnumerator
+    {
+        private readonly float seconds;
+        private float end = -1f;
+
+        public WaitForSecondsRealtime(float time) { seconds = time; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext()
+        {
+            if (end < 0f) end = Time.unscaledTime + seconds;
+            if (Time.unscaledTime < end) return true;
+            end = -1f;
+            return false;
+        }
+
+        public void Reset() { end = -1f; }
+    }
 
     public sealed class Coroutine : YieldInstruction
     {

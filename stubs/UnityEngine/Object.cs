@@ -111,6 +111,20 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
+        public int layer { get; set; }
+
+        /// <summary>The first active object in the loaded scenes with that name.</summary>
+        public static GameObject Find(string name) { return Active(go => go.name == name); }
+
+        public static GameObject FindGameObjectWithTag(string tag) { return Active(go => go.tag == tag); }
+
+        private static GameObject Active(Predicate<GameObject> match)
+        {
+            foreach (GameObject go in Player.Objects)
+                if (go.activeInHierarchy && match(go)) return go;
+            return null;
+        }
+
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy
@@ -148,6 +162,14 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
             return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component c in components)
+                if (!c.isDestroyed && c is T match) found.Add(match);
+            return found.ToArray();
         }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -230,6 +252,8 @@ namespace UnityEngine
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 
         public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = new Quaternion { eulerAngles = value }; } }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Transform Find(string n)
         {

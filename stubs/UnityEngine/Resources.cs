@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: assets and Resources.Load. The game's data files live in a
 // Resources folder beside the program: a TextAsset is a .json/.txt/.bytes file, a ScriptableObject
-// asset or a prefab is a .json file of its serialized fields (a prefab: name, active, components
+// asset or a prefab is a .json file of its serialized fields (a prefab: name, active, layer, components
 // with their type and fields, children), and art (Sprite, AudioClip, Texture2D) is a blank
 // placeholder named after its path. Object.Instantiate copies a GameObject as Unity does: the
 // serialized fields are copied and references inside the copied hierarchy point at the copies.
@@ -28,11 +28,7 @@ namespace UnityEngine
         public string text { get; private set; }
     }
 
-    public class Sprite : Object { }
-
     public class AudioClip : Object { }
-
-    public class Texture2D : Object { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
@@ -75,7 +71,7 @@ namespace UnityEngine
         private static Object Read(string path, Type type)
         {
             if (type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture2D))
-                return (Object)Activator.CreateInstance(type);
+                return (Object)Activator.CreateInstance(type, true);
             string file = Find(path);
             if (file == null) return null;
             string text = File.ReadAllText(file);
@@ -146,7 +142,7 @@ namespace UnityEngine
         internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
-                if (t.Assembly != typeof(Object).Assembly || IsEngineComponent(t))
+                if (t.Assembly != typeof(Object).Assembly || t.IsValueType || IsEngineComponent(t))
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
@@ -172,6 +168,7 @@ namespace UnityEngine
             var go = new GameObject((string)json["name"] ?? "Prefab", false, rect ? new[] { typeof(RectTransform) } : new Type[0]);
             go.transform.SetParent(parent, false);
             if (json["active"] != null && !(bool)json["active"]) go.SetActive(false);
+            go.layer = (int?)json["layer"] ?? 0;
             foreach (JObject child in (JArray)json["children"] ?? new JArray()) Prefab(child, go.transform);
             foreach (JObject c in (JArray)json["components"] ?? new JArray())
             {
@@ -209,7 +206,7 @@ namespace UnityEngine
             GameObject root = CopyTree(source, map);
             root.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
-                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
+                if (pair.Key is Component c && c.GetType() != typeof(Transform)) CopyFields(c, pair.Value, map);
             root.transform.SetParent(parent, false);
             root.SetActive(source.activeSelf);
             return map[original];
@@ -225,6 +222,7 @@ namespace UnityEngine
             copy.transform.localScale = source.transform.localScale;
             copy.transform.localRotation = source.transform.localRotation;
             copy.tag = source.tag;
+            copy.layer = source.layer;
             foreach (Component c in source.components)
                 if (!(c is Transform) && !c.isDestroyed) map[c] = copy.AddComponent(c.GetType());
             foreach (Transform child in source.transform.children)

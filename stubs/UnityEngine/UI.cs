@@ -1,27 +1,47 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI) and the UI-side engine classes the game's code
 // calls: the values the game sets are kept so that they can be read back and shown; drawing is a
-// no-op. Button.onClick and Toggle.onValueChanged really call their listeners.
+// no-op. Button.onClick and Toggle.onValueChanged really call their listeners, and a RectTransform's
+// rect follows its size and anchors.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
+        public Vector2 anchoredPosition;
+        public Vector2 sizeDelta;
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
+
+        /// <summary>Around a centred pivot: sizeDelta plus the share of the parent's rect between the anchors.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = sizeDelta;
+                if (parent is RectTransform p)
+                {
+                    Vector2 parentSize = p.rect.size;
+                    size += new Vector2(parentSize.x * (anchorMax.x - anchorMin.x), parentSize.y * (anchorMax.y - anchorMin.y));
+                }
+                return new Rect(-size.x / 2, -size.y / 2, size.x, size.y);
+            }
+        }
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
+        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
+        public Vector2 size;
     }
 
     /// <summary>Particles draw nothing here; isPlaying follows Play and Stop.</summary>
@@ -82,6 +102,7 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
+        public bool raycastTarget = true;
     }
 
     public class Text : Graphic
@@ -97,16 +118,36 @@ namespace UnityEngine.UI
         public void SetNativeSize() { }
     }
 
+    public class RawImage : Graphic
+    {
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+
+    public class CanvasScaler : MonoBehaviour
+    {
+        public float matchWidthOrHeight;
+    }
+
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public float value;
     }
 
     public class Toggle : Selectable
