@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames), Application
-// (persistentDataPath is the folder the host chooses), Debug (writes to standard error) and
-// SceneManager/Scene (a load takes effect on the next frame).
+// Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames and scaled by
+// timeScale), Application (a desktop player; persistentDataPath is the folder the host chooses),
+// Debug (writes to standard error) and SceneManager/Scene (a load takes effect on the next frame).
 using System;
 using System.IO;
 
@@ -11,16 +11,20 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
+        public static float timeScale { get; set; } = 1f;
+        public static float unscaledDeltaTime { get; private set; }
+        internal static float unscaledTime;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            deltaTime = dt;
-            time += dt;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
         }
 
-        internal static void Reset() { time = deltaTime = 0f; frameCount = 0; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = 0f; timeScale = 1f; frameCount = 0; }
     }
 
     public static class Application
@@ -35,6 +39,13 @@ namespace UnityEngine
         /// <summary>The stand-in servers run on this machine, so they are always reachable.</summary>
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+
+        public static string productName { get { return "CityMerge"; } }
+
+        /// <summary>The player opens no browser here: the address is logged.</summary>
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+
         /// <summary>Where saved data lives: set by the host, else $CITYMERGE_DATA, else ./save.</summary>
         public static string persistentDataPath
         {
@@ -47,6 +58,8 @@ namespace UnityEngine
             set { dataPath = value; }
         }
     }
+
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Debug
     {

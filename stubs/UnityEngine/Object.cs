@@ -111,6 +111,20 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
+        public int layer { get; set; }
+
+        /// <summary>The first active object in the loaded scenes with that name.</summary>
+        public static GameObject Find(string name) { return Active(go => go.name == name); }
+
+        public static GameObject FindGameObjectWithTag(string tag) { return Active(go => go.tag == tag); }
+
+        private static GameObject Active(Predicate<GameObject> match)
+        {
+            foreach (GameObject go in Player.Objects)
+                if (go.activeInHierarchy && match(go)) return go;
+            return null;
+        }
+
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy
@@ -238,6 +252,8 @@ namespace UnityEngine
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 
         public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = new Quaternion { eulerAngles = value }; } }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Transform Find(string n)
         {
