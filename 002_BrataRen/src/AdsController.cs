@@ -5,7 +5,6 @@ using BrataRen.CityMerge.Trackers;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
-using BrataRen.CityMerge.Core;
 using BrataRen.CityMerge.Data;
 
 /// <summary>

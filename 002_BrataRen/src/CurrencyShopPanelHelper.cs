@@ -1,3 +1,4 @@
+using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.WorldArea;

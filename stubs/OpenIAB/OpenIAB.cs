@@ -1,6 +1,7 @@
 // Stand-in for the OpenIAB billing SDK (OnePF): a store that knows the products in billing.json
 // beside the program and takes no payment. A query answers with the details of the asked SKUs that
-// the store knows and no purchases; a purchase fails as a store without payment would. The events
+// the store knows (through the store SKUs mapped to them) and no purchases; a purchase fails as a
+// store without payment would, unless a test has asked for the next one to be paid. The events
 // are raised at once, from inside the call.
 using System;
 using System.Collections.Generic;
@@ -10,7 +11,22 @@ using Newtonsoft.Json;
 
 namespace OnePF
 {
-    public class Options { }
+    public class Options
+    {
+        public int checkInventoryTimeoutMs;
+        public int discoveryTimeoutMs;
+        public bool checkInventory;
+        public OptionsVerifyMode verifyMode;
+        public string[] prefferedStoreNames;
+        public string[] availableStoreNames;
+        public Dictionary<string, string> storeKeys;
+        public SearchStrategy storeSearchStrategy;
+    }
+
+    public class OpenIAB_Android
+    {
+        public const string STORE_GOOGLE = "com.google.play";
+    }
 
     public class SkuDetails
     {
@@ -55,6 +71,8 @@ namespace OnePF
 
         internal static void QueryFailed(string error) { queryInventoryFailedEvent?.Invoke(error); }
 
+        internal static void PurchaseSucceeded(Purchase purchase) { purchaseSucceededEvent?.Invoke(purchase); }
+
         internal static void PurchaseFailed(int code, string error) { purchaseFailedEvent?.Invoke(code, error); }
     }
 
@@ -62,6 +80,21 @@ namespace OnePF
     {
         /// <summary>The billing response code of a purchase the store could not charge for.</summary>
         public const int BILLING_RESPONSE_RESULT_ERROR = 6;
+
+        private static readonly Dictionary<string, string> storeSkus = new Dictionary<string, string>();
+        private static Options options;
+        private static bool payNextPurchase;
+        private static int orders;
+
+        public static void init(Options options) { OpenIAB.options = options; }
+
+        /// <summary>Maps an app SKU to the SKU the store (here Google Play, the only one) sells it under.</summary>
+        public static void mapSku(string sku, string storeName, string storeSku) { storeSkus[sku] = storeSku; }
+
+        private static string StoreSku(string sku) { return storeSkus.TryGetValue(sku, out string storeSku) ? storeSku : sku; }
+
+        /// <summary>Only for a test's own call (the game and the host never call it): the next purchase is paid.</summary>
+        public static void TestPayNextPurchase() { payNextPurchase = true; }
 
         public static void queryInventory(string[] inAppSkus)
         {
@@ -72,11 +105,19 @@ namespace OnePF
                 return;
             }
             List<SkuDetails> catalogue = JsonConvert.DeserializeObject<List<SkuDetails>>(File.ReadAllText(file));
-            OpenIABEventManager.QuerySucceeded(new Inventory(catalogue.Where(s => inAppSkus.Contains(s.Sku)).ToList(), new List<Purchase>()));
+            OpenIABEventManager.QuerySucceeded(new Inventory(catalogue.Where(s => inAppSkus.Select(StoreSku).Contains(s.Sku)).ToList(), new List<Purchase>()));
         }
 
         public static void purchaseProduct(string sku, string developerPayload = "")
         {
+            if (payNextPurchase)
+            {
+                payNextPurchase = false;
+                string orderId = "TEST." + ++orders;
+                OpenIABEventManager.PurchaseSucceeded(new Purchase { OrderId = orderId, Sku = sku, PurchaseState = 0, Signature = "",
+                    OriginalJson = JsonConvert.SerializeObject(new { orderId, productId = StoreSku(sku), developerPayload }) });
+                return;
+            }
             OpenIABEventManager.PurchaseFailed(BILLING_RESPONSE_RESULT_ERROR, "No payment method: " + sku + " was not bought");
         }
     }

@@ -3,7 +3,8 @@
 // there (port 0: a free port, written back into the address). The A/B config backend answers from
 // the data file abtest.json beside the program: GET <abtestUrl>/config/<version> gives "config",
 // POST /ab/register gives "register", POST /ab/notifyStatus is acknowledged, GET /ab/test/<test key>
-// gives "status"; anything else is 404. The receipt verification server refuses every receipt.
+// gives "status"; anything else is 404. The receipt verification server refuses every receipt. The
+// address the game reaches to check that it is online answers every request.
 using System;
 using System.IO;
 using System.Net;
@@ -19,6 +20,7 @@ namespace StandIn.Servers
         public static bool Serve;
         public static string ABTestUrl;
         public static string VerificationUrl;
+        public static string ConnectivityUrl;
         private static bool started;
 
         static ServerSettings()
@@ -27,6 +29,7 @@ namespace StandIn.Servers
             Serve = (bool)settings["serve"];
             ABTestUrl = (string)settings["abtestUrl"];
             VerificationUrl = (string)settings["verificationUrl"];
+            ConnectivityUrl = (string)settings["connectivityUrl"];
         }
 
         /// <summary>Starts the stand-in servers at the addresses of the settings when the settings ask for it.</summary>
@@ -37,6 +40,7 @@ namespace StandIn.Servers
             JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "abtest.json")));
             ABTestUrl = Listen(ABTestUrl, (method, path) => ABTest(data, method, path));
             VerificationUrl = Listen(VerificationUrl, (method, path) => new JObject { ["status"] = "ERROR", ["type"] = "INVALID_RECEIPT", ["message"] = "Receipt refused" });
+            ConnectivityUrl = Listen(ConnectivityUrl, (method, path) => new JObject { ["status"] = "OK" });
         }
 
         private static JToken ABTest(JObject data, string method, string path)

@@ -380,7 +380,6 @@ namespace Game.Scripts.Controllers.UI.Panels
         }
     }
 
-    public delegate void OnBetterCratesPurchase(BetterCrateType newState);
     /// <summary>
     /// The UI View for the starter pack panel.
     /// </summary>

@@ -1,3 +1,4 @@
+using BrataRen.CityMerge;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -78,7 +78,7 @@ namespace Game.Scripts.Controllers.UI.Panels
             {
                 var chest = chests[i];
                 limit = chest.Limit;
-                var uiLimit = Utils.FormatSigDigits(chest.Limit, 3);
+                var uiLimit = BrataRen.CityMerge.Utils.FormatSigDigits(chest.Limit, 3);
 
                 var targetNew = string.Empty;
 
@@ -232,11 +232,11 @@ namespace Game.Scripts.Controllers.UI.Panels
 
                 _gameDataContext.SetValue("ui.popup.winter_chest.badge_text", "Winterland " + state, WorldType.First);
 
-                var uiFormattedCurrency = Utils.FormatSigDigits(coins, 3);
+                var uiFormattedCurrency = BrataRen.CityMerge.Utils.FormatSigDigits(coins, 3);
                 
                 _gameDataContext.SetValue("ui.popup.winter_chest.coin_text", uiFormattedCurrency.ToUpper(), WorldType.First);
 
-                uiFormattedCurrency =  Utils.FormatSigDigits(bucks, 3);
+                uiFormattedCurrency =  BrataRen.CityMerge.Utils.FormatSigDigits(bucks, 3);
                 _gameDataContext.SetValue("ui.popup.winter_chest.bucks_text", uiFormattedCurrency.ToUpper(), WorldType.First);
 
                 _gameDataContext.SetValue("ui.popup.winter_chest.bottom_ribbon.chest", state.ToString(), WorldType.First);
