@@ -19,6 +19,8 @@ namespace StandIn.Servers
         public static bool Serve;
         public static string ABTestUrl;
         public static string VerificationUrl;
+        /// <summary>The address the game checks its connection against; no stand-in server answers there.</summary>
+        public static string ConnectivityUrl;
         private static bool started;
 
         static ServerSettings()
@@ -27,6 +29,7 @@ namespace StandIn.Servers
             Serve = (bool)settings["serve"];
             ABTestUrl = (string)settings["abtestUrl"];
             VerificationUrl = (string)settings["verificationUrl"];
+            ConnectivityUrl = (string)settings["connectivityUrl"];
         }
 
         /// <summary>Starts the stand-in servers at the addresses of the settings when the settings ask for it.</summary>

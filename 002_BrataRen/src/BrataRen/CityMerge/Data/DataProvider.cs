@@ -50,6 +50,11 @@ namespace BrataRen.CityMerge.Data
         /// </summary>
         public event Action<int, int, WorldType> PlayerLevelChangeHandler;
 
+        /// <summary>
+        /// The navigation screen registers itself here when it starts.
+        /// </summary>
+        public UI.MergeCityNavigationController NavigationController { get; set; }
+
         private readonly Dictionary<string, object> cache = new Dictionary<string, object>();
         private readonly System.Random random = new System.Random();
         private IDataStore dataStore;

@@ -5,7 +5,6 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework;
-using BrataRen.Framework.Accessors;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.UI;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Data.CityConstruction.Data;
-using BrataRen.CityMerge.GameEvents;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.Tutorial;
 using BrataRen.CityMerge.UI.Views;

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;

@@ -1,11 +1,8 @@
 using System;
 using UnityEngine;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.Pool;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Localization;
-using BrataRen.Framework.Resource;
 using BrataRen.CityMerge.WorldArea;
 using GoogleMobileAds.Api;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.Pool;
 using BrataRen.CityMerge.UI.Views;
 using UnityEngine.Analytics;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.Pool;
 using BrataRen.CityMerge.UI.Views;
 using Game.Scripts.Controllers;
 using GoogleMobileAds.Api;

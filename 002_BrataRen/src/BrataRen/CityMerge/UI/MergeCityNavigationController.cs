@@ -15,7 +15,6 @@ using Game.Scripts.Utils;
 using System.Collections.Generic;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services.Database;
-using Firebase.Analytics;
 
 namespace BrataRen.CityMerge.UI
 {
@@ -410,7 +409,7 @@ namespace BrataRen.CityMerge.UI
                     // Entering the winter town first requires a working connection. On failure the
                     // loading panel is swapped for an error panel; on success GoStraigtToWinter
                     // runs.
-                    SceneAttachment.AttachCoroutine(ConnectionController.Instance.Connect("http://google.com", GoStraigtToWinter, () =>
+                    SceneAttachment.AttachCoroutine(ConnectionController.Instance.Connect(StandIn.Servers.ServerSettings.ConnectivityUrl, GoStraigtToWinter, () =>
                         {
                             CloseView("loading_panel");
                             PushView("event_error_panel");

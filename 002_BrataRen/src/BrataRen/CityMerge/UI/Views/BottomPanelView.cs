@@ -1,8 +1,6 @@
-using Assets.Scripts.BrataRen.CityMerge.UI.Controllers;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.DataBinding.Core;
-using BrataRen.Framework.DataBinding.ValueConverters;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.UI;
 using UnityEngine;

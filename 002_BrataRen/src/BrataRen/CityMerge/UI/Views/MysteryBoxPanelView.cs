@@ -1,6 +1,5 @@
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Providers;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.UI;
 using UnityEngine;

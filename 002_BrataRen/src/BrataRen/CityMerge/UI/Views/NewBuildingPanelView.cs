@@ -1,6 +1,3 @@
-using BrataRen.CityMerge.Controllers.UI.Panels.MysteryBox;
-using BrataRen.CityMerge.Providers;
-using BrataRen.CityMerge.UI.Panels;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.UI;
 using UnityEngine;

@@ -1,5 +1,6 @@
 namespace Game.Scripts.Controllers.UI.Panels
 {
+    using BrataRen.CityMerge;
     using BrataRen.CityMerge.Audio;
     using BrataRen.CityMerge.WorldArea;
     using BrataRen.Framework.Services;

@@ -1,0 +1,63 @@
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.UI;
+
+namespace BrataRen.CityMerge.UI
+{
+    /// <summary>
+    /// Turns sound effects and music on and off. The choice is saved with the player data and set
+    /// in the context, where the AudioController follows it.
+    /// </summary>
+    public class SettingsPanelController : IUIController
+    {
+        private UINavigationController navigationController;
+        private SettingsView panelView;
+        private GameDataContext gameDataContext;
+        private DataProvider dataProvider;
+
+        public SettingsPanelController(UINavigationController navigationController, GameDataContext gameDataContext)
+        {
+            this.navigationController = navigationController;
+            this.gameDataContext = gameDataContext;
+            dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+
+            panelView = navigationController.GetRegisteredView<SettingsView>("settings_panel");
+            navigationController.RegisterController(this, "settings_panel");
+            panelView.BindOnSoundToggle(OnSoundToggle);
+            panelView.BindOnMusicToggle(OnMusicToggle);
+            panelView.BindOnCloseButton(() => navigationController.CloseView(panelView.viewId));
+        }
+
+        private void OnSoundToggle()
+        {
+            PlayerData playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
+            playerData.AudioEnabled = !playerData.AudioEnabled;
+            gameDataContext.SetSFXEnabled(playerData.AudioEnabled);
+            Save();
+        }
+
+        private void OnMusicToggle()
+        {
+            PlayerData playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
+            playerData.MusicEnabled = !playerData.MusicEnabled;
+            gameDataContext.SetBGEnabled(playerData.MusicEnabled);
+            Save();
+        }
+
+        private void Save()
+        {
+            dataProvider.PersistPlayerData();
+            gameDataContext.UpdateSettingsMusicSoundButtons();
+        }
+
+        public void OnViewAppear()
+        {
+            gameDataContext.UpdateSettingsMusicSoundButtons();
+        }
+
+        public void OnViewDisappear()
+        {
+        }
+    }
+}
