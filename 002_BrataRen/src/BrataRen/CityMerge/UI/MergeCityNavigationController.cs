@@ -15,7 +15,6 @@ using Game.Scripts.Utils;
 using System.Collections.Generic;
 using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services.Database;
-using Firebase.Analytics;
 
 namespace BrataRen.CityMerge.UI
 {
