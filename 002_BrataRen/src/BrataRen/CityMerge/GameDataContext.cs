@@ -451,7 +451,7 @@ namespace BrataRen.CityMerge
         {
             double formattedValue = goldpersec;
             currGoldPerSecond[(int)worldType] = goldpersec;
-			string suffix = Utils.GetFormattedValue(goldpersec, out formattedValue);
+			string suffix = Utils.GetFormattedValue(goldpersec, ref formattedValue);
 			// Values of 1000 or more after scaling get two decimal places in the format, though
 			// the number is already a string, so the width specifier has no effect.
 			string format = formattedValue < 1000.0 ? "{0}{1}" : "{0:F2}{1}";
@@ -468,7 +468,7 @@ namespace BrataRen.CityMerge
         public void SetCurrPlayerSoftCurrency(double currency, WorldType worldType)
         {
             double formattedValue = currency;
-            string suffix = Utils.GetFormattedValue(currency, out formattedValue);
+            string suffix = Utils.GetFormattedValue(currency, ref formattedValue);
 
             // "#.##" prints an empty string for zero, so zero is written out explicitly to show
             // "0" plus the suffix.
@@ -480,7 +480,7 @@ namespace BrataRen.CityMerge
         public void SetCurrPlayerHardCurrency(double amount)
         {
             double formattedValue = amount;
-            string suffix = Utils.GetFormattedValue(amount, out formattedValue);
+            string suffix = Utils.GetFormattedValue(amount, ref formattedValue);
 
             SetValue(PLAYER_HARD_CURR_KEY, (formattedValue != 0
                        ? formattedValue.ToString("#.##")
@@ -651,7 +651,7 @@ namespace BrataRen.CityMerge
                     {
                         string suffix = string.Empty;
                         double value = cost;
-                        suffix = Utils.GetFormattedValue(cost, out value);
+                        suffix = Utils.GetFormattedValue(cost, ref value);
 
                         // The index matches the item's position in the list loaded under
                         // SHOP_BUILDING_LIST_KEY, so cost and state paths line up.
@@ -1597,7 +1597,7 @@ namespace BrataRen.CityMerge
                 
                 double valueToShow = GetTotalEarnedCoin();
                 double formattedShow = valueToShow;
-                string show = Utils.GetFormattedValue(valueToShow,out formattedShow);
+                string show = Utils.GetFormattedValue(valueToShow, ref formattedShow);
                 
                 // "##.0" always shows one decimal, so zero prints as ".0".
                 string text = formattedShow.ToString("##.0") + show;
@@ -1774,21 +1774,21 @@ namespace BrataRen.CityMerge
             double responseWinterFormattedValue = _gameDataContext.GetCurrentGoldPerSecond(WorldType.Third)*iteratingTime;
 
 			double formattedValue = responseFormattedValue;
-			string suffix = Utils.GetFormattedValue(responseFormattedValue, out formattedValue);
+			string suffix = Utils.GetFormattedValue(responseFormattedValue, ref formattedValue);
 			string format = formattedValue < 1000.0 ? "{0}{1}" : "{0:F2}{1}";
 			var hexColour = "#545E66FF";
 			var amountText = string.Format("<color={0}>{1}</color>",
 				hexColour, string.Format(format, formattedValue.ToString("#.##"), suffix));
 			
 			double formattedValueSunset = responseSunsetFormattedValue;
-			string suffixSunset = Utils.GetFormattedValue(responseSunsetFormattedValue, out formattedValueSunset);
+			string suffixSunset = Utils.GetFormattedValue(responseSunsetFormattedValue, ref formattedValueSunset);
 			string formatSunset = formattedValueSunset < 1000.0 ? "{0}{1}" : "{0:F2}{1}";
 			var amounSunsettText = string.Format("<color={0}>{1}</color>",
 				hexColour, string.Format(formatSunset, formattedValueSunset.ToString("#.##"), suffixSunset));
 			
 			
 			double formattedValueWinter = responseWinterFormattedValue;
-			string suffixWinter = Utils.GetFormattedValue(responseWinterFormattedValue, out formattedValueWinter);
+			string suffixWinter = Utils.GetFormattedValue(responseWinterFormattedValue, ref formattedValueWinter);
 			string formatWinter = formattedValueWinter < 1000.0 ? "{0}{1}" : "{0:F2}{1}";
 			var amountWinterText = string.Format("<color={0}>{1}</color>",
 				hexColour, string.Format(formatWinter, formattedValueWinter.ToString("#.##"), suffixWinter));

@@ -177,7 +177,7 @@ namespace BrataRen.CityMerge.Audio
         /// <summary>
         /// Does nothing while effects are off. An unknown id logs a warning and plays nothing.
         /// </summary>
-        public void PlayEffect(string eventId, bool isLooping, float pitch = 1, float volume = 1)
+        public void PlayEffect(string eventId, bool isLooping = false, float pitch = 1, float volume = 1)
         {
             if (!isSfxOn)
             {
@@ -232,7 +232,7 @@ namespace BrataRen.CityMerge.Audio
         /// The clip is set even while music is off, so switching music on later plays it through
         /// the binding listener.
         /// </summary>
-        public void PlayBackgroundMusic(string eventId, bool isLooping, float pitch = 1, float volume = 1)
+        public void PlayBackgroundMusic(string eventId, bool isLooping = true, float pitch = 1, float volume = 1)
         {
             AudioClip clip = GetEffectClip(eventId);
 
@@ -253,7 +253,7 @@ namespace BrataRen.CityMerge.Audio
         /// <summary>
         /// The eventId must resolve to a clip, or nothing is stopped.
         /// </summary>
-        public void StopBackgroundMusic(string eventId, bool isLooping, float pitch = 1, float volume = 1)
+        public void StopBackgroundMusic(string eventId, bool isLooping = true, float pitch = 1, float volume = 1)
         {
             AudioClip clip = GetEffectClip(eventId);
 

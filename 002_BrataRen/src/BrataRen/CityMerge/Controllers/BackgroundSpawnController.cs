@@ -5,7 +5,6 @@ using BrataRen.CityMerge.Components;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.CityMerge.UI;
-using BrataRen.CityMerge.Entitas;
 using BrataRen.CityMerge.Notifications;
 using BrataRen.Framework.Notification;
 using BrataRen.Framework.SceneAttach;

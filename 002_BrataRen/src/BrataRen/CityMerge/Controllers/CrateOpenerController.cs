@@ -11,7 +11,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Game.Scripts.Controllers.GAchievement;
 using Game.Scripts.Data.GAchievement;
-using UnityEngine.SocialPlatforms;
 
 namespace BrataRen.CityMerge.Controllers
 {

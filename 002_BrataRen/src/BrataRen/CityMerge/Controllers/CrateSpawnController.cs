@@ -10,7 +10,6 @@ using BrataRen.Framework.Services.Database;
 using Game.Scripts.Controllers;
 using UnityEngine;
 using Animator = UnityEngine.Animator;
-using LeanTweenType = LeanTweenType;
 
 namespace BrataRen.CityMerge.Controllers
 {

@@ -92,7 +92,7 @@ namespace BrataRen.CityMerge.Controllers
             next.AddBuildingProperties(collided);
             _world.GridController.PositionEntity(collided, false);
 
-            dataProvider.GainExperience(collided.experience.expGain, _world.Type);
+            dataProvider.GainExperience(next.expGain, _world.Type);
             _world.GridController.TryUnlockCells();
             GameObject fx = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("mergeFX");
             fx.transform.position = collided.view.view.transform.position;

@@ -110,6 +110,14 @@ namespace BrataRen.CityMerge.Data
         }
 
         /// <summary>
+        /// Which sound file each audio event plays.
+        /// </summary>
+        public AudioEventMapData GetAudioEventMap()
+        {
+            return GetSingleData<AudioEventMapData>("Data/audio_event_map");
+        }
+
+        /// <summary>
         /// Replaces the object under path for this run without saving it.
         /// </summary>
         public void OverrideData(string path, object data)
@@ -450,14 +458,14 @@ namespace BrataRen.CityMerge.Data
             return GetMysteryBoxDataOfType(crateId).respinCost;
         }
 
-        public long GetPlayerMysteryBoxTime(WorldType world)
+        public DateTime GetPlayerMysteryBoxTime(WorldType world)
         {
-            return PlayerData.NewWorldData[(int) world].MysteryBoxTime;
+            return new DateTime(PlayerData.NewWorldData[(int) world].MysteryBoxTime);
         }
 
-        public void SetPlayerMysteryBoxTime(long time, WorldType world)
+        public void SetPlayerMysteryBoxTime(DateTime time, WorldType world)
         {
-            PlayerData.NewWorldData[(int) world].MysteryBoxTime = time;
+            PlayerData.NewWorldData[(int) world].MysteryBoxTime = time.Ticks;
             PlayerData.IsDirty = true;
         }
 

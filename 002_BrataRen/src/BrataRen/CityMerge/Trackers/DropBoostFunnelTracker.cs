@@ -1,5 +1,4 @@
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Utils;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
 using UnityEngine;

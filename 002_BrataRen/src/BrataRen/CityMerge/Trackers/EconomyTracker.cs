@@ -1,5 +1,4 @@
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Utils;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;

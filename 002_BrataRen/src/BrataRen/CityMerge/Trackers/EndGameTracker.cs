@@ -1,14 +1,10 @@
-using BrataRen.CityMerge.Domain.UI.Core;
 using BrataRen.CityMerge.Trackers;
 using UnityEngine;
 using UnityEngine.Analytics;
-using BrataRen.CityMerge.Utils;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.CommandBus;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.CityMerge.Data;
-using SimpleCommandBus;
 using UnityEngine.UI;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Domain.UI.Core;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;

@@ -122,7 +122,7 @@ namespace BrataRen.CityMerge.WorldArea
             }
         }
 
-        public List<Entity> GetAllBuildingEntities()
+        public IEnumerable<Entity> GetAllBuildingEntities()
         {
             return WorldManager.GetAllBuildingEntities(Type);
         }

@@ -9,7 +9,6 @@ using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.CityMerge.Utils;
 using BrataRen.Framework.Pooling;
 using BrataRen.Framework.Services;
 

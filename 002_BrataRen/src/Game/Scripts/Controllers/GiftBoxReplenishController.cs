@@ -5,11 +5,7 @@ using Entitas;
 
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.UI.Components;
-using BrataRen.CityMerge.UI.Star.Button;
 using BrataRen.CityMerge.UI.Views;
-using BrataRen.CityMerge.UI.Star.Group;
-using BrataRen.CityMerge.UI.Window;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.SceneAttach;

@@ -1,3 +1,4 @@
+using BrataRen.CityMerge;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.WorldArea;
@@ -24,7 +25,7 @@ namespace Game.Scripts.Controllers {
       AudioController.Inst.StopBackgroundMusic("backgroundMusic");
       AudioController.Inst.StopBackgroundMusic("MusicSunsetLand");
       AudioController.Inst.StopBackgroundMusic("MusicWinterland");
-      if (World.ActiveWorld == WorldType.Primary) {
+      if (World.ActiveWorld == WorldType.First) {
         // Camera x positions of each world's area along the shared scene, tweened over one second.
         LeanTween.moveX(_mainCamera.gameObject, 9.48f, 1f);
         AudioController.Inst.PlayBackgroundMusic("backgroundMusic");
