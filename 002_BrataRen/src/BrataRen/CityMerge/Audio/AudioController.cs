@@ -253,7 +253,7 @@ namespace BrataRen.CityMerge.Audio
         /// <summary>
         /// The eventId must resolve to a clip, or nothing is stopped.
         /// </summary>
-        public void StopBackgroundMusic(string eventId, bool isLooping = false, float pitch = 1, float volume = 1)
+        public void StopBackgroundMusic(string eventId, bool isLooping = true, float pitch = 1, float volume = 1)
         {
             AudioClip clip = GetEffectClip(eventId);
 
