@@ -1,5 +1,5 @@
 // Stand-in for TextMeshPro: TextMeshPro (in the world) and TextMeshProUGUI (on a canvas) keep the
-// text, colour and alpha the game sets, so that they can be read back and shown; nothing is drawn.
+// text, colour, size and alpha the game sets, so that they can be read back and shown; nothing is drawn.
 using UnityEngine;
 
 namespace TMPro
@@ -8,6 +8,7 @@ namespace TMPro
     {
         public string text;
         public Color color = Color.white;
+        public float fontSize = 36f;
 
         public float alpha
         {
