@@ -1,6 +1,14 @@
 // The program: starts the player at scene 0 and reads typed commands from standard input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.DataBinding.Core;
+using BrataRen.Framework.Services;
+using Entitas;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,10 +57,50 @@ namespace CityMerge.Host
                 case "show":
                     Show();
                     break;
+                case "tap":
+                    Drag(Number(words, 1), Number(words, 2), Number(words, 1), Number(words, 2));
+                    break;
+                case "drag":
+                    Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
+                    break;
+                case "pause":
+                    Player.Pause(true);
+                    break;
+                case "resume":
+                    Player.Pause(false);
+                    break;
                 default:
                     Console.WriteLine("? " + string.Join(" ", words));
                     break;
             }
+        }
+
+        private static float Number(string[] words, int index)
+        {
+            return float.Parse(words[index], CultureInfo.InvariantCulture);
+        }
+
+        private static Vector2 ToScreen(float x, float y)
+        {
+            return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+        }
+
+        /// <summary>
+        /// Presses the pointer at one world position, moves it to the other over a few frames and
+        /// lets go there; a tap is a drag that does not move.
+        /// </summary>
+        private static void Drag(float x1, float y1, float x2, float y2)
+        {
+            const int steps = 5;
+            InputState.PressMouse(ToScreen(x1, y1));
+            Player.Tick(1f / 30f);
+            for (int i = 1; i <= steps; i++)
+            {
+                InputState.MoveMouse(ToScreen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
+                Player.Tick(1f / 30f);
+            }
+            InputState.ReleaseMouse();
+            Player.Run(0.5f);
         }
 
         private static void Show()
@@ -60,10 +108,44 @@ namespace CityMerge.Host
             Console.WriteLine("scene " + SceneManager.GetActiveScene().buildIndex);
             foreach (GameObject go in Player.Objects)
                 if (go.transform.parent == null) ShowObject(go.transform, "  ");
+            if (SceneManager.GetActiveScene().buildIndex == 1) ShowGame();
             foreach (Notification n in AndroidNotifications.Scheduled)
                 Console.WriteLine("notification " + n.id + " in " + n.delay / 1000 + " s: " + n.title + " - " + n.body);
             foreach (var e in UnityEngine.Analytics.Analytics.Events)
                 Console.WriteLine("event " + e.Key + " " + JsonConvert.SerializeObject(e.Value));
+        }
+
+        /// <summary>
+        /// What the game screen shows: the active land, each land's level, currency and board, and
+        /// the values of the "gamedata" context.
+        /// </summary>
+        private static void ShowGame()
+        {
+            var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+            Console.WriteLine("land " + World.ActiveWorld + ", gems " + dataProvider.GetPlayerHardCurrency());
+            foreach (WorldType type in Enum.GetValues(typeof(WorldType)))
+            {
+                Console.WriteLine(type + ": level " + dataProvider.GetRealPlayerLevel(type) + ", coins " + dataProvider.GetPlayerSoftCurrency(type));
+                foreach (Cell cell in Main.GetGridController(type).Cells)
+                {
+                    Entity e = Main.GetGridController(type).GetEntity(cell.coordinate.x, cell.coordinate.y);
+                    if (e == null) continue;
+                    string what = e.hasBuilding ? "building " + e.building.id + " " + e.building.buildingType + " level " + e.building.level
+                        : !e.hasCrate ? "mystery box " + e.mysteryBox.crateId + " being opened"
+                        : (e.hasMysteryBox ? "mystery box " : "crate ") + e.crate.crateId + " of " + e.crate.buildingData.buildingType + " level " + e.crate.buildingData.level;
+                    Console.WriteLine("  cell " + cell.coordinate.x + "," + cell.coordinate.y + ": " + what);
+                }
+            }
+            ShowNode(ContextManager.Inst["gamedata"].Root, "");
+        }
+
+        private static readonly FieldInfo Children = typeof(DataNode).GetField("children", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        private static void ShowNode(DataNode node, string path)
+        {
+            if (node.GetValue() != null) Console.WriteLine("gamedata " + path + " = " + node.GetValue());
+            foreach (DataNode child in (List<DataNode>)Children.GetValue(node))
+                ShowNode(child, path.Length == 0 ? child.NodeId : path + "." + child.NodeId);
         }
 
         private static void ShowObject(Transform t, string indent)
