@@ -80,9 +80,13 @@ namespace CityMerge.Host
             return float.Parse(words[index], CultureInfo.InvariantCulture);
         }
 
-        private static Vector2 ToScreen(float x, float y)
+        /// <summary>The screen point where the main camera shows a world position.</summary>
+        private static Vector3 ToScreen(float x, float y)
         {
-            return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+            Camera camera = Camera.main;
+            float unit = 2f * camera.orthographicSize / Device.ScreenSize.y;
+            return new Vector3((x - camera.transform.position.x) / unit + Device.ScreenSize.x / 2,
+                (y - camera.transform.position.y) / unit + Device.ScreenSize.y / 2, 0);
         }
 
         /// <summary>
@@ -92,14 +96,15 @@ namespace CityMerge.Host
         private static void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 5;
-            InputState.PressMouse(ToScreen(x1, y1));
+            Device.MousePosition = ToScreen(x1, y1);
+            Device.Press(KeyCode.Mouse0);
             Player.Tick(1f / 30f);
             for (int i = 1; i <= steps; i++)
             {
-                InputState.MoveMouse(ToScreen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
+                Device.MousePosition = ToScreen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
                 Player.Tick(1f / 30f);
             }
-            InputState.ReleaseMouse();
+            Device.Release(KeyCode.Mouse0);
             Player.Run(0.5f);
         }
 
@@ -126,9 +131,9 @@ namespace CityMerge.Host
             foreach (WorldType type in Enum.GetValues(typeof(WorldType)))
             {
                 Console.WriteLine(type + ": level " + dataProvider.GetRealPlayerLevel(type) + ", coins " + dataProvider.GetPlayerSoftCurrency(type));
-                foreach (Cell cell in Main.GetGridController(type).Cells)
+                foreach (Cell cell in global::Main.GetGridController(type).Cells)
                 {
-                    Entity e = Main.GetGridController(type).GetEntity(cell.coordinate.x, cell.coordinate.y);
+                    Entity e = global::Main.GetGridController(type).GetEntity(cell.coordinate.x, cell.coordinate.y);
                     if (e == null) continue;
                     string what = e.hasBuilding ? "building " + e.building.id + " " + e.building.buildingType + " level " + e.building.level
                         : !e.hasCrate ? "mystery box " + e.mysteryBox.crateId + " being opened"

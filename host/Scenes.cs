@@ -46,7 +46,7 @@ namespace CityMerge.Host
         {
             var go = new GameObject(name) { tag = tag };
             go.transform.position = new Vector3(0, 0, -10);
-            go.AddComponent<Camera>().orthographic = true;
+            go.AddComponent<Camera>();
         }
     }
 }
