@@ -1,6 +1,12 @@
 // What each build index holds, as the Unity scenes would: scene 0 is the Loader, scene 1 the game.
 using BrataRen.CityMerge;
+using System;
 using BrataRen.CityMerge.Controls;
+using BrataRen.CityMerge.UI;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.Framework.UI;
+using Game.Scripts.Controllers.UI.Panels;
+using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -39,7 +45,53 @@ namespace CityMerge.Host
             terrain.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 1);
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("InputManager").AddComponent<InputManager>();
+            BuildCanvas();
             new GameObject("Main").AddComponent<Main>();
+        }
+
+        /// <summary>The panels by id, as the scene's canvas holds them; a panel the code only pushes by id is a plain view.</summary>
+        private static readonly (string id, Type view)[] Views =
+        {
+            ("bottom_panel_view", typeof(BottomPanelView)), ("shop_panel_view", typeof(ShopPanelView)),
+            ("shop_panel_view_second", typeof(ShopPanelView)), ("shop_panel_view_third", typeof(ShopPanelView)),
+            ("accumulated_currency_panel", typeof(AccumulatedCurrencyPanelView)), ("achievement_panel", typeof(AchievementPanelView)),
+            ("currency_redirect_shop_view", typeof(CurrShopRedirectPanelView)), ("currency_shop_view", typeof(CurrencyShopPanelView)),
+            ("diamond_panel", typeof(DiamondPanelView)), ("double_gold_production_panel", typeof(DoubleGoldProductionPanelView)),
+            ("doubled_panel", typeof(DoubledPanelView)), ("drop_increase_shop_panel", typeof(DropIncreaseShopView)),
+            ("error_panel", typeof(ErrorPanelView)), ("event_error_panel", typeof(EventErrorPanelView)),
+            ("faster_crates_popup", typeof(FasterCratesPanelView)), ("info_panel", typeof(InfoPanelView)),
+            ("mystery_panel", typeof(MysteryBoxPanelView)), ("new_building_panel", typeof(NewBuildingPanelView)),
+            ("prestige_panel", typeof(PrestigePanelView)), ("rate_us", typeof(RateUsPanelView)),
+            ("remove_ads_popup", typeof(RemoveAdsPanelView)), ("settings_panel", typeof(SettingsView)),
+            ("starter_pack_panel", typeof(StarterPackPanelView)), ("warning_panel", typeof(WarningPanelView)),
+            ("winter_chest_panel", typeof(WinterChestPanel)), ("event_panel", typeof(UIView)), ("loading_panel", typeof(UIView)),
+            ("transitions_panel", typeof(UIView)), ("prestige_accept_panel", typeof(UIView)),
+            ("prestige_info_panel", typeof(UIView)), ("new_winter_chest_info_panel", typeof(UIView))
+        };
+
+        /// <summary>
+        /// The canvas: the navigation controller with its event system and ad and purchase
+        /// controllers, and the panels under it, hidden until pushed but the bottom panel.
+        /// </summary>
+        private static void BuildCanvas()
+        {
+            var canvas = new GameObject("Canvas", typeof(RectTransform));
+            canvas.SetActive(false);
+            ((RectTransform)canvas.transform).sizeDelta = Device.ScreenSize;
+            canvas.AddComponent<CanvasScaler>();
+            canvas.AddComponent<UIEventSystem>();
+            foreach ((string id, Type type) in Views)
+            {
+                var view = new GameObject(id, typeof(RectTransform));
+                view.transform.SetParent(canvas.transform, false);
+                view.SetActive(id == "bottom_panel_view");
+                ((UIView)view.AddComponent(type)).viewId = id;
+            }
+            foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
+            Wiring.Add<MergeCityNavigationController>(canvas);
+            Wiring.Add<AdsController>(canvas);
+            Wiring.Add<InAppController>(canvas);
+            canvas.SetActive(true);
         }
 
         private static void AddCamera(string name, string tag)

@@ -19,6 +19,11 @@ namespace CityMerge.Host
             return (T)Fill(go.AddComponent(typeof(T)), 3);
         }
 
+        public static Component Fill(Component component)
+        {
+            return Fill(component, 3);
+        }
+
         private static Component Fill(Component component, int depth)
         {
             for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.UI;
+using Game.Scripts.Controllers.UI.Panels;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.ConfigABTest;
 using BrataRen.Framework.DataBinding.Core;
@@ -70,10 +72,10 @@ public class Main : MonoBehaviour
         var cameraSizeController = new CameraSizeController();
         new WorldChangeController(gameDataContext, cameraSizeController.MainCamera, cameraSizeController);
         systems.Add(cameraSizeController);
-        systems.Add(StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController));
+        StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
+        systems.Add(starterPackController);
         TrackerPayload.Init(worlds);
-
-        // The panel controllers are created here.
+        CreatePanelControllers(navigationController, gameDataContext, dataProvider, fasterCratesController, starterPackController);
 
         LoadBoards(dataProvider, worldManager);
         for (int i = 0; i < worlds.Length; i++)
@@ -100,6 +102,41 @@ public class Main : MonoBehaviour
         {
             worlds[(int) WorldType.Third].FrozenHouseController.Initialize();
         }
+    }
+
+    /// <summary>
+    /// The controllers of the panels; each finds its view and registers itself with the navigation.
+    /// </summary>
+    private static void CreatePanelControllers(MergeCityNavigationController navigation, GameDataContext gameDataContext,
+        DataProvider dataProvider, FasterCratesController fasterCratesController, StarterPackController starterPackController)
+    {
+        new BottomPanelController(worlds);
+        new NewBuildingPanelController(navigation);
+        new EventErrorPanelController(navigation);
+        new ErrorPanelController(navigation);
+        new CurrShopRedirectPanelController(navigation);
+        new RateUsPanelController(navigation);
+        new DoubledPanelController(navigation);
+        new DropIncreaseShopController(navigation, gameDataContext);
+        new DoubleGoldProductionPanelController(navigation, gameDataContext);
+        new AccumulatedCurrencyPanelController(navigation, worlds, gameDataContext);
+        new FasterCratesPanelController(navigation, fasterCratesController, worlds[(int) WorldType.Second].WorldConfig, gameDataContext);
+        new AchievementPanelController(gameDataContext);
+        new MysteryBoxPanelController(navigation, gameDataContext);
+        new SettingsPanelController(navigation, gameDataContext);
+        new RemoveAdsPanelController(navigation, gameDataContext);
+        new PrestigePanelController(gameDataContext, navigation, dataProvider, worlds);
+        new WinterChestPanelController(navigation, gameDataContext);
+        InfoPanelController.Create(navigation, worlds[(int) WorldType.First].BackgroundSpawnController);
+        DiamondPanelController.Create(navigation, gameDataContext);
+        WarningPanelController.CrateInstance(gameDataContext, navigation);
+        foreach (World world in worlds)
+        {
+            new ShopPanelController(navigation, world, gameDataContext, world.Systems.OfType<SoftCurrencyGenerationController>().First());
+        }
+        var starterPackPanelController = new StarterPackPanelController(navigation, gameDataContext, starterPackController);
+        new CurrencyShopPanelHelper(new CurrencyShopPanelController(gameDataContext), worlds, starterPackPanelController, gameDataContext);
+        navigation.ConnectionController = ConnectionController.Instance;
     }
 
     /// <summary>

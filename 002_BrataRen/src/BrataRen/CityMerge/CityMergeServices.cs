@@ -35,8 +35,6 @@ namespace BrataRen.CityMerge {
                 sourceUserID = userService.GetUserID();
                 userService.RegisterProvider (db);
 
-                // IAdvertising and IAdProvider aren't in this map, so GetAds and GetAdManager
-                // depend on them being registered elsewhere.
                 var data = new Dictionary<Type, IProvider> {
                     { typeof (IDataStore), db },
                     { typeof (IUserService), userService},
@@ -44,7 +42,10 @@ namespace BrataRen.CityMerge {
                     { typeof (StoreProvider), GetStore () },
                     { typeof (PoolProvider), GetPoolProvider () },
                     { typeof (INotification), new NotificationProvider()},
-                    { typeof (StackableService), new StackableService () }
+                    { typeof (StackableService), new StackableService () },
+                    { typeof (AnalyticsService), GetAnalyticsService () },
+                    { typeof (IAdvertising), InitAdProvider () },
+                    { typeof (IAdProvider), new AdService () }
                 };
                 ServiceLocator.Boot (data);
                 // Wiring has to run after Boot, since each provider is fetched from the locator.

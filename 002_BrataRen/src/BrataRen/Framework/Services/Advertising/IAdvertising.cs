@@ -17,7 +17,7 @@ namespace BrataRen.Framework.Services.Advertising
     /// An ad network: banners, interstitials and rewarded videos by placement (info id), with
     /// listeners for its AdEvents.
     /// </summary>
-    public interface IAdvertising
+    public interface IAdvertising : IProvider
     {
         void AddListener(AdEvent eventType, Action<AdEvent, AdEventData> callBack, bool singleFire = false);
 
