@@ -1,6 +1,7 @@
 // The engine stand-in keeps one player, so the tests run one at a time, each on a fresh player and
 // its own save folder.
 using System;
+using System.Diagnostics;
 using System.IO;
 using CityMerge.Host;
 using UnityEngine;
@@ -16,11 +17,39 @@ namespace CityMerge.Tests
         public static string Start(string dataPath = null)
         {
             Player.Reset();
-            dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "citymerge-test-" + Guid.NewGuid().ToString("N"));
+            dataPath = dataPath ?? NewDataPath();
             Application.persistentDataPath = dataPath;
             Scenes.Register();
             Player.Start(0);
             return dataPath;
+        }
+
+        /// <summary>
+        /// Runs the program as a person would: the start command with its save folder, the typed
+        /// commands, then quit; gives what it printed.
+        /// </summary>
+        public static string Play(string dataPath, params string[] commands)
+        {
+            var start = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "CityMerge.Host"), "--data " + dataPath)
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            using (Process program = Process.Start(start))
+            {
+                program.ErrorDataReceived += (sender, e) => { };
+                program.BeginErrorReadLine();
+                foreach (string command in commands) program.StandardInput.WriteLine(command);
+                program.StandardInput.WriteLine("quit");
+                string output = program.StandardOutput.ReadToEnd();
+                program.WaitForExit();
+                Assert.Equal(0, program.ExitCode);
+                return output;
+            }
+        }
+
+        public static string NewDataPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "citymerge-test-" + Guid.NewGuid().ToString("N"));
         }
 
         public static GameObject Find(string name)
