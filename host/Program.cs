@@ -63,6 +63,9 @@ namespace CityMerge.Host
                 case "drag":
                     Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
                     break;
+                case "click":
+                    Click(words[1]);
+                    break;
                 case "pause":
                     Player.Pause(true);
                     break;
@@ -73,6 +76,19 @@ namespace CityMerge.Host
                     Console.WriteLine("? " + string.Join(" ", words));
                     break;
             }
+        }
+
+        /// <summary>Presses the shown button of that name, an open panel's before the main screen's.</summary>
+        private static void Click(string name)
+        {
+            foreach (GameObject go in Player.Objects)
+            {
+                if (go.name != name || !go.activeInHierarchy || go.GetComponent<UnityEngine.UI.Button>() == null) continue;
+                go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Player.Run(0.5f);
+                return;
+            }
+            Console.WriteLine("? click " + name);
         }
 
         private static float Number(string[] words, int index)
@@ -116,6 +132,7 @@ namespace CityMerge.Host
             if (SceneManager.GetActiveScene().buildIndex == 1) ShowGame();
             foreach (Notification n in AndroidNotifications.Scheduled)
                 Console.WriteLine("notification " + n.id + " in " + n.delay / 1000 + " s: " + n.title + " - " + n.body);
+            Console.WriteLine("ads: interstitials shown " + GoogleMobileAds.Api.MobileAds.InterstitialsShown + ", banner " + (GoogleMobileAds.Api.MobileAds.BannerShown ? "shown" : "hidden"));
             foreach (var e in UnityEngine.Analytics.Analytics.Events)
                 Console.WriteLine("event " + e.Key + " " + JsonConvert.SerializeObject(e.Value));
         }

@@ -2,8 +2,10 @@
 using BrataRen.CityMerge;
 using System;
 using BrataRen.CityMerge.Controls;
+using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
+using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.UI;
 using Game.Scripts.Controllers.UI.Panels;
 using UnityEngine.UI;
@@ -88,10 +90,32 @@ namespace CityMerge.Host
                 ((UIView)view.AddComponent(type)).viewId = id;
             }
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
+            AddList(canvas.GetComponentInChildren<CurrencyShopPanelView>(true), "currShop.items");
             Wiring.Add<MergeCityNavigationController>(canvas);
             Wiring.Add<AdsController>(canvas);
             Wiring.Add<InAppController>(canvas);
+            for (int i = 0; i < canvas.transform.childCount; i++)
+                if (canvas.transform.GetChild(i).GetComponent<Button>() != null)
+                    canvas.transform.GetChild(i).gameObject.AddComponent<ButtonTracker>().type = canvas.transform.GetChild(i).name;
             canvas.SetActive(true);
+        }
+
+        /// <summary>
+        /// The view's list bound to a path of the "gamedata" context: one shop item (with its buy
+        /// button) for each entry, under the view's item root.
+        /// </summary>
+        private static void AddList(CurrencyShopPanelView view, string path)
+        {
+            view.gameObject.AddComponent<ContextComponent>().targetContextId = "gamedata";
+            var list = new GameObject("list", typeof(RectTransform), typeof(ScrollRect));
+            list.transform.SetParent(view.transform, false);
+            var item = new GameObject("item", typeof(RectTransform));
+            item.SetActive(false);
+            var binding = list.AddComponent<ListComponentBinding>();
+            binding.path = path;
+            binding.prefab = Wiring.Add<ShopItemController>(item);
+            binding.scrollContent = view.shopItemRoot.transform;
+            view.shopItemRoot.AddComponent<LayoutGroup>();
         }
 
         private static void AddCamera(string name, string tag)

@@ -3,6 +3,7 @@ using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.FPS;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.UI;
 using Game.Scripts.Controllers.UI.Panels;
@@ -25,6 +26,7 @@ public class Main : MonoBehaviour
 {
     private static World[] worlds;
     private readonly List<ISystem> systems = new List<ISystem>();
+    private readonly FramePerSecond framePerSecond = new FramePerSecond();
 
     public static WGridController GetGridController(WorldType type)
     {
@@ -75,6 +77,9 @@ public class Main : MonoBehaviour
         StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
         systems.Add(starterPackController);
         TrackerPayload.Init(worlds);
+        StartGameTracker.Init(); EndGameTracker.Init(); MergeTracker.Init(); EconomyTracker.Init(); StoreFunnelTracker.Init();
+        DropBoostFunnelTracker.Init(); OffersGameTracker.Init(); EventFunnelTracker.Init(); EventRewardTracker.Init();
+        RestartGameTracker.Init(); TutorialTracker.Init();
         CreatePanelControllers(navigationController, gameDataContext, dataProvider, fasterCratesController, starterPackController);
 
         LoadBoards(dataProvider, worldManager);
@@ -161,6 +166,8 @@ public class Main : MonoBehaviour
 
     private void Update()
     {
+        framePerSecond.Update();
+        EndGameTracker.UpdateGameDuration();
         foreach (ISystem system in systems)
         {
             if (system is IExecuteSystem)

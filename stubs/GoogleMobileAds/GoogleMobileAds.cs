@@ -1,7 +1,8 @@
 // Stand-in for the Google Mobile Ads (AdMob) SDK: once the SDK is initialized, every ad asked for
 // loads, and a shown ad runs to its end (it opens, a rewarded video pays its reward, then it
 // closes); before that a load fails. As in the SDK, the callbacks come later, on the frame loop:
-// one step a frame, from a hidden object's Update.
+// one step a frame, from a hidden object's Update. What the screen shows is kept in MobileAds: the
+// interstitials shown so far and whether a banner is on screen.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,8 @@ namespace GoogleMobileAds.Api
     public static class MobileAds
     {
         internal static string AppId;
+        public static int InterstitialsShown;
+        public static bool BannerShown;
 
         public static void Initialize(string appId) { AppId = appId; }
     }
@@ -92,6 +95,7 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
+            MobileAds.InterstitialsShown++;
             AdCallbacks.Later(() => OnAdOpening?.Invoke(this, EventArgs.Empty));
             AdCallbacks.Later(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
@@ -99,18 +103,16 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        private bool visible;
-
         public event EventHandler<EventArgs> OnAdLoaded;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
         /// <summary>A loaded banner is on screen until hidden.</summary>
-        public void LoadAd(AdRequest request) { AdCallbacks.Load(this, ok => visible = ok, () => OnAdLoaded, null); }
+        public void LoadAd(AdRequest request) { AdCallbacks.Load(this, ok => MobileAds.BannerShown = ok, () => OnAdLoaded, null); }
 
-        public void Show() { visible = true; }
+        public void Show() { MobileAds.BannerShown = true; }
 
-        public void Hide() { visible = false; }
+        public void Hide() { MobileAds.BannerShown = false; }
     }
 
     public class RewardBasedVideoAd

@@ -1,0 +1,143 @@
+// Ads, in-app purchases, notifications on pause and analytics, played through the program; the paid
+// purchases run in-process, where the test itself makes the billing stand-in pay.
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.Trackers;
+using BrataRen.Framework.Services;
+using Newtonsoft.Json.Linq;
+using OnePF;
+using StandIn.Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    public class StoreAndAdsTests
+    {
+        /// <summary>A save folder whose key/value store already holds these keys (a player past the shop tutorial).</summary>
+        private static string Saved(string prefs)
+        {
+            string data = Game.NewDataPath();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs);
+            return data;
+        }
+
+        [Fact]
+        public void InterstitialShowsOnShopOpenOnItsCoolDownAndNotOnceAdsAreRemoved()
+        {
+            string output = Game.Play(Saved("{\"Shop\":1}"), "wait 2", "click shopButton", "show",
+                "wait 10", "click shopButton", "show", "wait 60", "click shopButton", "show");
+            Assert.Equal(new[] { "ads: interstitials shown 1, banner hidden", "ads: interstitials shown 1, banner hidden",
+                "ads: interstitials shown 2, banner hidden" }, output.Split('\n').Where(l => l.StartsWith("ads:")).Select(l => l.Trim()));
+
+            output = Game.Play(Saved("{\"Shop\":1,\"RemoveAds\":1}"), "wait 2", "click shopButton", "show");
+            Assert.Contains("ads: interstitials shown 0", output);
+        }
+
+        [Fact]
+        public void CurrencyShopListsTheStoreCatalogueAndAnUnpaidPurchaseIsRefused()
+        {
+            string output = Game.Play(Game.NewDataPath(), "wait 2", "click dropIncreaseButton", "show", "click buyButton",
+                "click closeButton", "click removeAdsButton", "click buyRemoveAdsButton", "show");
+            Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1,", output);
+            Assert.Contains("gamedata store.currency_item.0.id = mergegems_permanent_crate_tier2", output);
+            // The price the store gives, not the one in the shop data.
+            Assert.Contains("gamedata store.currency_item.0.priceText = $1.99", output);
+            Assert.Contains("event store_funnel {\"type\":\"fail\",\"item\":\"mergegems_permanent_crate_tier2\",\"screen\":null}", output);
+            Assert.Contains("gamedata ui.popup.info.title = Purchase Failed!", output);
+            Assert.DoesNotContain("SUCCESS", output);
+            Assert.Equal(2, output.Split('\n').Count(l => l.Contains("\"type\":\"fail\"")));
+        }
+
+        [Fact]
+        public void RestoreFindsNothingOnTheUnpaidStore()
+        {
+            string data = Game.NewDataPath();
+            Game.Play(data, "wait 2", "click dropIncreaseButton", "wait 1");
+            var prefs = JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+            var player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            Assert.Null(prefs["RemoveAds"]);
+            Assert.Equal(0, (int)player["BetterCrateType"]);
+            Assert.False((bool)player["PurchasedDropIncreaseBooster"]);
+            Assert.False((bool)player["PurchasedStarterpack"]);
+        }
+
+        [Fact]
+        public void PausingSchedulesTheRemindersOnceAndResumingKeepsThem()
+        {
+            string data = Game.NewDataPath();
+            Game.Play(data, "wait 2");
+            // A player who has been asked for notifications (the asking is not in the code).
+            string file = Path.Combine(data, "playerprefs.json");
+            var prefs = JObject.Parse(File.ReadAllText(file));
+            var player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            player["IsAskForLocalNotification"] = true;
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            File.WriteAllText(file, prefs.ToString());
+
+            string output = Game.Play(data, "wait 2", "pause", "show", "resume", "wait 1", "pause", "show");
+            string[] notifications = output.Split('\n').Where(l => l.StartsWith("notification ")).Select(l => l.Trim()).ToArray();
+            Assert.Equal(8, notifications.Length);
+            Assert.Equal(notifications.Take(4), notifications.Skip(4));
+            Assert.StartsWith("notification 1 in 86400 s:", notifications[0]);
+            Assert.StartsWith("notification 2 in 604800 s:", notifications[1]);
+            Assert.Contains("Your board is full", notifications[2]);
+            Assert.StartsWith("notification 4 in 7200 s:", notifications[3]);
+        }
+
+        [Fact]
+        public void TrackersSendTheirEventsAtTheirMoments()
+        {
+            string output = Game.Play(Game.NewDataPath(), "wait 2", "click dropIncreaseButton", "wait 3", "pause", "resume", "wait 2", "show");
+            string[] events = output.Split('\n').Where(l => l.StartsWith("event ")).Select(l => l.Trim().Split(' ')[1]).ToArray();
+            Assert.Equal(new[] { "start", "store_funnel", "ui", "endgame", "start" }, events);
+            Assert.Contains("event ui {\"type\":\"dropIncreaseButton\",\"step\":null}", output);
+            // The play time up to the pause, counted each frame.
+            Assert.Matches("\"type\":\"leave\",\"duration\":\"[45]\\.", output);
+        }
+
+        private static void Click(string name)
+        {
+            Player.Objects.First(go => go.name == name && go.activeInHierarchy && go.GetComponent<Button>() != null)
+                .GetComponent<Button>().onClick.Invoke();
+            Player.Run(0.5f);
+        }
+
+        [Fact]
+        public void PaidPurchasesAreGrantedAndTheRefusedReceiptMarksACheater()
+        {
+            ServerSettings.StartIfAsked();
+            typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            Game.Start();
+            Player.Run(2);
+            var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+
+            Click("removeAdsButton");
+            OpenIAB.TestPayNextPurchase();
+            Click("buyRemoveAdsButton");
+            Assert.True(dataProvider.IsRemoveAds());
+            Assert.False(AdsController.instance.CanShowInterstitial());
+
+            Click("closeButton");
+            Click("dropIncreaseButton");
+            OpenIAB.TestPayNextPurchase();
+            Click("buyButton");
+            Assert.Equal(BetterCrateType.TierTwo, dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").BetterCrateType);
+            Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "store_funnel" && (string)e.Value["type"] == "success");
+
+            for (int i = 0; i < 100 && TrackerPayload.IsRevenueCheater() != "True"; i++)
+            {
+                Thread.Sleep(20);
+                Player.Tick(1f / 30f);
+            }
+            Assert.Equal("True", TrackerPayload.IsRevenueCheater());
+        }
+    }
+}
