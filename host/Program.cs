@@ -63,6 +63,9 @@ namespace CityMerge.Host
                 case "drag":
                     Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
                     break;
+                case "click":
+                    Click(words[1]);
+                    break;
                 case "pause":
                     Player.Pause(true);
                     break;
@@ -108,6 +111,19 @@ namespace CityMerge.Host
             Player.Run(0.5f);
         }
 
+        /// <summary>Presses the active button of that name and lets half a second pass.</summary>
+        private static void Click(string name)
+        {
+            foreach (GameObject go in Player.Objects)
+            {
+                if (go.name != name || !go.activeInHierarchy || go.GetComponent<UnityEngine.UI.Button>() == null) continue;
+                go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Player.Run(0.5f);
+                return;
+            }
+            Console.WriteLine("? click " + name);
+        }
+
         private static void Show()
         {
             Console.WriteLine("scene " + SceneManager.GetActiveScene().buildIndex);
@@ -128,6 +144,9 @@ namespace CityMerge.Host
         {
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
             Console.WriteLine("land " + World.ActiveWorld + ", gems " + dataProvider.GetPlayerHardCurrency());
+            Camera camera = Camera.main;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera at {0:0.##},{1:0.##} size {2:0.##}",
+                camera.transform.position.x, camera.transform.position.y, camera.orthographicSize));
             foreach (WorldType type in Enum.GetValues(typeof(WorldType)))
             {
                 Console.WriteLine(type + ": level " + dataProvider.GetRealPlayerLevel(type) + ", coins " + dataProvider.GetPlayerSoftCurrency(type));

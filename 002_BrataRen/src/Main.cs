@@ -81,6 +81,7 @@ public class Main : MonoBehaviour
         for (int i = 0; i < worlds.Length; i++)
         {
             int level = dataProvider.GetRealPlayerLevel((WorldType) i);
+            gameDataContext.SetCurrPlayerExperience(dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience((WorldType) i), (WorldType) i);
             foreach (World world in worlds)
             {
                 world.OnActivateHandler(level, level, (WorldType) i);

@@ -208,6 +208,7 @@ namespace BrataRen.CityMerge.Data
         {
             int oldLevel = GetRealPlayerLevel(world);
             PlayerData.IncreaseExperience(amount, world);
+            GameDataContext.Instance.SetCurrPlayerExperience(PlayerData.GetExperience(world), world);
             int newLevel = GetRealPlayerLevel(world);
             if (newLevel != oldLevel && PlayerLevelChangeHandler != null)
             {
