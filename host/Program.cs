@@ -69,10 +69,41 @@ namespace CityMerge.Host
                 case "resume":
                     Player.Pause(false);
                     break;
+                case "option":
+                    Option(words);
+                    break;
                 default:
                     Console.WriteLine("? " + string.Join(" ", words));
                     break;
             }
+        }
+
+        private static readonly SROptions Options = new SROptions();
+
+        /// <summary>
+        /// Runs a debug option as the debug panel would: a method is called, a bool property is
+        /// toggled, or set to the value given; prints the property's value after.
+        /// </summary>
+        private static void Option(string[] words)
+        {
+            MethodInfo method = typeof(SROptions).GetMethod(words[1], BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes);
+            PropertyInfo property = typeof(SROptions).GetProperty(words[1], BindingFlags.Public | BindingFlags.Instance);
+            if (method != null)
+                try
+                {
+                    method.Invoke(Options, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            else if (property != null && property.PropertyType == typeof(bool))
+            {
+                property.SetValue(Options, words.Length > 2 ? bool.Parse(words[2]) : !(bool)property.GetValue(Options));
+                Console.WriteLine("option " + words[1] + " = " + property.GetValue(Options));
+            }
+            else
+                Console.WriteLine("? option " + words[1]);
         }
 
         private static float Number(string[] words, int index)
@@ -97,6 +128,7 @@ namespace CityMerge.Host
         {
             const int steps = 5;
             Device.MousePosition = ToScreen(x1, y1);
+            LayUI(Device.MousePosition);
             Device.Press(KeyCode.Mouse0);
             Player.Tick(1f / 30f);
             for (int i = 1; i <= steps; i++)
@@ -106,6 +138,20 @@ namespace CityMerge.Host
             }
             Device.Release(KeyCode.Mouse0);
             Player.Run(0.5f);
+            Device.UnderPointer.Clear();
+        }
+
+        /// <summary>
+        /// What lies under a screen point on the canvas: the active UI graphics whose rect holds
+        /// it, topmost (drawn last) first; a tap there reaches them, not the land behind.
+        /// </summary>
+        private static void LayUI(Vector3 point)
+        {
+            Device.UnderPointer.Clear();
+            foreach (GameObject go in Player.Objects)
+                if (go.transform is RectTransform t && go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Graphic>() != null
+                    && t.rect.Contains((Vector2)(point - t.position)))
+                    Device.UnderPointer.Insert(0, go);
         }
 
         private static void Show()

@@ -78,6 +78,7 @@ namespace CityMerge.Host
             var canvas = new GameObject("Canvas", typeof(RectTransform));
             canvas.SetActive(false);
             ((RectTransform)canvas.transform).sizeDelta = Device.ScreenSize;
+            canvas.transform.position = Device.ScreenSize / 2;
             canvas.AddComponent<CanvasScaler>();
             canvas.AddComponent<UIEventSystem>();
             foreach ((string id, Type type) in Views)
