@@ -13,6 +13,8 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.UserService;
 using Entitas;
 using Game.Scripts.Controllers;
+using Game.Scripts.Controllers.GAchievement;
+using BrataRen.CityMerge.Tutorial;
 using StandIn.Servers;
 using UnityEngine;
 
@@ -101,6 +103,20 @@ public class Main : MonoBehaviour
         if (worlds[(int) WorldType.Third].FrozenHouseController != null)
         {
             worlds[(int) WorldType.Third].FrozenHouseController.Initialize();
+        }
+        // Legacy diamonds become coins at a minute of the first land's income each.
+        DiamondPanelController.Instance.Ready(AchievementManager.Instance.GetRawCurrencyPerSecond(WorldType.First) * 60);
+        // The starter-pack offer cycle starts once the tutorial is over.
+        TutorialController.OnComplete += id => StartStarterPack(starterPackController, id);
+        StartStarterPack(starterPackController, TutorialScriptLibrary.IsTutorialStepComplete("Shop") ? "Shop_completed" : "");
+    }
+
+    private static void StartStarterPack(StarterPackController starterPackController, string completedTutorial)
+    {
+        PlayerData playerData = ServiceLocator.Instance.GetService<DataProvider>().GetSingleData<PlayerData>("Data/defaultPlayerData");
+        if (completedTutorial == "Shop_completed" && playerData.StarterPackData.State == StarterPackState.None)
+        {
+            starterPackController.Start();
         }
     }
 

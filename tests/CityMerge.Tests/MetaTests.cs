@@ -1,5 +1,8 @@
 // Meta progression played through the program: achievements, prestige, winter chests, the
 // starter-pack cycle, the party and frozen houses, land unlock, tutorial, diamonds, debug options.
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CityMerge.Tests
@@ -35,6 +38,71 @@ namespace CityMerge.Tests
             string output = Game.Play(Game.NewDataPath(), "wait 2", "show", "tap 9.5 0", "show");
             Assert.Contains("TutorialPanel(Clone)", output);
             Assert.Contains("event eventName {\"type\":\"Welcome\",\"step\":\"1\"}", output);
+        }
+    
+        [Fact]
+        public void WinterCurrencyUnlocksBronzeThenSilverThenGold()
+        {
+            string output = Game.Play(Game.NewDataPath(), "wait 2", "option Add1000ThirdWorldCurrency", "show",
+                "option Add10000ThirdWorldCurrency", "option Add10000ThirdWorldCurrency", "show");
+            int second = output.LastIndexOf("scene 1");
+            Assert.Contains("gamedata ui.winter_chest_bonus.states = bronzeChestBonus", output.Substring(0, second));
+            Assert.DoesNotContain("gamedata ui.bottom.button.winter_chest.active = False", output.Substring(0, second));
+            Assert.Contains("gamedata ui.bottom.button.winter_chest.active = False", output.Substring(second));
+        }
+
+        [Fact]
+        public void LegacyDiamondsBecomeCoinsAtAMinuteOfIncomeEach()
+        {
+            string data = Game.NewDataPath();
+            Game.Play(data, "wait 2");
+            EditSave(data, (prefs, player) =>
+            {
+                player["PlayerHardCurrency"] = 50;
+                ((JArray)player["NewWorldData"][0]["Buildings"]).Add(JObject.Parse(
+                    "{'Type':'Residential','Level':2,'IsCrate':false,'BuildingId':'residential_2','EntityId':500,'WorldType':0,'GridPosition':{'x':2,'y':2}}"));
+            });
+            string output = Game.Play(data, "wait 1.1", "show");
+            // 30 diamonds over the first 20, each worth 1.1867 minutes of 9 coins per 5 seconds (3844),
+            // and the building's first 9 coins.
+            Assert.Contains("First: level 1, coins 3853", output);
+            Assert.Contains("You had <color=#1560e8>50</color> diamonds.", output);
+            Assert.Contains("land First, gems 0", output);
+        }
+
+        [Fact]
+        public void StarterPackOfferOpensAfterTheTutorialAndMovesOnWhenItsTimeIsUp()
+        {
+            string data = Game.NewDataPath();
+            Game.Play(data, "wait 2");
+            EditSave(data, (prefs, player) =>
+            {
+                foreach (string step in new[] { "Welcome", "OpenSecondCrate", "Stepfff", "TapUICrate", "Shop" }) prefs[step] = 1;
+            });
+            string output = Game.Play(data, "wait 2", "show");
+            Assert.Contains("    starter_pack_panel", output);
+            Assert.Contains("gamedata ui.starterpack.button.active = True", output);
+            Assert.Contains("gamedata ui.starterpack.remaining.time.text = 23:59:5", output);
+            EditSave(data, (prefs, player) => player["StarterPackData"]["EndTime"] = DateTime.Now.AddSeconds(-1).Ticks);
+            output = Game.Play(data, "wait 2", "show");
+            Assert.Contains("gamedata ui.starterpack.button.active = False", output);
+            Assert.Equal(1, (int)ReadSave(data)["StarterPackData"]["State"]);
+        }
+
+        private static JObject ReadSave(string data)
+        {
+            return JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
+        }
+
+        /// <summary>Changes the saved key/value store and player data, as an older version or the passing of time would have left them.</summary>
+        private static void EditSave(string data, Action<JObject, JObject> edit)
+        {
+            string file = Path.Combine(data, "playerprefs.json");
+            JObject prefs = JObject.Parse(File.ReadAllText(file));
+            JObject player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            edit(prefs, player);
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            File.WriteAllText(file, prefs.ToString());
         }
     }
 }

@@ -42,6 +42,8 @@ namespace Game.Scripts.Controllers.UI.Panels
             _winterChestPanel.BindOnSilverButton(OnSilverChestClicked);
             _winterChestPanel.BindOnGoldButton(OnGoldChestClicked);
             _winterChestPanel.Init();
+            _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").CurrencyChangedEvent += OnCurrencyChanged;
+            World.WorldChangeEventHandler += OnWorldChangeEventHandler;
         }
 
         /// <summary>
