@@ -63,6 +63,9 @@ namespace CityMerge.Host
                 case "drag":
                     Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
                     break;
+                case "click":
+                    Panels.Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
+                    break;
                 case "pause":
                     Player.Pause(true);
                     break;
@@ -91,21 +94,26 @@ namespace CityMerge.Host
 
         /// <summary>
         /// Presses the pointer at one world position, moves it to the other over a few frames and
-        /// lets go there; a tap is a drag that does not move.
+        /// lets go there; a tap is a drag that does not move. An open panel takes the pointer where
+        /// it covers the screen.
         /// </summary>
         private static void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 5;
             Device.MousePosition = ToScreen(x1, y1);
+            Panels.Cover();
             Device.Press(KeyCode.Mouse0);
             Player.Tick(1f / 30f);
             for (int i = 1; i <= steps; i++)
             {
                 Device.MousePosition = ToScreen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
+                Panels.Cover();
                 Player.Tick(1f / 30f);
             }
+            Panels.Cover();
             Device.Release(KeyCode.Mouse0);
             Player.Run(0.5f);
+            Device.UnderPointer.Clear();
         }
 
         private static void Show()
@@ -142,6 +150,7 @@ namespace CityMerge.Host
                 }
             }
             ShowNode(ContextManager.Inst["gamedata"].Root, "");
+            Panels.Show();
         }
 
         private static readonly FieldInfo Children = typeof(DataNode).GetField("children", BindingFlags.NonPublic | BindingFlags.Instance);

@@ -5,6 +5,7 @@ using BrataRen.CityMerge.Controls;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.Framework.UI;
+using BrataRen.Framework.DataBinding.UnityComponents;
 using Game.Scripts.Controllers.UI.Panels;
 using UnityEngine.UI;
 using UnityEngine;
@@ -87,7 +88,19 @@ namespace CityMerge.Host
                 view.SetActive(id == "bottom_panel_view");
                 ((UIView)view.AddComponent(type)).viewId = id;
             }
+            // The top bar's icons and marks, found by tag, that the effects fly to and pulse.
+            foreach (string tag in new[] { "ExperienceBarPivot", "XpIcon", "CurrencyIcon", "bonus", "winter_chest_bonus" })
+                new GameObject(tag, typeof(RectTransform)) { tag = tag }.transform.SetParent(canvas.transform, false);
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
+            // Each shop's list shows the items of the "gamedata" context, one ShopItem prefab per item.
+            foreach (ShopPanelView shop in canvas.GetComponentsInChildren<ShopPanelView>(true))
+            {
+                shop.gameObject.AddComponent<ContextComponent>().targetContextId = "gamedata";
+                shop.shopListComponentBinding.path = "shop.items";
+                shop.shopListComponentBinding.prefab = Resources.Load<GameObject>("Prefabs/ShopItem").GetComponent<ShopItemController>();
+                shop.shopListComponentBinding.scrollContent.gameObject.AddComponent<LayoutGroup>();
+                shop.shopItemRoot = shop.shopListComponentBinding.scrollContent.gameObject;
+            }
             Wiring.Add<MergeCityNavigationController>(canvas);
             Wiring.Add<AdsController>(canvas);
             Wiring.Add<InAppController>(canvas);

@@ -41,6 +41,7 @@ public class AdsController : MonoBehaviour
 
     void Start()
     {
+        RequestInterstitial();
     }
 
     public void RequestRewardedVideo()
