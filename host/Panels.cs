@@ -2,6 +2,7 @@
 // lists the open panels with the values they show.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BrataRen.Framework.UI;
@@ -61,9 +62,20 @@ namespace CityMerge.Host
             return root.GetComponentsInChildren<Button>().Where(b => b.name == name).ElementAtOrDefault(index);
         }
 
-        /// <summary>Each open panel, bottom first, with the texts it shows and the state of its toggles.</summary>
+        /// <summary>
+        /// Where the main camera looks and its size; the music playing and the sounds played since
+        /// the last show; each open panel, bottom first, with the texts it shows and the state of
+        /// its toggles.
+        /// </summary>
         public static void Show()
         {
+            Camera camera = Camera.main;
+            Console.WriteLine("camera " + camera.transform.position.x.ToString("0.##", CultureInfo.InvariantCulture) + " "
+                + camera.transform.position.y.ToString("0.##", CultureInfo.InvariantCulture) + " size " + camera.orthographicSize.ToString("0.##", CultureInfo.InvariantCulture));
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                if (source.isPlaying) Console.WriteLine("music " + source.clip.name);
+            if (AudioSource.Played.Any(clip => clip != null)) Console.WriteLine("played " + string.Join(" ", AudioSource.Played.Where(clip => clip != null)));
+            AudioSource.Played.Clear();
             foreach (UIView view in Open(UnityEngine.Object.FindObjectOfType<UINavigationController>()))
             {
                 Console.WriteLine("panel " + view.viewId);

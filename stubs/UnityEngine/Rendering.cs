@@ -85,7 +85,10 @@ namespace UnityEngine
 
         public bool isPlaying { get { return playing && loop; } }
 
-        public void Play() { playing = true; }
+        /// <summary>The clips the sources were told to play, in order (not an engine member: the host reads it).</summary>
+        public static readonly System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
+
+        public void Play() { playing = true; Played.Add(clip?.name); }
 
         public void Stop() { playing = false; }
     }

@@ -12,19 +12,30 @@ namespace CityMerge.Tests
     {
         /// <summary>
         /// A save folder of a player past the tutorial, with Greenland coins, the buildings already
-        /// discovered and crates ("id level x y") on Greenland's board.
+        /// discovered, and crates or buildings ("id level x y land", e.g. "crate_residential 1 2 2 0")
+        /// on the boards; more saved keys may follow as "key=1".
         /// </summary>
-        private static string Save(double coins, string discovered, params string[] crates)
+        private static string Save(double coins, string discovered, params string[] board)
         {
             JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/defaultPlayerData.json")));
             player["NewWorldData"][0]["Currency"] = coins;
             player["unlockedBuildingIds"] = new JArray(discovered.Split(',', StringSplitOptions.RemoveEmptyEntries));
-            int id = 0;
-            foreach (string[] c in crates.Select(c => c.Split(' ')))
-                ((JArray)player["NewWorldData"][0]["Buildings"]).Add(new JObject { ["CrateId"] = c[0], ["Level"] = int.Parse(c[1]), ["IsCrate"] = true,
-                    ["GridPosition"] = new JObject { ["x"] = int.Parse(c[2]), ["y"] = int.Parse(c[3]) }, ["EntityId"] = ++id });
-            var prefs = new JObject { ["Data/defaultPlayerData"] = player.ToString() };
+            var prefs = new JObject();
             foreach (string step in new[] { "Welcome", "OpenSecondCrate", "Stepfff", "TapUICrate", "Shop" }) prefs[step] = 1;
+            int id = 0;
+            foreach (string[] e in board.Select(e => e.Split(' ', '=')))
+            {
+                if (e.Length == 2)
+                {
+                    prefs[e[0]] = int.Parse(e[1]);
+                    continue;
+                }
+                bool crate = !e[0].Contains("residential_");
+                ((JArray)player["NewWorldData"][int.Parse(e[4])]["Buildings"]).Add(new JObject { [crate ? "CrateId" : "BuildingId"] = e[0],
+                    ["Level"] = int.Parse(e[1]), ["IsCrate"] = crate, ["WorldType"] = int.Parse(e[4]),
+                    ["GridPosition"] = new JObject { ["x"] = int.Parse(e[2]), ["y"] = int.Parse(e[3]) }, ["EntityId"] = ++id });
+            }
+            prefs["Data/defaultPlayerData"] = player.ToString();
             string data = Game.NewDataPath();
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToString());
@@ -39,7 +50,7 @@ namespace CityMerge.Tests
         [Fact]
         public void FirstDiscoveryShowsTheNewBuildingPopupUntilItsCloseButton()
         {
-            string[] shows = Shows(Game.Play(Save(0, "", "crate_residential 1 2 2"), "wait 2", "tap 9.5 0", "show", "click closeButton", "show"));
+            string[] shows = Shows(Game.Play(Save(0, "", "crate_residential 1 2 2 0"), "wait 2", "tap 9.5 0", "show", "click closeButton", "show"));
             Assert.Contains("cell 2,2: building residential_1", shows[0]);
             Assert.Contains("panel new_building_panel", shows[0]);
             Assert.Contains("gamedata ui.popup.unlock.title = Hut", shows[0]);
@@ -49,7 +60,7 @@ namespace CityMerge.Tests
         [Fact]
         public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
         {
-            string[] shows = Shows(Game.Play(Save(0, "", "mystery_box 0 1 1"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "show",
+            string[] shows = Shows(Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "show",
                 "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show"));
             Assert.Contains("panel mystery_panel", shows[0]);
             Assert.Contains("ui.popup.mystery_box.name = Spinning...", shows[0]);
@@ -71,6 +82,87 @@ namespace CityMerge.Tests
             Assert.Contains("  name = Tent\n  cost = 15\n  state = unlockedNotPurchasable\n", shows[0]);
             Assert.Contains("First: level 1, coins 5\n", shows[1]);
             Assert.Single(shows[1].Split('\n'), l => l.Contains(": crate "));
+        }
+
+        [Fact]
+        public void TappingTheCrateBarBringsTheNextCrateSooner()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click progressBarButton", "click progressBarButton", "click progressBarButton", "show"));
+            Assert.Contains("gamedata spawn.crateTimer = <color=#E58228FF>5</color>", shows[0]);
+            Assert.Contains(" crateProgressTap crateProgressTap crateProgressTap\n", shows[0]);
+        }
+
+        [Fact]
+        public void SideButtonsSwitchTheLandWithItsTransitionCameraAndMusic()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "crate_sunset 0 2 2 1"), "wait 2", "click changeSunsetWorldButton", "show", "wait 1", "tap 37 0", "show",
+                "click changeWinterWorldButton", "wait 1", "show"));
+            Assert.Contains("land Second", shows[0]);
+            Assert.Contains("panel transitions_panel", shows[0]);
+            Assert.Contains("gamedata ui.area.transitions = sunsetland", shows[0]);
+            Assert.Contains("music MusicSunsetLand", shows[0]);
+            Assert.Contains("camera 37 0 size 6", shows[1]);
+            Assert.DoesNotContain("panel transitions_panel", shows[1]);
+            Assert.Contains("cell 2,2: building sunset_residential_0", shows[1]);
+            Assert.Contains("land Third", shows[2]);
+            Assert.Contains("camera 64.5 0 size 6", shows[2]);
+            Assert.Contains("music MusicWinterland", shows[2]);
+            Assert.DoesNotContain("music MusicSunsetLand", shows[2]);
+        }
+
+        [Fact]
+        public void AnInterstitialOnALandChangeOffersTheTownSwitchBonus()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1"),
+                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show"));
+            Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
+            Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
+            Assert.Contains("played buildingUnlocked", shows[1]);
+        }
+
+        [Fact]
+        public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+                "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
+            Assert.Contains("panel double_gold_production_panel", shows[0]);
+            Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);
+            Assert.Contains("gamedata ui.sunset.cratetimer.timer.active = True", shows[1]);
+            Assert.Contains("gamedata ui.sunset.cratetimerrewarded.button.active = False", shows[1]);
+            Assert.DoesNotContain("panel faster_crates_popup", shows[1]);
+        }
+
+        [Fact]
+        public void TheShopsGiftBoxIsFreeEveryTwoHoursAndOpensAsAGiftBox()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click shopButton", "click mysteryBoxButton", "click mysteryBoxButton", "show",
+                "tap 9.5 5.5", "wait 3", "tap 7.5 -2", "tap 9.5 -2", "tap 11.5 -2", "tap 7.5 0", "tap 9.5 0", "tap 11.5 0", "tap 7.5 2", "tap 9.5 2", "tap 11.5 2", "show"));
+            Assert.Single(shows[0].Split('\n'), l => l.Contains(": mystery box gift_box"));
+            Assert.Contains("gamedata ui.popup.mysteryBox.purchaseTime = 01:59:5", shows[0]);
+            Assert.Contains("panel mystery_panel", shows[1]);
+            Assert.Contains("gamedata ui.popup.mystery_box.open.title = GIFT BOX", shows[1]);
+        }
+
+        [Fact]
+        public void SoundAndMusicSwitchedOffStayOffInTheNextRun()
+        {
+            string data = Save(0, "");
+            string[] shows = Shows(Game.Play(data, "wait 2", "click settingsButton", "click SoundToggler", "click MusicToggler", "show"));
+            Assert.Contains("panel settings_panel", shows[0]);
+            Assert.Contains("gamedata ui.settings.soundtext = SOUND 0FF", shows[0]);
+            Assert.Contains("gamedata ui.settings.musictext = MUSIC 0FF", shows[0]);
+            shows = Shows(Game.Play(data, "wait 2", "click changeSunsetWorldButton", "click progressBarButton", "show"));
+            Assert.Contains("land Second", shows[0]);
+            Assert.DoesNotContain("music ", shows[0]);
+            Assert.DoesNotContain("played ", shows[0]);
+        }
+
+        [Fact]
+        public void ATapOutsideClosesThePanelButATapOnItDoesNot()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click settingsButton", "tap 9.5 0", "show", "tap 9.5 -5.5", "show"));
+            Assert.Contains("panel settings_panel", shows[0]);
+            Assert.DoesNotContain("panel settings_panel", shows[1]);
         }
     }
 }

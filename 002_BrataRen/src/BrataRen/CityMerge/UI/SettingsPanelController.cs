@@ -27,6 +27,11 @@ namespace BrataRen.CityMerge.UI
             panelView.BindOnSoundToggle(OnSoundToggle);
             panelView.BindOnMusicToggle(OnMusicToggle);
             panelView.BindOnCloseButton(() => navigationController.CloseView(panelView.viewId));
+
+            // The saved choice holds from the start of each run.
+            PlayerData playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
+            gameDataContext.SetSFXEnabled(playerData.AudioEnabled);
+            gameDataContext.SetBGEnabled(playerData.MusicEnabled);
         }
 
         private void OnSoundToggle()
