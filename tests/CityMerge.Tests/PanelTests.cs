@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,7 +14,7 @@ namespace CityMerge.Tests
         /// <summary>
         /// A save folder of a player past the tutorial, with Greenland coins, the buildings already
         /// discovered, and crates or buildings ("id level x y land", e.g. "crate_residential 1 2 2 0")
-        /// on the boards; more saved keys may follow as "key=1".
+        /// on the boards; more saved keys may follow as "key=value".
         /// </summary>
         private static string Save(double coins, string discovered, params string[] board)
         {
@@ -27,7 +28,7 @@ namespace CityMerge.Tests
             {
                 if (e.Length == 2)
                 {
-                    prefs[e[0]] = int.Parse(e[1]);
+                    prefs[e[0]] = int.TryParse(e[1], out int number) ? new JValue(number) : new JValue(e[1]);
                     continue;
                 }
                 bool crate = !e[0].Contains("residential_");
@@ -118,6 +119,22 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
             Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
             Assert.Contains("played buildingUnlocked", shows[1]);
+        }
+
+        [Fact]
+        public void WelcomeBackPaysAnHourAwayAndARewardedAdPaysItAgain()
+        {
+            string output = Game.Play(Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary()),
+                "wait 2", "resume", "show", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click closeButton", "show");
+            string[] shows = Shows(output);
+            int[] coins = Regex.Matches(output, "First: level 1, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Contains("panel accumulated_currency_panel", shows[0]);
+            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 1.94K", shows[0]);
+            Assert.Contains("\"offline_coin_greenland\":\"1944\"", shows[1]);
+            Assert.InRange(coins[1] - coins[0], 1944, 1944 + 27);
+            Assert.Contains("panel doubled_panel", shows[1]);
+            Assert.DoesNotContain("panel accumulated_currency_panel", shows[1]);
+            Assert.DoesNotContain("panel doubled_panel", shows[2]);
         }
 
         [Fact]
