@@ -175,6 +175,15 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void TheWarningPopupAsksBeforeARecreateAndCancelClosesIt()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click prestigeButton", "click DoItButton", "show", "click Cancel", "show"));
+            Assert.Contains("panel warning_panel", shows[0]);
+            Assert.Contains("gamedata ui.popup.warning.title = YOU SURE!", shows[0]);
+            Assert.DoesNotContain("panel warning_panel", shows[1]);
+        }
+
+        [Fact]
         public void ATapOutsideClosesThePanelButATapOnItDoesNot()
         {
             string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click settingsButton", "tap 9.5 0", "show", "tap 9.5 -5.5", "show"));
