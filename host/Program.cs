@@ -64,7 +64,7 @@ namespace CityMerge.Host
                     Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
                     break;
                 case "click":
-                    Click(words[1]);
+                    Panels.Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
                     break;
                 case "pause":
                     Player.Pause(true);
@@ -79,19 +79,6 @@ namespace CityMerge.Host
                     Console.WriteLine("? " + string.Join(" ", words));
                     break;
             }
-        }
-
-        /// <summary>Presses the shown button of that name, an open panel's before the main screen's.</summary>
-        private static void Click(string name)
-        {
-            foreach (GameObject go in Player.Objects)
-            {
-                if (go.name != name || !go.activeInHierarchy || go.GetComponent<UnityEngine.UI.Button>() == null) continue;
-                go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                Player.Run(0.5f);
-                return;
-            }
-            Console.WriteLine("? click " + name);
         }
 
         private static readonly SROptions Options = new SROptions();
@@ -138,32 +125,37 @@ namespace CityMerge.Host
 
         /// <summary>
         /// Presses the pointer at one world position, moves it to the other over a few frames and
-        /// lets go there; a tap is a drag that does not move.
+        /// lets go there; a tap is a drag that does not move. An open panel takes the pointer where
+        /// it covers the screen.
         /// </summary>
         private static void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 5;
             Device.MousePosition = ToScreen(x1, y1);
-            LayUI(Device.MousePosition);
+            Pointer();
             Device.Press(KeyCode.Mouse0);
             Player.Tick(1f / 30f);
             for (int i = 1; i <= steps; i++)
             {
                 Device.MousePosition = ToScreen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
+                Pointer();
                 Player.Tick(1f / 30f);
             }
+            Pointer();
             Device.Release(KeyCode.Mouse0);
             Player.Run(0.5f);
             Device.UnderPointer.Clear();
         }
 
         /// <summary>
-        /// What lies under a screen point on the canvas: the active UI graphics whose rect holds
-        /// it, topmost (drawn last) first; a tap there reaches them, not the land behind.
+        /// What lies under the pointer: the open panel where it covers the screen, and the active UI
+        /// graphics whose rect holds the point, topmost (drawn last) first; a tap there reaches
+        /// them, not the land behind.
         /// </summary>
-        private static void LayUI(Vector3 point)
+        private static void Pointer()
         {
-            Device.UnderPointer.Clear();
+            Panels.Cover();
+            Vector3 point = Device.MousePosition;
             foreach (GameObject go in Player.Objects)
                 if (go.transform is RectTransform t && go.activeInHierarchy && go.GetComponent<UnityEngine.UI.Graphic>() != null
                     && t.rect.Contains((Vector2)(point - t.position)))
@@ -208,6 +200,7 @@ namespace CityMerge.Host
                 }
             }
             ShowNode(ContextManager.Inst["gamedata"].Root, "");
+            Panels.Show();
         }
 
         private static readonly FieldInfo Children = typeof(DataNode).GetField("children", BindingFlags.NonPublic | BindingFlags.Instance);

@@ -44,6 +44,8 @@ namespace CityMerge.Tests
             string data = Game.NewDataPath();
             Directory.CreateDirectory(data);
             JObject playerData = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/defaultPlayerData.json")));
+            // The starter-pack offer is cooling down, so no offer panel opens over the board.
+            playerData["StarterPackData"] = new JObject { ["State"] = 1, ["EndTime"] = new DateTime(2100, 1, 1).Ticks };
             playerData.Merge(JObject.Parse(player), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Merge });
             foreach (JObject entry in entries) ((JArray)playerData["NewWorldData"][(int)entry["WorldType"]]["Buildings"]).Add(entry);
             JObject saved = JObject.Parse(prefs);
@@ -133,7 +135,7 @@ namespace CityMerge.Tests
         public void ExperienceRaisesTheLevelAndTheNewLevelUnlocksCells()
         {
             string show = Game.Play(Saved("{NewWorldData: [{Exp: 23}]}", "{}", Crate(2, 2, 1), Building(0, 1, 1, "residential_0", 0)),
-                "wait 2", "drag " + At(1, 1) + " " + At(0, 0), "show", "tap " + At(2, 2), "drag " + At(1, 1) + " " + At(0, 0), "show");
+                "wait 2", "drag " + At(1, 1) + " " + At(0, 0), "show", "tap " + At(2, 2), "click closeButton", "drag " + At(1, 1) + " " + At(0, 0), "show");
             string[] shows = Shows(show);
             Assert.Contains("First: level 2,", shows[0]);
             Assert.Contains("  cell 1,1: building residential_0 Residential level 0", Board(shows[0], "First"));

@@ -1,0 +1,196 @@
+// The panels' jobs, played through the program as a person would: taps on the board, clicks on
+// the buttons of the screen and its panels, and what `show` prints.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    public class PanelTests
+    {
+        /// <summary>
+        /// A save folder of a player past the tutorial, with Greenland coins, the buildings already
+        /// discovered, and crates or buildings ("id level x y land", e.g. "crate_residential 1 2 2 0")
+        /// on the boards; more saved keys may follow as "key=value".
+        /// </summary>
+        private static string Save(double coins, string discovered, params string[] board)
+        {
+            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/defaultPlayerData.json")));
+            player["NewWorldData"][0]["Currency"] = coins;
+            player["unlockedBuildingIds"] = new JArray(discovered.Split(',', StringSplitOptions.RemoveEmptyEntries));
+            // The starter-pack offer is cooling down, so no offer panel opens over the board.
+            player["StarterPackData"] = new JObject { ["State"] = 1, ["EndTime"] = new DateTime(2100, 1, 1).Ticks };
+            var prefs = new JObject();
+            foreach (string step in new[] { "Welcome", "OpenSecondCrate", "Stepfff", "TapUICrate", "Shop" }) prefs[step] = 1;
+            int id = 0;
+            foreach (string[] e in board.Select(e => e.Split(' ', '=')))
+            {
+                if (e.Length == 2)
+                {
+                    prefs[e[0]] = int.TryParse(e[1], out int number) ? new JValue(number) : new JValue(e[1]);
+                    continue;
+                }
+                bool crate = !e[0].Contains("residential_");
+                ((JArray)player["NewWorldData"][int.Parse(e[4])]["Buildings"]).Add(new JObject { [crate ? "CrateId" : "BuildingId"] = e[0],
+                    ["Level"] = int.Parse(e[1]), ["IsCrate"] = crate, ["WorldType"] = int.Parse(e[4]),
+                    ["GridPosition"] = new JObject { ["x"] = int.Parse(e[2]), ["y"] = int.Parse(e[3]) }, ["EntityId"] = ++id });
+            }
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            string data = Game.NewDataPath();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToString());
+            return data;
+        }
+
+        private static string[] Shows(string output)
+        {
+            return output.Split("scene 1\n").Skip(1).ToArray();
+        }
+
+        [Fact]
+        public void FirstDiscoveryShowsTheNewBuildingPopupUntilItsCloseButton()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "crate_residential 1 2 2 0"), "wait 2", "tap 9.5 0", "show", "click closeButton", "show"));
+            Assert.Contains("cell 2,2: building residential_1", shows[0]);
+            Assert.Contains("panel new_building_panel", shows[0]);
+            Assert.Contains("gamedata ui.popup.unlock.title = Hut", shows[0]);
+            Assert.DoesNotContain("panel new_building_panel", shows[1]);
+        }
+
+        [Fact]
+        public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "show",
+                "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show"));
+            Assert.Contains("panel mystery_panel", shows[0]);
+            Assert.Contains("ui.popup.mystery_box.name = Spinning...", shows[0]);
+            Assert.Contains("mystery box mystery_box being opened", shows[0]);
+            Assert.Contains("ui.popup.mystery_box.name = Spinning...", shows[1]);
+            Assert.Contains("event ui {\"type\":\"rewarded_mystery_box\"", shows[1]);
+            Assert.Matches("cell 1,1: building residential_[1-4] ", shows[2]);
+            Assert.DoesNotContain("panel mystery_panel", shows[2]);
+            Assert.Contains("event ui {\"type\":\"mystery_box_take\"", shows[2]);
+        }
+
+        [Fact]
+        public void ShopSellsABuildingForCoinsAsACrateAndRefusesWhenShort()
+        {
+            string[] shows = Shows(Game.Play(Save(15, "residential_0,residential_1,residential_2"),
+                "wait 2", "click shopButton", "click buyButton", "show", "click buyButton", "show"));
+            Assert.Contains("First: level 1, coins 5\n", shows[0]);
+            Assert.Matches("cell \\d,\\d: crate crate_residential of Residential level 0", shows[0]);
+            Assert.Contains("  name = Tent\n  cost = 15\n  state = unlockedNotPurchasable\n", shows[0]);
+            Assert.Contains("First: level 1, coins 5\n", shows[1]);
+            Assert.Single(shows[1].Split('\n'), l => l.Contains(": crate "));
+        }
+
+        [Fact]
+        public void TappingTheCrateBarBringsTheNextCrateSooner()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click progressBarButton", "click progressBarButton", "click progressBarButton", "show"));
+            Assert.Contains("gamedata spawn.crateTimer = <color=#E58228FF>5</color>", shows[0]);
+            Assert.Contains(" crateProgressTap crateProgressTap crateProgressTap\n", shows[0]);
+        }
+
+        [Fact]
+        public void SideButtonsSwitchTheLandWithItsTransitionCameraAndMusic()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "crate_sunset 0 2 2 1"), "wait 2", "click changeSunsetWorldButton", "show", "wait 1", "tap 37 0", "show",
+                "click changeWinterWorldButton", "wait 1", "show"));
+            Assert.Contains("land Second", shows[0]);
+            Assert.Contains("panel transitions_panel", shows[0]);
+            Assert.Contains("gamedata ui.area.transitions = sunsetland", shows[0]);
+            Assert.Contains("music MusicSunsetLand", shows[0]);
+            Assert.Contains("camera 37 0 size 6", shows[1]);
+            Assert.DoesNotContain("panel transitions_panel", shows[1]);
+            Assert.Contains("cell 2,2: building sunset_residential_0", shows[1]);
+            Assert.Contains("land Third", shows[2]);
+            Assert.Contains("camera 64.5 0 size 6", shows[2]);
+            Assert.Contains("music MusicWinterland", shows[2]);
+            Assert.DoesNotContain("music MusicSunsetLand", shows[2]);
+        }
+
+        [Fact]
+        public void AnInterstitialOnALandChangeOffersTheTownSwitchBonus()
+        {
+            string[] shows = Shows(Game.Play(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1"),
+                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show"));
+            Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
+            Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
+            Assert.Contains("played buildingUnlocked", shows[1]);
+        }
+
+        [Fact]
+        public void WelcomeBackPaysAnHourAwayAndARewardedAdPaysItAgain()
+        {
+            string output = Game.Play(Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary()),
+                "wait 2", "resume", "show", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click closeButton", "show");
+            string[] shows = Shows(output);
+            int[] coins = Regex.Matches(output, "First: level 1, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Contains("panel accumulated_currency_panel", shows[0]);
+            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 1.94K", shows[0]);
+            Assert.Contains("\"offline_coin_greenland\":\"1944\"", shows[1]);
+            Assert.InRange(coins[1] - coins[0], 1944, 1944 + 27);
+            Assert.Contains("panel doubled_panel", shows[1]);
+            Assert.DoesNotContain("panel accumulated_currency_panel", shows[1]);
+            Assert.DoesNotContain("panel doubled_panel", shows[2]);
+        }
+
+        [Fact]
+        public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+                "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
+            Assert.Contains("panel double_gold_production_panel", shows[0]);
+            Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);
+            Assert.Contains("gamedata ui.sunset.cratetimer.timer.active = True", shows[1]);
+            Assert.Contains("gamedata ui.sunset.cratetimerrewarded.button.active = False", shows[1]);
+            Assert.DoesNotContain("panel faster_crates_popup", shows[1]);
+        }
+
+        [Fact]
+        public void TheShopsGiftBoxIsFreeEveryTwoHoursAndOpensAsAGiftBox()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click shopButton", "click mysteryBoxButton", "click mysteryBoxButton", "show",
+                "tap 9.5 5.5", "wait 3", "tap 7.5 -2", "tap 9.5 -2", "tap 11.5 -2", "tap 7.5 0", "tap 9.5 0", "tap 11.5 0", "tap 7.5 2", "tap 9.5 2", "tap 11.5 2", "show"));
+            Assert.Single(shows[0].Split('\n'), l => l.Contains(": mystery box gift_box"));
+            Assert.Contains("gamedata ui.popup.mysteryBox.purchaseTime = 01:59:5", shows[0]);
+            Assert.Contains("panel mystery_panel", shows[1]);
+            Assert.Contains("gamedata ui.popup.mystery_box.open.title = GIFT BOX", shows[1]);
+        }
+
+        [Fact]
+        public void SoundAndMusicSwitchedOffStayOffInTheNextRun()
+        {
+            string data = Save(0, "");
+            string[] shows = Shows(Game.Play(data, "wait 2", "click settingsButton", "click SoundToggler", "click MusicToggler", "show"));
+            Assert.Contains("panel settings_panel", shows[0]);
+            Assert.Contains("gamedata ui.settings.soundtext = SOUND 0FF", shows[0]);
+            Assert.Contains("gamedata ui.settings.musictext = MUSIC 0FF", shows[0]);
+            shows = Shows(Game.Play(data, "wait 2", "click changeSunsetWorldButton", "click progressBarButton", "show"));
+            Assert.Contains("land Second", shows[0]);
+            Assert.DoesNotContain("music ", shows[0]);
+            Assert.DoesNotContain("played ", shows[0]);
+        }
+
+        [Fact]
+        public void TheWarningPopupAsksBeforeARecreateAndCancelClosesIt()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click prestigeButton", "click DoItButton", "show", "click Cancel", "show"));
+            Assert.Contains("panel warning_panel", shows[0]);
+            Assert.Contains("gamedata ui.popup.warning.title = YOU SURE!", shows[0]);
+            Assert.DoesNotContain("panel warning_panel", shows[1]);
+        }
+
+        [Fact]
+        public void ATapOutsideClosesThePanelButATapOnItDoesNot()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click settingsButton", "tap 9.5 0", "show", "tap 9.5 -5.5", "show"));
+            Assert.Contains("panel settings_panel", shows[0]);
+            Assert.DoesNotContain("panel settings_panel", shows[1]);
+        }
+    }
+}
