@@ -81,6 +81,7 @@ namespace BrataRen.CityMerge.Controllers
 				_world.FrozenHouseController.Execute();
 			
 			List<Entity> allEntities = worldManager.GetAllSoftCurrGenEntities();
+			double perSecond = 0;
 			foreach (Entity entity in allEntities)
 			{	
 				if (entity.world.WorldType != _world.Type)
@@ -95,6 +96,7 @@ namespace BrataRen.CityMerge.Controllers
 				if (CityMergeServices.GetStackableService().EnableGoldProduction[(int)_world.Type])
 				if (_world.Type == BrataRen.CityMerge.WorldArea.WorldType.First || _world.Type == BrataRen.CityMerge.WorldArea.WorldType.Third)
 					quantity *= 2;
+				if (!entity.hasCrate && !entity.hasMysteryBox) perSecond += quantity / softGenerator.softCurrencyGenPeriod;
 				
 				// Buildings still inside a crate or mystery box earn nothing and keep their timer;
 				// a negative quantity is also skipped.
@@ -147,6 +149,8 @@ namespace BrataRen.CityMerge.Controllers
 					needShopUpdate = true;
 				}
 			}
+
+			gameDataContext.SetGoldPerSec(perSecond, _world.Type);
 
 			// needShopUpdate stays set until the period passes, so a payout between checks is not
 			// lost.

@@ -89,8 +89,8 @@ namespace BrataRen.CityMerge.UI
             else
             {
                 _gameDataContext.SetRewardedButtonState("loadingVideo");
-                // After 5 seconds of loading, the error panel is shown and the loaded handler is
-                // removed whether or not loading succeeded.
+                // After 5 seconds of loading, the loaded handler is removed whether or not loading
+                // succeeded.
                 LeanTween.delayedCall(5f, ChangeRewardedState);
                 // These subscriptions add up if the button is pressed repeatedly; close and the
                 // load callbacks remove them again.
@@ -140,7 +140,8 @@ namespace BrataRen.CityMerge.UI
         
         private void ChangeRewardedState()
         {
-            ErrorPanelController.Show(navigationController, _gameDataContext, false);
+            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+                ErrorPanelController.Show(navigationController, _gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
         }

@@ -74,7 +74,8 @@ namespace BrataRen.CityMerge.UI
  
         private void ChangeRewardedState()
         {
-            ErrorPanelController.Show(navigationController, _gameDataContext);
+            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+                ErrorPanelController.Show(navigationController, _gameDataContext);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
         }

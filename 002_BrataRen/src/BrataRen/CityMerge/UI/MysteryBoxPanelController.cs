@@ -132,7 +132,8 @@ namespace BrataRen.CityMerge.UI
         }
         private void ChangeRewardedState()
         {
-            ErrorPanelController.Show(this.navigationController, this.gameDataContext, false);
+            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+                ErrorPanelController.Show(this.navigationController, this.gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             gameDataContext.SetRewardedButtonState("watchRewarded");
         }

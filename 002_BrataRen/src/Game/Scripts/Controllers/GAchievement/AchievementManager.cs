@@ -46,7 +46,7 @@ namespace Game.Scripts.Controllers.GAchievement {
 
     public void Update(AchievementType type, WorldType world, double value = 1, string source = "native") {
       var controller = Current(type, world);
-      if (controller != null && controller.Process(value) && controller.State == AchievementState.Claim) {
+      if (controller != null && controller.Process(value)) {
         UpdatePlayerData();
       }
     }
