@@ -93,10 +93,16 @@ namespace CityMerge.Host
                 ((UIView)view.AddComponent(type)).viewId = id;
             }
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
-            AddList(canvas.GetComponentInChildren<CurrencyShopPanelView>(true), "currShop.items");
+            var shop = canvas.GetComponentInChildren<CurrencyShopPanelView>(true);
+            AddList<ShopItemController>(shop, "currShop.items", shop.shopItemRoot);
+            var achievements = canvas.GetComponentInChildren<AchievementPanelView>(true);
+            achievements.achievementListComponentBinding = AddList<AchievementItemController>(achievements, "achievements.items", achievements.achievementItemRoot);
             Wiring.Add<MergeCityNavigationController>(canvas);
             Wiring.Add<AdsController>(canvas);
             Wiring.Add<InAppController>(canvas);
+            // The bonus buttons the fly-to-icon effect of a claimed bonus starts from.
+            canvas.GetComponent<MergeCityNavigationController>().townSwitchBonusButton.gameObject.tag = "bonus";
+            canvas.GetComponent<MergeCityNavigationController>().winterChestBonusButton.gameObject.tag = "winter_chest_bonus";
             for (int i = 0; i < canvas.transform.childCount; i++)
                 if (canvas.transform.GetChild(i).GetComponent<Button>() != null)
                     canvas.transform.GetChild(i).gameObject.AddComponent<ButtonTracker>().type = canvas.transform.GetChild(i).name;
@@ -104,10 +110,10 @@ namespace CityMerge.Host
         }
 
         /// <summary>
-        /// The view's list bound to a path of the "gamedata" context: one shop item (with its buy
-        /// button) for each entry, under the view's item root.
+        /// The view's list bound to a path of the "gamedata" context: one item (e.g. a shop item with
+        /// its buy button) for each entry, under the view's item root.
         /// </summary>
-        private static void AddList(CurrencyShopPanelView view, string path)
+        private static ListComponentBinding AddList<T>(UIView view, string path, GameObject root) where T : ListItemComponentBinding
         {
             view.gameObject.AddComponent<ContextComponent>().targetContextId = "gamedata";
             var list = new GameObject("list", typeof(RectTransform), typeof(ScrollRect));
@@ -116,9 +122,10 @@ namespace CityMerge.Host
             item.SetActive(false);
             var binding = list.AddComponent<ListComponentBinding>();
             binding.path = path;
-            binding.prefab = Wiring.Add<ShopItemController>(item);
-            binding.scrollContent = view.shopItemRoot.transform;
-            view.shopItemRoot.AddComponent<LayoutGroup>();
+            binding.prefab = Wiring.Add<T>(item);
+            binding.scrollContent = root.transform;
+            root.AddComponent<LayoutGroup>();
+            return binding;
         }
 
         private static void AddCamera(string name, string tag)

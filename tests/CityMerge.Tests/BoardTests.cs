@@ -25,7 +25,7 @@ namespace CityMerge.Tests
     {
         private static int entityId;
 
-        private static JObject Building(int world, int x, int y, string id, int level)
+        internal static JObject Building(int world, int x, int y, string id, int level)
         {
             return JObject.FromObject(new { Type = 0, Level = level, GridPosition = new { x, y }, IsCrate = false, BuildingId = id, WorldType = world, EntityId = ++entityId });
         }
@@ -39,7 +39,7 @@ namespace CityMerge.Tests
         /// A save folder where the tutorial is done: the bundled default player data with the changes
         /// merged in and the entries on their lands' boards, and the other saved values.
         /// </summary>
-        private static string Saved(string player, string prefs, params JObject[] entries)
+        internal static string Saved(string player, string prefs, params JObject[] entries)
         {
             string data = Game.NewDataPath();
             Directory.CreateDirectory(data);
@@ -53,19 +53,19 @@ namespace CityMerge.Tests
             return data;
         }
 
-        private static string At(int x, int y)
+        internal static string At(int x, int y)
         {
             return FormattableString.Invariant($"{5.5 + 2 * x} {-4 + 2 * y}");
         }
 
         /// <summary>What each `show` printed.</summary>
-        private static string[] Shows(string output)
+        internal static string[] Shows(string output)
         {
             return output.Split("scene 1\n").Skip(1).ToArray();
         }
 
         /// <summary>The lines of a land's board in one `show`.</summary>
-        private static string[] Board(string show, string land)
+        internal static string[] Board(string show, string land)
         {
             return show.Split('\n').SkipWhile(l => !l.StartsWith(land + ":")).Skip(1).TakeWhile(l => l.StartsWith("  cell")).ToArray();
         }
