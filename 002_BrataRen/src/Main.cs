@@ -162,7 +162,8 @@ public class Main : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the saved buildings and crates of every land back on their cells, keeping their ids.
+    /// Puts the saved buildings and crates of every land back on their cells, keeping their ids and
+    /// their freeze.
     /// </summary>
     private static void LoadBoards(DataProvider dataProvider, WorldManager worldManager)
     {
@@ -175,6 +176,12 @@ public class Main : MonoBehaviour
                     ? dataProvider.GetCrateDataById(saved.CrateId).CrateEntityFromPlayerData(saved)
                     : dataProvider.GetBuildingById(saved.BuildingId).CreateEntityFromPlayerBuilding(saved);
                 entity.view.entityId = saved.EntityId;
+                if (entity.hasFrozenHouse)
+                {
+                    entity.frozenHouse.CoolDownTime = saved.FreezeCooldown;
+                    entity.frozenHouse.BeginTime = saved.FreezeBegin;
+                    entity.frozenHouse.EndTime = saved.FreezeEnd;
+                }
                 worldManager.LockId(saved.EntityId);
                 world.GridController.PositionEntity(entity, saved.GridPosition.x, saved.GridPosition.y, false, null);
             }

@@ -1,5 +1,7 @@
 // More meta progression played through the program: claiming achievements, prestige, winter chest
 // claims and the event's popups, the party and frozen houses, the tutorial's later steps.
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -44,6 +46,39 @@ namespace CityMerge.Tests
             // The bronze chest: 600 seconds of 0.6 coins, over the 3 the building earned.
             Assert.Contains("First: level 1, coins 363", show);
             Assert.Contains("gamedata ui.topbar.winter.badge.state.First = Bronze\n", show);
+        }
+    
+        private static double Coins(string show, string land)
+        {
+            string line = show.Split('\n').First(l => l.StartsWith(land + ": level"));
+            return double.Parse(line.Substring(line.IndexOf("coins ") + 6), CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void MergingIntoTheSunsetPartyHouseStartsAPartyThatDoublesTheIncomeAroundIt()
+        {
+            string data = Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(1, 2, 2, "sunset_residential_1", 1), Building(1, 2, 3, "sunset_residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0));
+            string[] shows = Shows(Game.Play(data, "wait 2", "click changeSunsetWorldButton", "drag 37 2 37 0", "show", "wait 10", "show"));
+            // Levels 2 and 0 earn 18 and 2 every 5 seconds, doubled.
+            Assert.Equal(80, Coins(shows[1], "Second") - Coins(shows[0], "Second"));
+            JObject player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
+            Assert.All(player["NewWorldData"][1]["Buildings"], b => Assert.True((bool)b["HavingFun"]));
+            Assert.True(new DateTime((long)player["PartyEndTime"]) > DateTime.Now.AddYears(2));
+        }
+
+        [Fact]
+        public void AFrozenWinterHouseEarnsHalfUntilAMergeBreaksTheIce()
+        {
+            JObject frozen = Building(2, 2, 2, "winter_residential_1", 1);
+            frozen["FreezeCooldown"] = DateTime.Now.AddMinutes(-10).Ticks;
+            frozen["FreezeBegin"] = DateTime.Now.AddMinutes(-8).Ticks;
+            frozen["FreezeEnd"] = DateTime.Now.AddMinutes(-5).Ticks;
+            string[] shows = Shows(Game.Play(Saved("{}", "{}", frozen, Building(2, 2, 3, "winter_residential_1", 1), Building(2, 1, 1, "winter_residential_1", 1)),
+                "wait 2", "show", "wait 10", "show", "drag 62.5 -2 64.5 0", "show", "wait 10", "show"));
+            // Three level 1 houses earn 9 each every 5 seconds, the frozen one half.
+            Assert.Equal(45, Coins(shows[1], "Third") - Coins(shows[0], "Third"));
+            // The merged level 2 house earns 27 and the other 9.
+            Assert.Equal(72, Coins(shows[3], "Third") - Coins(shows[2], "Third"));
         }
     }
 }
