@@ -75,6 +75,9 @@ namespace CityMerge.Host
                 case "option":
                     Option(words);
                     break;
+                case "seed":
+                    Device.SeedRandom(int.Parse(words[1]));
+                    break;
                 default:
                     Console.WriteLine("? " + string.Join(" ", words));
                     break;

@@ -132,8 +132,9 @@ public class Main : MonoBehaviour
     private static void CreatePanelControllers(MergeCityNavigationController navigation, GameDataContext gameDataContext,
         DataProvider dataProvider, FasterCratesController fasterCratesController, StarterPackController starterPackController)
     {
-        new BottomPanelController(worlds);
-        new NewBuildingPanelController(navigation);
+        TutorialScriptLibrary tutorial = worlds[(int) WorldType.First].Systems.OfType<TutorialScriptLibrary>().First();
+        tutorial.BottomPanelController = new BottomPanelController(worlds);
+        tutorial.NewBuildingPanelController = new NewBuildingPanelController(navigation);
         new EventErrorPanelController(navigation);
         new ErrorPanelController(navigation);
         new CurrShopRedirectPanelController(navigation);
@@ -157,7 +158,8 @@ public class Main : MonoBehaviour
             new ShopPanelController(navigation, world, gameDataContext, world.Systems.OfType<SoftCurrencyGenerationController>().First());
         }
         var starterPackPanelController = new StarterPackPanelController(navigation, gameDataContext, starterPackController);
-        new CurrencyShopPanelHelper(new CurrencyShopPanelController(gameDataContext), worlds, starterPackPanelController, gameDataContext);
+        tutorial.CurrencyShopPanelController = new CurrencyShopPanelController(gameDataContext);
+        new CurrencyShopPanelHelper(tutorial.CurrencyShopPanelController, worlds, starterPackPanelController, gameDataContext);
         navigation.ConnectionController = ConnectionController.Instance;
     }
 

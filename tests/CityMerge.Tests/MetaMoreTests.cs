@@ -80,5 +80,32 @@ namespace CityMerge.Tests
             // The merged level 2 house earns 27 and the other 9.
             Assert.Equal(72, Coins(shows[3], "Third") - Coins(shows[2], "Third"));
         }
+    
+        [Fact]
+        public void TheTutorialGoesOnAsThePlayerOpensTheCratesMergesTapsAndThenMeetsTheShop()
+        {
+            string data = Game.NewDataPath();
+            string output = Game.Play(data, "wait 2", "seed 1", "tap 9.5 0", "wait 1", "tap 7.5 0", "wait 1", "tap 11.5 0", "wait 1",
+                "drag 7.5 0 11.5 0", "wait 1", "tap 9.5 0", "show");
+            Assert.Contains("  cell 3,2: building residential_1 Residential level 1\n", output);
+            Assert.Contains("ads: interstitials shown 0, banner shown\n", output);
+            foreach (string step in new[] { "\"OpenSecondCrate\",\"step\":\"2", "\"Stepfff\",\"step\":\"3", "\"TapUICrate\",\"step\":\"4" })
+                Assert.Contains("event eventName {\"type\":" + step, output);
+
+            // With coins and a building to buy, the shop step comes; a tap ends it and crates drop again.
+            string file = Path.Combine(data, "playerprefs.json");
+            JObject prefs = JObject.Parse(File.ReadAllText(file));
+            JObject player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            player["NewWorldData"][0]["Currency"] = 100;
+            player["unlockedBuildingIds"] = new JArray("residential_0", "residential_1", "residential_2");
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            File.WriteAllText(file, prefs.ToString());
+            string[] shows = Shows(Game.Play(data, "wait 2", "show", "tap 9.5 0", "wait 20", "show"));
+            Assert.Contains("    TutorialPanel(Clone)\n", shows[0]);
+            Assert.Single(Board(shows[0], "First"));
+            Assert.Contains("event eventName {\"type\":\"Shop\",\"step\":\"5\"}", shows[1]);
+            Assert.True(Board(shows[1], "First").Length > 1);
+            Assert.Equal("1", (string)JObject.Parse(File.ReadAllText(file))["Shop"]);
+        }
     }
 }
