@@ -103,6 +103,10 @@ namespace CityMerge.Host
             // The bonus buttons the fly-to-icon effect of a claimed bonus starts from.
             canvas.GetComponent<MergeCityNavigationController>().townSwitchBonusButton.gameObject.tag = "bonus";
             canvas.GetComponent<MergeCityNavigationController>().winterChestBonusButton.gameObject.tag = "winter_chest_bonus";
+            // The winter event's button: the scene wires it to the navigation's GoWinterLand, which no code calls.
+            var winterEvent = new GameObject("winterEventButton", typeof(RectTransform));
+            winterEvent.transform.SetParent(canvas.transform, false);
+            winterEvent.AddComponent<Button>().onClick.AddListener(canvas.GetComponent<MergeCityNavigationController>().GoWinterLand);
             for (int i = 0; i < canvas.transform.childCount; i++)
                 if (canvas.transform.GetChild(i).GetComponent<Button>() != null)
                     canvas.transform.GetChild(i).gameObject.AddComponent<ButtonTracker>().type = canvas.transform.GetChild(i).name;
