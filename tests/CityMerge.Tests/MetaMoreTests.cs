@@ -58,7 +58,7 @@ namespace CityMerge.Tests
         public void MergingIntoTheSunsetPartyHouseStartsAPartyThatDoublesTheIncomeAroundIt()
         {
             string data = Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(1, 2, 2, "sunset_residential_1", 1), Building(1, 2, 3, "sunset_residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0));
-            string[] shows = Shows(Game.Play(data, "wait 2", "click changeSunsetWorldButton", "drag 37 2 37 0", "show", "wait 10", "show"));
+            string[] shows = Shows(Game.Play(data, "wait 2", "click changeSunsetWorldButton", "wait 1", "drag 37 2 37 0", "show", "wait 10", "show"));
             // Levels 2 and 0 earn 18 and 2 every 5 seconds, doubled.
             Assert.Equal(80, Coins(shows[1], "Second") - Coins(shows[0], "Second"));
             JObject player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
