@@ -97,7 +97,10 @@ namespace CityMerge.Host
             foreach (string tag in new[] { "ExperienceBarPivot", "XpIcon", "CurrencyIcon", "bonus", "winter_chest_bonus" })
                 new GameObject(tag, typeof(RectTransform)) { tag = tag }.transform.SetParent(canvas.transform, false);
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
-            AddList(canvas.GetComponentInChildren<CurrencyShopPanelView>(true), "currShop.items");
+            var currencyShop = canvas.GetComponentInChildren<CurrencyShopPanelView>(true);
+            AddList<ShopItemController>(currencyShop, "currShop.items", currencyShop.shopItemRoot);
+            var achievements = canvas.GetComponentInChildren<AchievementPanelView>(true);
+            achievements.achievementListComponentBinding = AddList<AchievementItemController>(achievements, "achievements.items", achievements.achievementItemRoot);
             // Each shop's list shows the items of the "gamedata" context, one ShopItem prefab per item.
             foreach (ShopPanelView shop in canvas.GetComponentsInChildren<ShopPanelView>(true))
             {
@@ -110,6 +113,10 @@ namespace CityMerge.Host
             Wiring.Add<MergeCityNavigationController>(canvas);
             Wiring.Add<AdsController>(canvas);
             Wiring.Add<InAppController>(canvas);
+            // The winter event's button: the scene wires it to the navigation's GoWinterLand, which no code calls.
+            var winterEvent = new GameObject("winterEventButton", typeof(RectTransform));
+            winterEvent.transform.SetParent(canvas.transform, false);
+            winterEvent.AddComponent<Button>().onClick.AddListener(canvas.GetComponent<MergeCityNavigationController>().GoWinterLand);
             for (int i = 0; i < canvas.transform.childCount; i++)
                 if (canvas.transform.GetChild(i).GetComponent<Button>() != null)
                     canvas.transform.GetChild(i).gameObject.AddComponent<ButtonTracker>().type = canvas.transform.GetChild(i).name;
@@ -117,10 +124,10 @@ namespace CityMerge.Host
         }
 
         /// <summary>
-        /// The view's list bound to a path of the "gamedata" context: one shop item (with its buy
-        /// button) for each entry, under the view's item root.
+        /// The view's list bound to a path of the "gamedata" context: one item (e.g. a shop item with
+        /// its buy button) for each entry, under the view's item root.
         /// </summary>
-        private static void AddList(CurrencyShopPanelView view, string path)
+        private static ListComponentBinding AddList<T>(UIView view, string path, GameObject root) where T : ListItemComponentBinding
         {
             view.gameObject.AddComponent<ContextComponent>().targetContextId = "gamedata";
             var list = new GameObject("list", typeof(RectTransform), typeof(ScrollRect));
@@ -129,9 +136,10 @@ namespace CityMerge.Host
             item.SetActive(false);
             var binding = list.AddComponent<ListComponentBinding>();
             binding.path = path;
-            binding.prefab = Wiring.Add<ShopItemController>(item);
-            binding.scrollContent = view.shopItemRoot.transform;
-            view.shopItemRoot.AddComponent<LayoutGroup>();
+            binding.prefab = Wiring.Add<T>(item);
+            binding.scrollContent = root.transform;
+            root.AddComponent<LayoutGroup>();
+            return binding;
         }
 
         private static void AddCamera(string name, string tag)

@@ -132,8 +132,9 @@ public class Main : MonoBehaviour
     private static void CreatePanelControllers(MergeCityNavigationController navigation, GameDataContext gameDataContext,
         DataProvider dataProvider, FasterCratesController fasterCratesController, StarterPackController starterPackController)
     {
-        new BottomPanelController(worlds);
-        new NewBuildingPanelController(navigation);
+        TutorialScriptLibrary tutorial = worlds[(int) WorldType.First].Systems.OfType<TutorialScriptLibrary>().First();
+        tutorial.BottomPanelController = new BottomPanelController(worlds);
+        tutorial.NewBuildingPanelController = new NewBuildingPanelController(navigation);
         new EventErrorPanelController(navigation);
         new ErrorPanelController(navigation);
         new CurrShopRedirectPanelController(navigation);
@@ -157,12 +158,14 @@ public class Main : MonoBehaviour
             new ShopPanelController(navigation, world, gameDataContext, world.Systems.OfType<SoftCurrencyGenerationController>().First());
         }
         var starterPackPanelController = new StarterPackPanelController(navigation, gameDataContext, starterPackController);
-        new CurrencyShopPanelHelper(new CurrencyShopPanelController(gameDataContext), worlds, starterPackPanelController, gameDataContext);
+        tutorial.CurrencyShopPanelController = new CurrencyShopPanelController(gameDataContext);
+        new CurrencyShopPanelHelper(tutorial.CurrencyShopPanelController, worlds, starterPackPanelController, gameDataContext);
         navigation.ConnectionController = ConnectionController.Instance;
     }
 
     /// <summary>
-    /// Puts the saved buildings and crates of every land back on their cells, keeping their ids.
+    /// Puts the saved buildings and crates of every land back on their cells, keeping their ids and
+    /// their freeze.
     /// </summary>
     private static void LoadBoards(DataProvider dataProvider, WorldManager worldManager)
     {
@@ -175,6 +178,12 @@ public class Main : MonoBehaviour
                     ? dataProvider.GetCrateDataById(saved.CrateId).CrateEntityFromPlayerData(saved)
                     : dataProvider.GetBuildingById(saved.BuildingId).CreateEntityFromPlayerBuilding(saved);
                 entity.view.entityId = saved.EntityId;
+                if (entity.hasFrozenHouse)
+                {
+                    entity.frozenHouse.CoolDownTime = saved.FreezeCooldown;
+                    entity.frozenHouse.BeginTime = saved.FreezeBegin;
+                    entity.frozenHouse.EndTime = saved.FreezeEnd;
+                }
                 worldManager.LockId(saved.EntityId);
                 world.GridController.PositionEntity(entity, saved.GridPosition.x, saved.GridPosition.y, false, null);
             }
