@@ -3,6 +3,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using BrataRen.CityMerge;
+using Game.Scripts.Controllers;
 using CityMerge.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -17,6 +20,11 @@ namespace CityMerge.Tests
         public static string Start(string dataPath = null)
         {
             Player.Reset();
+            // A start after another one in this process: the game's statics that keep the earlier
+            // start's services and objects are cleared, as a new process would have them.
+            typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(StarterPackController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(GameDataContext).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GameDataContext.Instance, null);
             dataPath = dataPath ?? NewDataPath();
             Application.persistentDataPath = dataPath;
             Scenes.Register();

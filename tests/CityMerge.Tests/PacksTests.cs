@@ -33,10 +33,6 @@ namespace CityMerge.Tests
         private static PlayerData Start(string data)
         {
             ServerSettings.StartIfAsked();
-            typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            // A start in this process after another one: the singletons that keep the earlier start's objects are cleared.
-            typeof(StarterPackController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(GameDataContext).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GameDataContext.Instance, null);
             Game.Start(data);
             Player.Run(2);
             return ServiceLocator.Instance.GetService<DataProvider>().GetSingleData<PlayerData>("Data/defaultPlayerData");

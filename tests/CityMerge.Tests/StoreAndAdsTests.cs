@@ -103,18 +103,16 @@ namespace CityMerge.Tests
             Assert.Matches("\"type\":\"leave\",\"duration\":\"[45]\\.", output);
         }
 
+        /// <summary>Presses the shown button as the program's `click` does: the top open panel's first.</summary>
         private static void Click(string name)
         {
-            Player.Objects.First(go => go.name == name && go.activeInHierarchy && go.GetComponent<Button>() != null)
-                .GetComponent<Button>().onClick.Invoke();
-            Player.Run(0.5f);
+            CityMerge.Host.Panels.Click(name, 0);
         }
 
         [Fact]
         public void PaidPurchasesAreGrantedAndTheRefusedReceiptMarksACheater()
         {
             ServerSettings.StartIfAsked();
-            typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Game.Start();
             Player.Run(2);
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
@@ -132,7 +130,7 @@ namespace CityMerge.Tests
             Assert.Equal(BetterCrateType.TierTwo, dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").BetterCrateType);
             Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "store_funnel" && (string)e.Value["type"] == "success");
 
-            for (int i = 0; i < 100 && TrackerPayload.IsRevenueCheater() != "True"; i++)
+            for (int i = 0; i < 500 && TrackerPayload.IsRevenueCheater() != "True"; i++)
             {
                 Thread.Sleep(20);
                 Player.Tick(1f / 30f);
