@@ -111,16 +111,15 @@ namespace CityMerge.Tests
         [Fact]
         public void TheWinterEventShowsItsStartPopupThenEntersWinterlandOnceTheConnectionAnswers()
         {
-            string show = Game.Play(Saved("{WinterEventData: {HasSeenStartPopup: false}}", "{}"), "wait 2", "click winterEventButton", "show");
-            Assert.Contains("    event_panel\n", show);
-            Assert.Contains("gamedata ui.eventpopup.state = go\n", show);
-
-            // The stand-in server answers the connectivity check: the player enters Winterland,
-            // where the event button shows the chest popup.
-            string[] shows = Shows(Game.Play(Saved("{}", "{}"), "wait 2", "click winterEventButton", "wait 2", "show", "click winterEventButton", "show"));
-            Assert.Contains("land Third,", shows[0]);
-            Assert.Contains("event event_funnel {\"event_name\":\"winterland\",\"step\":\"click\"}", shows[0]);
-            Assert.Contains("gamedata ui.eventpopup.state = silvergold\n", shows[1]);
+            // The start popup shows once; after it, the stand-in server answers the connectivity
+            // check and the player enters Winterland, where the event button shows the chest popup.
+            string[] shows = Shows(Game.Play(Saved("{WinterEventData: {HasSeenStartPopup: false}}", "{}"), "wait 2", "click winterEventButton", "show",
+                "tap 9.5 5.5", "click winterEventButton", "wait 2", "show", "click winterEventButton", "show"));
+            Assert.Contains("    event_panel\n", shows[0]);
+            Assert.Contains("gamedata ui.eventpopup.state = go\n", shows[0]);
+            Assert.Contains("land Third,", shows[1]);
+            Assert.Contains("event event_funnel {\"event_name\":\"winterland\",\"step\":\"click\"}", shows[1]);
+            Assert.Contains("gamedata ui.eventpopup.state = silvergold\n", shows[2]);
         }
     }
 }

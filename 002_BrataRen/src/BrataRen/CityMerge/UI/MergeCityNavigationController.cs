@@ -399,6 +399,7 @@ namespace BrataRen.CityMerge.UI
             {
                 gameDataContext.SetEventPopupState(WinterEventPopupState.Go);
                 PushView("event_panel");
+                _playerData.WinterEventData.HasSeenStartPopup = true;
                 dataProvider.PersistPlayerData();
             }
             else
