@@ -76,6 +76,16 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void TheShopOffersOneBuildingForARewardedVideoAndDropsItFree()
+        {
+            string[] shows = Shows(Game.Play(Save(2000, "residential_0,residential_1,residential_2,residential_3,residential_4"),
+                "wait 2", "click shopButton", "show", "click rewardButton 2", "wait 1", "show"));
+            Assert.Contains("  state = unlockedRewardedVideo\n", shows[0]);
+            Assert.Contains("First: level 1, coins 2000\n", shows[1]);
+            Assert.Matches("cell \\d,\\d: crate crate_residential of Residential level 2", shows[1]);
+        }
+
+        [Fact]
         public void ShopSellsABuildingForCoinsAsACrateAndRefusesWhenShort()
         {
             string[] shows = Shows(Game.Play(Save(15, "residential_0,residential_1,residential_2"),
