@@ -51,7 +51,6 @@ namespace UnityEngine
             return a + (b - a) * t;
         }
 
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -185,7 +184,6 @@ namespace UnityEngine
         public static float Floor(float f) { return (float)System.Math.Floor(f); }
         public static float Round(float f) { return (float)System.Math.Round(f); }
         public static int CeilToInt(float f) { return (int)System.Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }

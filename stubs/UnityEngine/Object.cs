@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
-
         public static bool operator ==(Object x, Object y)
         {
             bool xNull = ReferenceEquals(x, null) || x.isDestroyed;
