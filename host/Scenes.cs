@@ -36,7 +36,7 @@ namespace CityMerge.Host
 
         /// <summary>
         /// The objects the game's behaviours look for: the three cameras by tag, the terrain the
-        /// pointer is cast onto, the event system, the input manager, the tagged HUD icons and Main.
+        /// pointer is cast onto, the event system, the input manager, the canvas and Main.
         /// </summary>
         private static void BuildGame()
         {
@@ -48,8 +48,6 @@ namespace CityMerge.Host
             terrain.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 1);
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("InputManager").AddComponent<InputManager>();
-            // The HUD icons the experience and currency effects fly to.
-            foreach (string tag in new[] { "ExperienceBarPivot", "XpIcon", "CurrencyIcon" }) new GameObject(tag) { tag = tag };
             BuildCanvas();
             new GameObject("Main").AddComponent<Main>();
         }
