@@ -1,15 +1,15 @@
 // Stand-in for LeanTween: each tween runs on game time through a hidden object's Update. Value
-// tweens call setOnUpdate with the eased value every frame; moves, scales and fades only set their
-// end value when they finish. setOnComplete fires at the end, and cancel drops a tween unfinished
-// (or, with callOnComplete, finishes it at once).
+// tweens call setOnUpdate every frame with the value at that point of the tween, in a straight line
+// from start to end (setEase keeps no curve: easing only draws); moves, scales and fades only set
+// their end value when they finish. setOnComplete fires at the end, and cancel drops a tween
+// unfinished (or, with callOnComplete, finishes it at once).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInSine, easeOutSine, easeInOutSine, easeInBack, easeOutBack, easeInOutBack, easeOutBounce, easeInOutBounce
+    linear, easeOutQuad, easeInCubic, easeOutCubic, easeOutSine, easeInBack, easeOutBack, easeOutBounce, easeInOutBounce
 }
 
 public class LTDescr

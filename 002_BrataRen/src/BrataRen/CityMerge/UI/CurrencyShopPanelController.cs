@@ -8,6 +8,7 @@ using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.UI;
+using Game.Scripts.Controllers.UI.Panels;
 using UnityEngine;
 
 namespace BrataRen.CityMerge.UI

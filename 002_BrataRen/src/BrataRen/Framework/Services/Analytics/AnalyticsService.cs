@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace BrataRen.Framework.Services.Analytics
 {
     /// <summary>
-    /// Keeps the values that go with every event, each read from its getter when it is sent.
+    /// Keeps the values that go with every event, each as its getter, and the backend it is made
+    /// with; it sends no event itself.
     /// Its settings are in the context group AnalyticsServiceConstants.CONTEXT_NAME.
     /// </summary>
     public class AnalyticsService : IAnalytics, IProvider

@@ -10,11 +10,8 @@ namespace BrataRen.Framework.Services.Database
         /// <summary>
         /// The game passes false: values are kept as they are.
         /// </summary>
-        private bool encrypted;
-
         public PlayerPrefsDB(bool encrypted)
         {
-            this.encrypted = encrypted;
         }
 
         public void Awake() { }

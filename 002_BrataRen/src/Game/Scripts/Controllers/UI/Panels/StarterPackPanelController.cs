@@ -380,6 +380,7 @@ namespace Game.Scripts.Controllers.UI.Panels
         }
     }
 
+    public delegate void OnBetterCratesPurchase(BetterCrateType newState);
     /// <summary>
     /// The UI View for the starter pack panel.
     /// </summary>

@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Game.Scripts.Controllers.UI.Panels
 {
+    using Utils = BrataRen.CityMerge.Utils;
     /// <summary>
     /// WinterChestPanelController drives the winter chest panel.
     /// It handles the UI and logic of the winter chest progress.
@@ -80,7 +81,7 @@ namespace Game.Scripts.Controllers.UI.Panels
             {
                 var chest = chests[i];
                 limit = chest.Limit;
-                var uiLimit = BrataRen.CityMerge.Utils.FormatSigDigits(chest.Limit, 3);
+                var uiLimit = Utils.FormatSigDigits(chest.Limit, 3);
 
                 var targetNew = string.Empty;
 
@@ -234,11 +235,11 @@ namespace Game.Scripts.Controllers.UI.Panels
 
                 _gameDataContext.SetValue("ui.popup.winter_chest.badge_text", "Winterland " + state, WorldType.First);
 
-                var uiFormattedCurrency = BrataRen.CityMerge.Utils.FormatSigDigits(coins, 3);
+                var uiFormattedCurrency = Utils.FormatSigDigits(coins, 3);
                 
                 _gameDataContext.SetValue("ui.popup.winter_chest.coin_text", uiFormattedCurrency.ToUpper(), WorldType.First);
 
-                uiFormattedCurrency =  BrataRen.CityMerge.Utils.FormatSigDigits(bucks, 3);
+                uiFormattedCurrency =  Utils.FormatSigDigits(bucks, 3);
                 _gameDataContext.SetValue("ui.popup.winter_chest.bucks_text", uiFormattedCurrency.ToUpper(), WorldType.First);
 
                 _gameDataContext.SetValue("ui.popup.winter_chest.bottom_ribbon.chest", state.ToString(), WorldType.First);
