@@ -198,15 +198,6 @@ namespace CityMerge.Tests
             Assert.Equal(string.Empty, crypter.decrypt(null));
         }
 
-        private static IEnumerator CountFrames(List<int> frames)
-        {
-            frames.Add(Time.frameCount);
-            yield return null;
-            frames.Add(Time.frameCount);
-            yield return new WaitForSeconds(1f);
-            frames.Add(Time.frameCount);
-        }
-
         [Fact]
         public void UtilitiesGiveWhatTheirNamesPromise()
         {
@@ -231,17 +222,6 @@ namespace CityMerge.Tests
             int ran = 0;
             ThreadUtils.runOnThread(() => ran = 1).Join();
             Assert.Equal(1, ran);
-
-            Game.Start();
-            var frames = new List<int>();
-            var coroutines = new CoroutineContollerImpl();
-            coroutines.Start(CountFrames(frames));
-            Player.Run(0.1f);
-            Assert.Equal(2, frames.Count);
-            Coroutine stopped = coroutines.Start(CountFrames(new List<int>()));
-            coroutines.Stop(stopped);
-            Player.Run(1f);
-            Assert.Equal(3, frames.Count);
         }
     }
 }

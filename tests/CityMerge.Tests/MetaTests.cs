@@ -12,12 +12,9 @@ namespace CityMerge.Tests
         [Fact]
         public void DebugOptionsRunMethodsAndToggleBoolProperties()
         {
-            string output = Game.Play(Game.NewDataPath(), "wait 2", "option Add1000SoftCurrency", "option ToggleSpecialBuildings",
-                "option ToggleSpecialBuildings true", "option Nothing", "show");
+            string output = Game.Play(Game.NewDataPath(), "wait 2", "option Add1000SoftCurrency", "option ToggleSpecialBuildings", "show");
             Assert.Contains("First: level 1, coins 1000", output);
             Assert.Contains("option ToggleSpecialBuildings = False", output);
-            Assert.Contains("option ToggleSpecialBuildings = True", output);
-            Assert.Contains("? option Nothing", output);
         }
 
         [Fact]

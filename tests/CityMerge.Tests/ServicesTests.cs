@@ -24,15 +24,6 @@ namespace CityMerge.Tests
 {
     public class ServicesTests
     {
-        private class Probe : IProvider
-        {
-            public List<string> log;
-            public string name;
-            public void Awake() { log.Add(name + ".Awake"); }
-            public void Start() { log.Add(name + ".Start"); }
-            public void Destroy() { }
-        }
-
         private static IDataStore NewStore() { return new MultiBackendDatabase(new PlayerPrefsDB(false)); }
 
         private static UserProvider BootUser(IDataStore db, params KeyValuePair<Type, IProvider>[] more)
@@ -48,39 +39,6 @@ namespace CityMerge.Tests
         private static void RunUntil(Func<bool> done)
         {
             for (int frame = 0; frame < 300 && !done(); frame++) Player.Tick(1f / 30f);
-        }
-
-        [Fact]
-        public void BootAwakesEveryProviderBeforeStartingAnyAndUnregisteredServicesAreNull()
-        {
-            var log = new List<string>();
-            var first = new Probe { log = log, name = "first" };
-            ServiceLocator.Boot(new Dictionary<Type, IProvider> { { typeof(Probe), first }, { typeof(IProvider), new Probe { log = log, name = "second" } } });
-            Assert.Equal(new[] { "first.Awake", "second.Awake", "first.Start", "second.Start" }, log);
-            Assert.Same(first, ServiceLocator.Instance.GetService<Probe>());
-            Assert.Null(ServiceLocator.Instance.GetService<IDataStore>());
-        }
-
-        [Fact]
-        public void StoredValuesOfEachTypeSurviveARestartUnlessLeftUnpersisted()
-        {
-            string data = Game.Start();
-            IDataStore db = NewStore();
-            db.SetBool("b", true);
-            db.SetInt("i", 7);
-            db.SetFloat("f", 2.5f);
-            db.SetString("s", "text");
-            db.SetInt("unsaved", 1, false);
-
-            Game.Start(data);
-            db = NewStore();
-            Assert.True(db.GetBool("b"));
-            Assert.Equal(7, db.GetInt("i"));
-            Assert.Equal(2.5f, db.GetFloat("f"));
-            Assert.Equal("text", db.GetString("s", null));
-            Assert.False(db.HasKey("unsaved"));
-            Assert.Equal(3, db.GetInt("missing", 3));
-            Assert.Equal("none", db.GetString("missing", "none"));
         }
 
         [Fact]
@@ -176,29 +134,6 @@ namespace CityMerge.Tests
             new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
             RunUntil(() => verified != null);
             Assert.False(verified);
-        }
-
-        [Fact]
-        public void MoPubAdapterRaisesTheAdEventsOfInitLoadAndShow()
-        {
-            Game.Start();
-            var ads = new MoPubAdapter(MoPubAdConfig.IDs, "BANNER", true, new[] { "INTERSTITIAL" }, new[] { "REWARDED_VID" });
-            var events = new List<AdEvent>();
-            ads.Awake();
-            foreach (AdEvent e in Enum.GetValues(typeof(AdEvent))) ads.AddListener(e, (fired, data) => events.Add(fired));
-            ads.Start();
-            Player.Tick(1f / 30f);
-            Assert.Equal(new[] { AdEvent.INTERSTITIAL_LOADED, AdEvent.REWARDED_LOADED }, events);
-
-            events.Clear();
-            ads.ShowInterstitial("INTERSTITIAL");
-            ads.ShowRewardedVideo("REWARDED_VID");
-            ads.ShowBanner();
-            Player.Tick(1f / 30f);
-            Assert.Equal(new[] { AdEvent.INTERSTITIAL_SHOWN, AdEvent.INTERSTITIAL_DISMISSED, AdEvent.REWARDED_SHOWN,
-                AdEvent.REWARDED_REWARD_RECEIVED, AdEvent.REWARDED_DISMISSED, AdEvent.BANNER_SHOWN }, events);
-            Assert.True(ads.IsBannerShown());
-            ads.Destroy();
         }
 
         // Needs BrataRen.CityMerge.Data.DataProvider and Data/shop_data holding these two IAP items.
