@@ -1,6 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.CityMerge;
+using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.FPS;
@@ -22,7 +24,8 @@ using UnityEngine;
 /// <summary>
 /// The start of the game scene. Awake boots the services and the data context; Start builds the
 /// three lands with their systems and saved boards and initializes the systems, once every object
-/// of the scene is awake. Each frame every system executes, and cleans up at the end of the frame.
+/// of the scene is awake. Each frame every system executes; the systems clean up when the scene ends. The
+/// player data is saved on pause and on quit when it changed.
 /// </summary>
 public class Main : MonoBehaviour
 {
@@ -51,7 +54,7 @@ public class Main : MonoBehaviour
             CityMergeServices.OnABSuccess, CityMergeServices.OnABFail);
     }
 
-    private void Start()
+    private IEnumerator Start()
     {
         GameDataContext gameDataContext = GameDataContext.Instance;
         DataProvider dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
@@ -61,6 +64,7 @@ public class Main : MonoBehaviour
         systems.Add(worldManager);
         systems.Add(fasterCratesController);
 
+        var cameraSizeController = new CameraSizeController();
         worlds = new World[3];
         for (int i = 0; i < worlds.Length; i++)
         {
@@ -71,9 +75,9 @@ public class Main : MonoBehaviour
             world.CreateSystems(worlds, fasterCratesController);
             systems.AddRange(world.Systems);
             dataProvider.PlayerLevelChangeHandler += world.OnActivateHandler;
+            world.GridController.CameraSizeController = cameraSizeController;
         }
 
-        var cameraSizeController = new CameraSizeController();
         new WorldChangeController(gameDataContext, cameraSizeController.MainCamera, cameraSizeController);
         systems.Add(cameraSizeController);
         StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
@@ -89,11 +93,16 @@ public class Main : MonoBehaviour
         {
             int level = dataProvider.GetRealPlayerLevel((WorldType) i);
             gameDataContext.SetCurrPlayerExperience(dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience((WorldType) i), (WorldType) i);
+            gameDataContext.SetCurrPlayerSoftCurrency(dataProvider.GetPlayerSoftCurrency((WorldType) i), (WorldType) i);
             foreach (World world in worlds)
             {
                 world.OnActivateHandler(level, level, (WorldType) i);
             }
         }
+        gameDataContext.UpdatePrestigeBadges(dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").NewWorldData[0].PrestigeState);
+        World.WorldChangeEventHandler += navigationController.OnWorldChanged;
+        navigationController.ShowWinterChestBonusButtons();
+        AudioController.Inst.PlayBackgroundMusic("backgroundMusic");
 
         foreach (ISystem system in systems)
         {
@@ -114,6 +123,8 @@ public class Main : MonoBehaviour
         DiamondPanelController.Instance.Ready(AchievementManager.Instance.GetRawCurrencyPerSecond(WorldType.First) * 60);
         // The starter-pack offer cycle starts once the tutorial is over.
         TutorialController.OnComplete += id => StartStarterPack(starterPackController, id);
+        // The offer's panel shows the lands' income, which the first frame computes.
+        yield return null;
         StartStarterPack(starterPackController, TutorialScriptLibrary.IsTutorialStepComplete("Shop") ? "Shop_completed" : "");
     }
 
@@ -203,7 +214,23 @@ public class Main : MonoBehaviour
         }
     }
 
-    private void LateUpdate()
+    private void OnApplicationPause(bool paused)
+    {
+        if (paused) SavePlayerData();
+    }
+
+    private void OnApplicationQuit()
+    {
+        SavePlayerData();
+    }
+
+    private static void SavePlayerData()
+    {
+        DataProvider dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+        if (dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").IsDirty) dataProvider.PersistPlayerData();
+    }
+
+    private void OnDestroy()
     {
         foreach (ISystem system in systems)
         {

@@ -128,6 +128,8 @@ namespace CityMerge.Tests
             Assert.Contains("Second: level 1, coins 6\n", shows[0]);
             Assert.Contains("First: level 1, coins 18\n", shows[1]);
             Assert.Contains("Second: level 1, coins 18\n", shows[1]);
+            Assert.Contains("gamedata player.curr_soft_currency.Third = 0\n", shows[0]);
+            Assert.Contains("gamedata player.curr_soft_currency.Second = 18\n", shows[1]);
             Assert.Contains("gamedata ui.popup.doublegoldproduction.time.text = 00:09:4", shows[1]);
         }
 
@@ -135,12 +137,13 @@ namespace CityMerge.Tests
         public void ExperienceRaisesTheLevelAndTheNewLevelUnlocksCells()
         {
             string show = Game.Play(Saved("{NewWorldData: [{Exp: 23}]}", "{}", Crate(2, 2, 1), Building(0, 1, 1, "residential_0", 0)),
-                "wait 2", "drag " + At(1, 1) + " " + At(0, 0), "show", "tap " + At(2, 2), "click closeButton", "drag " + At(1, 1) + " " + At(0, 0), "show");
+                "wait 2", "drag " + At(1, 1) + " " + At(0, 0), "show", "tap " + At(2, 2), "click closeButton", "drag " + At(1, 1) + " " + At(0, 0), "wait 1", "show");
             string[] shows = Shows(show);
             Assert.Contains("First: level 2,", shows[0]);
             Assert.Contains("  cell 1,1: building residential_0 Residential level 0", Board(shows[0], "First"));
             Assert.Contains("First: level 3,", shows[1]);
             Assert.Contains("gamedata player.curr_level = 3\n", shows[1]);
+            Assert.Contains("camera at 9.5,0 size 8\n", shows[1]);
             Assert.Contains("  cell 0,0: building residential_0 Residential level 0", Board(shows[1], "First"));
         }
 
@@ -150,6 +153,7 @@ namespace CityMerge.Tests
             string[] shows = Shows(Game.Play(Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0)),
                 "wait 2", "show", "click changeSunsetWorldButton", "wait 1", "show", "click changeMainWorldButton", "wait 1", "show"));
             Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 6\n", shows[0]);
+            Assert.Contains("music backgroundMusic\n", shows[0]);
             Assert.Contains("land Second, gems 0\ncamera at 37,0 size 8\n", shows[1]);
             Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 6\n", shows[2]);
             Assert.All(shows, show => Assert.Equal(new[] { "  cell 2,2: building residential_1 Residential level 1" }, Board(show, "First")));

@@ -28,7 +28,11 @@ namespace CityMerge.Tests
         public void PrestigeAtLevelTwentyRestartsTheLandsAndKeepsTheBonus()
         {
             string data = Saved("{NewWorldData: [{Exp: 100000, Currency: 500}, {Exp: 40}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 2, 2, "sunset_residential_1", 1));
-            string show = Game.Play(data, "wait 2", "click prestigeButton", "click DoItButton", "click Accept", "show");
+            string[] shows = Shows(Game.Play(data, "wait 2", "show", "click prestigeButton", "click DoItButton", "click Accept", "show"));
+            Assert.Contains("gamedata ui.button.world.prestige = True\n", shows[0]);
+            Assert.Contains("camera at 9.5,0 size 8\n", shows[0]);
+            string show = shows[1];
+            Assert.Contains("camera at 9.5,0 size 6\n", show);
             Assert.Contains("First: level 1, coins 0\nSecond: level 1, coins 0\nThird: level 1, coins 0\n", show);
             Assert.Contains("    prestige_accept_panel\n", show);
             Assert.Contains("gamedata ui.topbar.prestige.badgeId = 1\n", show);
@@ -36,6 +40,7 @@ namespace CityMerge.Tests
             JObject player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
             // Level 21: 5% and 6% for the levels over 15.
             Assert.All(player["NewWorldData"], land => Assert.Equal(1.11, (double)land["PrestigeBonus"], 6));
+            Assert.Contains("gamedata ui.topbar.prestige.badgeId = 1\n", Game.Play(data, "wait 2", "show"));
         }
     
         [Fact]
@@ -48,6 +53,15 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata ui.topbar.winter.badge.state.First = Bronze\n", show);
         }
     
+        [Fact]
+        public void AReadyWinterChestShowsItsBonusButtonFromTheStartAndEnteringWinterlandIsAFunnelSuccess()
+        {
+            string[] shows = Shows(Game.Play(Saved("{WinterChestData: {HasClaimed: [{Claim: [1, 1, 1]}]}}", "{}"),
+                "wait 2", "show", "click changeWinterWorldButton", "wait 1", "show"));
+            Assert.Contains("gamedata ui.winter_chest_bonus.active = True\n", shows[0]);
+            Assert.Contains("event event_funnel {\"event_name\":\"winterland\",\"step\":\"success\"}", shows[1]);
+        }
+
         private static double Coins(string show, string land)
         {
             string line = show.Split('\n').First(l => l.StartsWith(land + ": level"));

@@ -68,6 +68,7 @@ namespace CityMerge.Tests
             Assert.Contains("First: level 1, coins 3853", output);
             Assert.Contains("You had <color=#1560e8>50</color> diamonds.", output);
             Assert.Contains("land First, gems 0", output);
+            Assert.Equal(0, (int)ReadSave(data)["PlayerHardCurrency"]);
         }
 
         [Fact]
@@ -78,9 +79,12 @@ namespace CityMerge.Tests
             EditSave(data, (prefs, player) =>
             {
                 foreach (string step in new[] { "Welcome", "OpenSecondCrate", "Stepfff", "TapUICrate", "Shop" }) prefs[step] = 1;
+                ((JArray)player["NewWorldData"][0]["Buildings"]).Add(BoardTests.Building(0, 2, 2, "residential_1", 1));
             });
             string output = Game.Play(data, "wait 2", "show");
             Assert.Contains("    starter_pack_panel", output);
+            // An hour and a half of 0.6 coins a second.
+            Assert.Contains("gamedata ui.starterpack.coins.item.description = <color=#545E66FF>3.24K</color> COINS\n", output);
             Assert.Contains("gamedata ui.starterpack.button.active = True", output);
             Assert.Contains("gamedata ui.starterpack.remaining.time.text = 23:59:5", output);
             EditSave(data, (prefs, player) => player["StarterPackData"]["EndTime"] = DateTime.Now.AddSeconds(-1).Ticks);

@@ -4,6 +4,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using BrataRen.Framework.DataBinding.Core;
+using CityMerge.Host;
+using UnityEngine.StandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -170,6 +174,19 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata ui.popup.mysteryBox.purchaseTime = 01:59:5", shows[0]);
             Assert.Contains("panel mystery_panel", shows[1]);
             Assert.Contains("gamedata ui.popup.mystery_box.open.title = GIFT BOX", shows[1]);
+        }
+
+        [Fact]
+        public void TheGiftBoxTurnsFreeWhenItsTimeComes()
+        {
+            // In this process, as the box waits for the clock: its claim time is two seconds away.
+            DateTime claim = DateTime.UtcNow.AddSeconds(2);
+            Game.Start(BoardTests.Saved("{NewWorldData: [{MysteryBoxTime: " + claim.Ticks + "}]}", "{}"));
+            Player.Run(2);
+            Panels.Click("shopButton", 0);
+            while (DateTime.UtcNow < claim.AddSeconds(1.5)) Thread.Sleep(100);
+            Player.Run(0.1f);
+            Assert.Equal("FREE", ContextManager.Inst["gamedata"].GetValue("ui.popup.mysteryBox.purchaseTime"));
         }
 
         [Fact]

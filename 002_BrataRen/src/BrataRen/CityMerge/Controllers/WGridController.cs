@@ -24,6 +24,11 @@ namespace BrataRen.CityMerge.Controllers
 
         public List<Cell> Cells { get; private set; }
 
+        /// <summary>
+        /// The cameras, which frame the active land's open cells.
+        /// </summary>
+        public CameraSizeController CameraSizeController { get; set; }
+
         public WGridController(World world)
         {
             _world = world;
@@ -162,15 +167,23 @@ namespace BrataRen.CityMerge.Controllers
         }
 
         /// <summary>
-        /// Opens the cells the land's level allows, with the unlock effect.
+        /// Opens the cells the land's level allows, with the unlock effect; the cameras follow an opened
+        /// ring of the active land.
         /// </summary>
         public void TryUnlockCells()
         {
-            UnlockCells(true);
+            if (UnlockCells(true) && _world.Type == World.ActiveWorld)
+            {
+                CameraSizeController.UpdateSizeAndPosition();
+            }
         }
 
-        private void UnlockCells(bool triggerFX)
+        /// <summary>
+        /// True when a cell opened.
+        /// </summary>
+        private bool UnlockCells(bool triggerFX)
         {
+            bool opened = false;
             int ring = dataProvider.GetUnlockedRing(_world.Type);
             int centreX = (gameConfig.gridSize.x - 1) / 2;
             int centreY = (gameConfig.gridSize.y - 1) / 2;
@@ -180,8 +193,10 @@ namespace BrataRen.CityMerge.Controllers
                 {
                     cell.isUnlocked = true;
                     cell.view.GetComponent<GridCellController>().SetUnlocked(true, triggerFX);
+                    opened = true;
                 }
             }
+            return opened;
         }
 
         /// <summary>
@@ -199,11 +214,13 @@ namespace BrataRen.CityMerge.Controllers
         }
 
         /// <summary>
-        /// Opens the cells due at the land's level at once, without the unlock effect.
+        /// Opens the cells due at the land's level at once, without the unlock effect, and sets the
+        /// cameras on the active land's framing.
         /// </summary>
         public void UpdateSizeAndPositionInstant()
         {
             UnlockCells(false);
+            CameraSizeController.UpdateSizeAndPositionInstant();
         }
     }
 }

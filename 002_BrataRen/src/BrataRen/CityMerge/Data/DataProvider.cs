@@ -232,6 +232,7 @@ namespace BrataRen.CityMerge.Data
         public void AddSoftCurrency(double amount, WorldType world)
         {
             PlayerData.IncreasePlayerCurrency(amount, world);
+            GameDataContext.Instance.SetCurrPlayerSoftCurrency(PlayerData.GetPlayerCurrency(world), world);
         }
 
         public double GetPlayerSoftCurrency(WorldType world)
@@ -242,6 +243,7 @@ namespace BrataRen.CityMerge.Data
         public void SetPlayerSoftCurrency(double amount)
         {
             PlayerData.SetPlayerCurrency(amount, WorldType.First);
+            GameDataContext.Instance.SetCurrPlayerSoftCurrency(amount, WorldType.First);
         }
 
         public double GetPlayerHardCurrency()
