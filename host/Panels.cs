@@ -23,8 +23,8 @@ namespace CityMerge.Host
 
         /// <summary>
         /// Lays the pointer on the shown button of that name (the index-th of them, in screen
-        /// order), in the top open panel, else anywhere on the screen, and taps it; the event
-        /// system clicks it.
+        /// order: active and on the screen), in the top open panel, else anywhere on the screen,
+        /// and taps it; the event system clicks it.
         /// </summary>
         public static void Click(string name, int index)
         {
@@ -59,7 +59,19 @@ namespace CityMerge.Host
 
         private static Button Find(Component root, string name, int index)
         {
-            return root.GetComponentsInChildren<Button>().Where(b => b.name == name).ElementAtOrDefault(index);
+            return root.GetComponentsInChildren<Button>().Where(b => b.name == name && b.gameObject.activeInHierarchy && OnScreen(b.transform)).ElementAtOrDefault(index);
+        }
+
+        /// <summary>
+        /// Whether the point where the button is anchored (its anchors on each parent's rect, moved
+        /// by its anchored position) lies within the canvas: a button a tween slid away does not.
+        /// </summary>
+        private static bool OnScreen(Transform t)
+        {
+            Vector2 point = Vector2.zero;
+            for (; t is RectTransform r && t.parent is RectTransform p; t = p)
+                point += new Vector2(((r.anchorMin.x + r.anchorMax.x) / 2 - 0.5f) * p.rect.width, ((r.anchorMin.y + r.anchorMax.y) / 2 - 0.5f) * p.rect.height) + r.anchoredPosition;
+            return t.parent != null || !(t is RectTransform canvas) || canvas.rect.Contains(point);
         }
 
         /// <summary>

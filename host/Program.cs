@@ -129,11 +129,12 @@ namespace CityMerge.Host
         /// <summary>
         /// Presses the pointer at one world position, moves it to the other over a few frames and
         /// lets go there; a tap is a drag that does not move. An open panel takes the pointer where
-        /// it covers the screen.
+        /// it covers the screen. Before the game scene's camera is up (scene 0) it is ignored.
         /// </summary>
         private static void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 5;
+            if (Camera.main == null) return;
             Device.MousePosition = ToScreen(x1, y1);
             Pointer();
             Device.Press(KeyCode.Mouse0);

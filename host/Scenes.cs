@@ -72,6 +72,16 @@ namespace CityMerge.Host
             ("prestige_info_panel", typeof(UIView)), ("new_winter_chest_info_panel", typeof(UIView))
         };
 
+        /// <summary>The main screen's buttons by the "gamedata" key that shows them.</summary>
+        private static readonly (string button, string key)[] Shown =
+        {
+            ("changeMainWorldButton", GameDataContext.UI_WORLD_BUTTON_CHANGE), ("changeSunsetWorldButton", GameDataContext.UI_SUNSETLAND_WORLD_BUTTON_CHANGE),
+            ("changeWinterWorldButton", GameDataContext.UI_WINTER_WORLD_BUTTON_CHANGE), ("dropIncreaseButton", GameDataContext.UI_INGAME_SHOPBUTTON_ACTIVE),
+            ("removeAdsButton", GameDataContext.UI_INGAME_REMOVEADS_ACTIVE), ("prestigeButton", GameDataContext.PRESTIGE_BUTTON_ACTIVE),
+            ("winterChestBonusButton", GameDataContext.UI_WINTER_CHEST_BONUS_ACTIVE), ("StarterPackButton", GameDataContext.UI_STARTERPACK_BUTTON_ACTIVE),
+            ("sunsetCrateTimerRewardedButton", GameDataContext.SUNSET_CRATE_TIMER_REWARDED_BUTTON_ACTIVE)
+        };
+
         /// <summary>
         /// The canvas: the navigation controller with its event system and ad and purchase
         /// controllers, and the panels under it, hidden until pushed but the bottom panel.
@@ -95,6 +105,8 @@ namespace CityMerge.Host
             foreach (string tag in new[] { "ExperienceBarPivot", "XpIcon", "CurrencyIcon", "bonus", "winter_chest_bonus" })
                 new GameObject(tag, typeof(RectTransform)) { tag = tag }.transform.SetParent(canvas.transform, false);
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
+            var mystery = canvas.GetComponentInChildren<MysteryBoxPanelView>(true);
+            mystery.rewardedButton.transform.SetParent(mystery.rewardedContainer.transform, false);
             var currencyShop = canvas.GetComponentInChildren<CurrencyShopPanelView>(true);
             AddList<ShopItemController>(currencyShop, "currShop.items", currencyShop.shopItemRoot);
             var achievements = canvas.GetComponentInChildren<AchievementPanelView>(true);
@@ -115,9 +127,31 @@ namespace CityMerge.Host
             var winterEvent = new GameObject("winterEventButton", typeof(RectTransform));
             winterEvent.transform.SetParent(canvas.transform, false);
             winterEvent.AddComponent<Button>().onClick.AddListener(canvas.GetComponent<MergeCityNavigationController>().GoWinterLand);
+            // The two panels no code opens: each gets a scene button that pushes it, as the winter event's does.
+            foreach ((string button, string view) in new[] { ("dropIncreaseOfferButton", "drop_increase_shop_panel"), ("rateUsButton", "rate_us") })
+            {
+                var offer = new GameObject(button, typeof(RectTransform));
+                offer.transform.SetParent(canvas.transform, false);
+                offer.AddComponent<Button>().onClick.AddListener(() => canvas.GetComponent<MergeCityNavigationController>().PushView(view));
+            }
             for (int i = 0; i < canvas.transform.childCount; i++)
                 if (canvas.transform.GetChild(i).GetComponent<Button>() != null)
                     canvas.transform.GetChild(i).gameObject.AddComponent<ButtonTracker>().type = canvas.transform.GetChild(i).name;
+            // The land and bonus buttons sit at the screen's right edge, from where their tweens slide them in and out.
+            foreach (string name in new[] { "changeMainWorldButton", "changeSunsetWorldButton", "changeWinterWorldButton", "townSwitchBonusButton" })
+                ((RectTransform)canvas.transform.Find(name)).anchorMin = ((RectTransform)canvas.transform.Find(name)).anchorMax = new Vector2(1, 0.5f);
+            // The main screen's buttons that the "gamedata" context shows and hides: each is the first child of a
+            // holder that fills the canvas and carries an ActiveBinding on the key.
+            canvas.AddComponent<ContextComponent>().targetContextId = "gamedata";
+            foreach ((string name, string key) in Shown)
+            {
+                var holder = new GameObject(name + "Holder", typeof(RectTransform));
+                holder.transform.SetParent(canvas.transform, false);
+                ((RectTransform)holder.transform).anchorMin = Vector2.zero;
+                ((RectTransform)holder.transform).anchorMax = new Vector2(1, 1);
+                canvas.transform.Find(name).SetParent(holder.transform, false);
+                holder.AddComponent<ActiveBinding>().path = key;
+            }
             canvas.SetActive(true);
         }
 

@@ -40,6 +40,7 @@ public class Main : MonoBehaviour
         CityMergeServices.Initialize();
         Pools.sharedInstance.SetAllPools();
         ContextManager.Inst.RegisterContext(GameDataContext.Instance);
+        ContextManager.Inst.RefreshContextComponents();
         GameDataContext.Instance.ListenUpdateEvent();
         new ConfigABTestProvider(new ConfigABTestConfig
             {
@@ -75,6 +76,7 @@ public class Main : MonoBehaviour
 
         var cameraSizeController = new CameraSizeController();
         new WorldChangeController(gameDataContext, cameraSizeController.MainCamera, cameraSizeController);
+        World.WorldChangeEventHandler += navigationController.OnWorldChanged;
         systems.Add(cameraSizeController);
         StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
         systems.Add(starterPackController);

@@ -147,11 +147,11 @@ namespace CityMerge.Tests
         [Fact]
         public void EachLandKeepsItsOwnBoardAndCameraFraming()
         {
-            string[] shows = Shows(Game.Play(Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0)),
+            string[] shows = Shows(Game.Play(Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0)),
                 "wait 2", "show", "click changeSunsetWorldButton", "wait 1", "show", "click changeMainWorldButton", "wait 1", "show"));
-            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 6\n", shows[0]);
-            Assert.Contains("land Second, gems 0\ncamera at 37,0 size 8\n", shows[1]);
-            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 6\n", shows[2]);
+            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 8\n", shows[0]);
+            Assert.Contains("land Second, gems 0\ncamera at 37,0 size 6\n", shows[1]);
+            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 8\n", shows[2]);
             Assert.All(shows, show => Assert.Equal(new[] { "  cell 2,2: building residential_1 Residential level 1" }, Board(show, "First")));
             Assert.All(shows, show => Assert.Equal(new[] { "  cell 1,1: building sunset_residential_0 Residential level 0" }, Board(show, "Second")));
         }

@@ -4,8 +4,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using BrataRen.CityMerge;
 using Game.Scripts.Controllers;
+using Newtonsoft.Json.Linq;
 using CityMerge.Host;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -34,7 +36,7 @@ namespace CityMerge.Tests
 
         /// <summary>
         /// Runs the program as a person would: the start command with its save folder, the typed
-        /// commands, then quit; gives what it printed.
+        /// commands, then quit; gives what it printed (the engine log, its standard error, is kept in Log).
         /// </summary>
         public static string Play(string dataPath, params string[] commands)
         {
@@ -44,20 +46,36 @@ namespace CityMerge.Tests
             };
             using (Process program = Process.Start(start))
             {
-                program.ErrorDataReceived += (sender, e) => { };
+                var log = new StringBuilder();
+                program.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
                 program.BeginErrorReadLine();
                 foreach (string command in commands) program.StandardInput.WriteLine(command);
                 program.StandardInput.WriteLine("quit");
                 string output = program.StandardOutput.ReadToEnd();
                 program.WaitForExit();
+                Log = log.ToString();
                 Assert.Equal(0, program.ExitCode);
                 return output;
             }
         }
 
+        public static string Log { get; private set; }
+
         public static string NewDataPath()
         {
             return Path.Combine(Path.GetTempPath(), "citymerge-test-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>Sets the lands' experience in a save folder's player data (70: level 5, which opens the next land).</summary>
+        public static string WithExperience(string data, params int[] experience)
+        {
+            string file = Path.Combine(data, "playerprefs.json");
+            var prefs = JObject.Parse(File.ReadAllText(file));
+            var player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            for (int i = 0; i < experience.Length; i++) player["NewWorldData"][i]["Exp"] = experience[i];
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            File.WriteAllText(file, prefs.ToString());
+            return data;
         }
 
         public static GameObject Find(string name)

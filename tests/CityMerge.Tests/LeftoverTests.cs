@@ -42,9 +42,12 @@ namespace CityMerge.Tests
         [Fact]
         public void TheTownSwitchBonusPaysTwentySecondsOfHalfTheLandsIncome()
         {
-            string output = Game.Play(Save("FirstChangedWorld=1", "sunsetFirstEnter=1", "sunset_residential_0 0 1 1 1"),
-                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show");
+            string output = Game.Play(Game.WithExperience(Save("FirstChangedWorld=1", "sunsetFirstEnter=1", "sunset_residential_0 0 1 1 1"), 70),
+                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show", "click townSwitchBonusButton", "show");
             int[] coins = Coins(output, "Second");
+            // The paid button slid off the screen: a second press is refused.
+            Assert.Contains("? no button townSwitchBonusButton", output);
+            Assert.InRange(coins[2] - coins[1], 0, 1);
             Assert.Contains("gamedata ui.goldpersecond.Second = <color=#ffffff>.4</color>", output);
             // 0.4 a second halved, for 20 seconds; the land may earn its own 2 meanwhile.
             Assert.InRange(coins[1] - coins[0], 4, 6);
@@ -83,7 +86,7 @@ namespace CityMerge.Tests
         [Fact]
         public void AFailedPurchaseShowsTheInfoPopupUntilItsCloseButton()
         {
-            string[] shows = Game.Play(Save(), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton", "wait 1", "show", "click closeButton", "show")
+            string[] shows = Game.Play(Game.WithExperience(Save(), 70), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton", "wait 1", "show", "click closeButton", "show")
                 .Split("scene 1\n").Skip(1).ToArray();
             Assert.Contains("panel info_panel", shows[0]);
             Assert.DoesNotContain("panel info_panel", shows[1]);

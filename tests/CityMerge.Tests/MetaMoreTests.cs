@@ -41,10 +41,12 @@ namespace CityMerge.Tests
         [Fact]
         public void ClaimingAReadyWinterChestPaysItsSecondsOfIncome()
         {
-            string show = Game.Play(Saved("{}", "{}", Building(0, 2, 2, "residential_1", 1)),
-                "wait 2", "option Add1000ThirdWorldCurrency", "click winterChestBonusButton", "show");
+            // The ready chest's button shows on the next land change.
+            string show = Game.Play(Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1)), "wait 2", "option Add1000ThirdWorldCurrency",
+                "click winterChestBonusButton", "click changeSunsetWorldButton", "wait 1", "click changeMainWorldButton", "wait 1", "click winterChestBonusButton", "show");
+            Assert.Contains("? no button winterChestBonusButton", show);
             // The bronze chest: 600 seconds of 0.6 coins, over the 3 the building earned.
-            Assert.Contains("First: level 1, coins 363", show);
+            Assert.Contains("First: level 5, coins 363", show);
             Assert.Contains("gamedata ui.topbar.winter.badge.state.First = Bronze\n", show);
         }
     

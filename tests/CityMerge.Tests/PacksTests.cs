@@ -96,11 +96,12 @@ namespace CityMerge.Tests
             Assert.True(dataProvider.IsRemoveAds());
 
             // The purchase moved the offer on to its cool-down; a day later the last chance, a day after that
-            // the loop through the other packs (the button is shown here whatever its bound state).
+            // the loop through the other packs (the panel is opened here whatever the button's bound state).
             StarterPackController.Instance.NextState();
             StarterPackController.Instance.NextState();
             Assert.Equal(StarterPackState.LastChanceCooldown, data.StarterPackData.State);
-            Click("StarterPackButton");
+            UnityEngine.Object.FindObjectOfType<BrataRen.Framework.UI.UINavigationController>().PushView("starter_pack_panel");
+            Player.Run(0.5f);
             Assert.Equal("Speedy Gems Pack", ContextManager.Inst["gamedata"].GetValue("ui.starterpack.popup.title"));
             OpenIAB.TestPayNextPurchase();
             Click("buyButton");

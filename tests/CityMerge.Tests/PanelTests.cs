@@ -63,8 +63,11 @@ namespace CityMerge.Tests
         [Fact]
         public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
         {
-            string[] shows = Shows(Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "show",
-                "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show"));
+            string output = Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "click rewardedButton", "show",
+                "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show");
+            string[] shows = Shows(output);
+            // The respin button hides with its container while the box spins.
+            Assert.Contains("? no button rewardedButton", output.Split("scene 1\n")[0]);
             Assert.Contains("panel mystery_panel", shows[0]);
             Assert.Contains("ui.popup.mystery_box.name = Spinning...", shows[0]);
             Assert.Contains("mystery box mystery_box being opened", shows[0]);
@@ -108,13 +111,13 @@ namespace CityMerge.Tests
         [Fact]
         public void SideButtonsSwitchTheLandWithItsTransitionCameraAndMusic()
         {
-            string[] shows = Shows(Game.Play(Save(0, "", "crate_sunset 0 2 2 1"), "wait 2", "click changeSunsetWorldButton", "show", "wait 1", "tap 37 0", "show",
+            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, "", "crate_sunset 0 2 2 1"), 70, 70), "wait 2", "click changeSunsetWorldButton", "show", "wait 1", "tap 37 0", "show",
                 "click changeWinterWorldButton", "wait 1", "show"));
             Assert.Contains("land Second", shows[0]);
             Assert.Contains("panel transitions_panel", shows[0]);
             Assert.Contains("gamedata ui.area.transitions = sunsetland", shows[0]);
             Assert.Contains("music MusicSunsetLand", shows[0]);
-            Assert.Contains("camera 37 0 size 6", shows[1]);
+            Assert.Contains("camera 37 0 size 8", shows[1]);
             Assert.DoesNotContain("panel transitions_panel", shows[1]);
             Assert.Contains("cell 2,2: building sunset_residential_0", shows[1]);
             Assert.Contains("land Third", shows[2]);
@@ -126,7 +129,7 @@ namespace CityMerge.Tests
         [Fact]
         public void AnInterstitialOnALandChangeOffersTheTownSwitchBonus()
         {
-            string[] shows = Shows(Game.Play(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1"),
+            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1"), 70),
                 "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show"));
             Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
             Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
@@ -152,7 +155,7 @@ namespace CityMerge.Tests
         [Fact]
         public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
         {
-            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, ""), 70), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
                 "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
             Assert.Contains("panel double_gold_production_panel", shows[0]);
             Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);
@@ -175,7 +178,7 @@ namespace CityMerge.Tests
         [Fact]
         public void SoundAndMusicSwitchedOffStayOffInTheNextRun()
         {
-            string data = Save(0, "");
+            string data = Game.WithExperience(Save(0, ""), 70);
             string[] shows = Shows(Game.Play(data, "wait 2", "click settingsButton", "click SoundToggler", "click MusicToggler", "show"));
             Assert.Contains("panel settings_panel", shows[0]);
             Assert.Contains("gamedata ui.settings.soundtext = SOUND 0FF", shows[0]);
@@ -187,9 +190,34 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void ALevelOnePlayerFindsTheLockedLandPrestigeAndAnUnreadyChestBonusHidden()
+        {
+            string output = Game.Play(Save(0, ""), "wait 2", "click changeSunsetWorldButton", "click prestigeButton", "click winterChestBonusButton", "show");
+            Assert.Contains("? no button changeSunsetWorldButton\n? no button prestigeButton\n? no button winterChestBonusButton\n", output);
+            Assert.Contains("land First", output);
+            Assert.DoesNotContain("panel ", output);
+        }
+
+        [Fact]
+        public void TheRateUsButtonOpensThePanelWhoseLikeOpensTheStorePage()
+        {
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click rateUsButton", "show", "click likeButton", "show"));
+            Assert.Contains("panel rate_us", shows[0]);
+            Assert.Contains("event ui {\"type\":\"rate_us\",\"state\":\"main\"}", shows[0]);
+            Assert.DoesNotContain("panel rate_us", shows[1]);
+            Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=", Game.Log);
+            foreach (string button in new[] { "unlikeButton", "closeButton" })
+            {
+                shows = Shows(Game.Play(Save(0, ""), "wait 2", "click rateUsButton", "click " + button, "show"));
+                Assert.DoesNotContain("panel rate_us", shows[0]);
+                Assert.DoesNotContain("OpenURL", Game.Log);
+            }
+        }
+
+        [Fact]
         public void TheWarningPopupAsksBeforeARecreateAndCancelClosesIt()
         {
-            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click prestigeButton", "click DoItButton", "show", "click Cancel", "show"));
+            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, ""), 1570), "wait 2", "click prestigeButton", "click DoItButton", "show", "click Cancel", "show"));
             Assert.Contains("panel warning_panel", shows[0]);
             Assert.Contains("gamedata ui.popup.warning.title = YOU SURE!", shows[0]);
             Assert.DoesNotContain("panel warning_panel", shows[1]);

@@ -29,5 +29,11 @@ namespace CityMerge.Tests
             Player.Run(1.1f);
             Assert.Single((JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "version.log")))["appVersions"]);
         }
+
+        [Fact]
+        public void ATapOrDragWhileTheLoaderIsUpIsIgnored()
+        {
+            Assert.Contains("scene 1", Game.Play(Game.NewDataPath(), "tap 9.5 0", "drag 7.5 -2 9.5 0", "wait 2", "show"));
+        }
     }
 }

@@ -7,6 +7,7 @@ using System.Threading;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Trackers;
+using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
 using Newtonsoft.Json.Linq;
 using OnePF;
@@ -44,12 +45,13 @@ namespace CityMerge.Tests
         [Fact]
         public void CurrencyShopListsTheStoreCatalogueAndAnUnpaidPurchaseIsRefused()
         {
-            string output = Game.Play(Game.NewDataPath(), "wait 2", "click dropIncreaseButton", "show", "click buyButton",
-                "click closeButton", "click removeAdsButton", "click buyRemoveAdsButton", "show");
+            // The store's button shows from level 5, the remove-ads button below it once the shop tutorial is done.
+            string output = Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}"), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton 1", "show")
+                + Game.Play(Saved("{\"Shop\":1}"), "wait 2", "click removeAdsButton", "click buyRemoveAdsButton", "show");
             Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1,", output);
-            Assert.Contains("gamedata store.currency_item.0.id = mergegems_permanent_crate_tier2", output);
+            Assert.Contains("gamedata store.currency_item.1.id = mergegems_permanent_crate_tier2", output);
             // The price the store gives, not the one in the shop data.
-            Assert.Contains("gamedata store.currency_item.0.priceText = $1.99", output);
+            Assert.Contains("gamedata store.currency_item.1.priceText = $1.99", output);
             Assert.Contains("event store_funnel {\"type\":\"fail\",\"item\":\"mergegems_permanent_crate_tier2\",\"screen\":null}", output);
             Assert.Contains("gamedata ui.popup.info.title = Purchase Failed!", output);
             Assert.DoesNotContain("SUCCESS", output);
@@ -57,9 +59,22 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void TheDropIncreaseOfferShowsItsStorePriceAndAnUnpaidPurchaseGrantsNothing()
+        {
+            string data = BoardTests.Saved("{}", "{}");
+            string output = Game.Play(data, "wait 2", "click dropIncreaseOfferButton", "wait 3", "show", "click purchaseButton", "wait 2", "show");
+            Assert.Contains("panel drop_increase_shop_panel", output);
+            Assert.Contains("gamedata ui.popup.shop.dropincrease.cost = $2.99", output);
+            Assert.Contains("event dropboost_funnel {\"type\":\"fail\",\"item\":\"mergegems_permanent_crate_2x\"", output);
+            Assert.Contains("gamedata ui.popup.info.title = ERROR", output);
+            var player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
+            Assert.False((bool)player["PurchasedDropIncreaseBooster"]);
+        }
+
+        [Fact]
         public void RestoreFindsNothingOnTheUnpaidStore()
         {
-            string data = Game.NewDataPath();
+            string data = BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}");
             Game.Play(data, "wait 2", "click dropIncreaseButton", "wait 1");
             var prefs = JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
             var player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
@@ -95,7 +110,7 @@ namespace CityMerge.Tests
         [Fact]
         public void TrackersSendTheirEventsAtTheirMoments()
         {
-            string output = Game.Play(Game.NewDataPath(), "wait 2", "click dropIncreaseButton", "wait 3", "pause", "resume", "wait 2", "show");
+            string output = Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}"), "wait 2", "click dropIncreaseButton", "wait 3", "pause", "resume", "wait 2", "show");
             string[] events = output.Split('\n').Where(l => l.StartsWith("event ")).Select(l => l.Trim().Split(' ')[1]).ToArray();
             Assert.Equal(new[] { "start", "store_funnel", "ui", "endgame", "start" }, events);
             Assert.Contains("event ui {\"type\":\"dropIncreaseButton\",\"step\":null}", output);
@@ -113,7 +128,7 @@ namespace CityMerge.Tests
         public void PaidPurchasesAreGrantedAndTheRefusedReceiptMarksACheater()
         {
             ServerSettings.StartIfAsked();
-            Game.Start();
+            Game.Start(Saved("{\"Shop\":1}"));
             Player.Run(2);
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
 
@@ -124,9 +139,12 @@ namespace CityMerge.Tests
             Assert.False(AdsController.instance.CanShowInterstitial());
 
             Click("closeButton");
+            // Level 5 shows the store's button.
+            dataProvider.GainExperience(70, WorldType.First);
+            Player.Run(0.5f);
             Click("dropIncreaseButton");
             OpenIAB.TestPayNextPurchase();
-            Click("buyButton");
+            CityMerge.Host.Panels.Click("buyButton", 1);
             Assert.Equal(BetterCrateType.TierTwo, dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").BetterCrateType);
             Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "store_funnel" && (string)e.Value["type"] == "success");
 

@@ -35,6 +35,7 @@ namespace Game.Scripts.Controllers.UI.Panels
             this._prestigePanelView.BindOnCloseButton(this.OnClose);
             this._prestigePanelView.BindOnDoItButton(this.ShowWarningPopup);
             dataProvider.PlayerLevelChangeHandler += this.OnLevelChanged;
+            this.OnLevelChanged(0, 0, WorldType.First);
         }
 
         private PlayerData PlayerData => this._dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
