@@ -43,6 +43,7 @@ public class Main : MonoBehaviour
         CityMergeServices.Initialize();
         Pools.sharedInstance.SetAllPools();
         ContextManager.Inst.RegisterContext(GameDataContext.Instance);
+        ContextManager.Inst.RefreshContextComponents();
         GameDataContext.Instance.ListenUpdateEvent();
         new ConfigABTestProvider(new ConfigABTestConfig
             {
