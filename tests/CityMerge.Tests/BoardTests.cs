@@ -84,6 +84,27 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata maxCrates = True", shows[2]);
         }
 
+        private const string MysteryBought = "{PurchasedMoreMysteryBooster: true, PurchasedMoreMysteryBooster75: true, NewWorldData: [{Exp: 100}, {Exp: 100}]}";
+
+        [Fact]
+        public void TheBoughtMysteryBoosterDropsMysteryBoxesAtItsChance()
+        {
+            string show = Game.Play(Saved(MysteryBought, "{}"), "wait 80", "show");
+            // Fifteen crates over the three lands, each a mystery box at 75%.
+            Assert.InRange(show.Split('\n').Count(l => l.Contains(": mystery box mystery_box_75")), 8, 15);
+        }
+
+        [Fact]
+        public void ASeedRepeatsTheCratesAndMysteryBoxesThatDrop()
+        {
+            Func<string[]> boards = () =>
+            {
+                string show = Game.Play(Saved(MysteryBought, "{}"), "seed 1", "wait 80", "show");
+                return new[] { "First", "Second", "Third" }.SelectMany(land => Board(show, land)).ToArray();
+            };
+            Assert.Equal(boards(), boards());
+        }
+
         [Fact]
         public void TappingACrateOpensItsBuildingWithExperienceAndADiscovery()
         {
@@ -107,16 +128,19 @@ namespace CityMerge.Tests
             Assert.Equal(new[] { "  cell 2,2: building residential_1 Residential level 1", "  cell 3,3: building residential_1 Residential level 1" }, Board(shows[2], "First"));
             Assert.Contains("gamedata player.curr_exp.text = 4/10\n", shows[2]);
             Assert.Contains("event merge {\"item_fid\":\"Residential\",\"item\":\"residential_1\",\"item_level\":\"1\"}", shows[2]);
+            Assert.Contains("gamedata ui.popup.unlock.title = Hut\n", shows[2]);
+            Assert.Contains("    new_building_panel\n", shows[2]);
         }
 
         [Fact]
         public void AConfiguredMergeDropsASpecialCrate()
         {
-            string show = Game.Play(Saved("{}", "{}", Building(0, 1, 1, "residential_5", 5), Building(0, 2, 2, "residential_5", 5)),
-                "wait 2", "drag " + At(1, 1) + " " + At(2, 2), "show");
-            string[] board = Board(show, "First");
+            Func<string, string[]> merge = option => Board(Game.Play(Saved("{}", "{}", Building(0, 1, 1, "residential_5", 5), Building(0, 2, 2, "residential_5", 5)),
+                "wait 2", option, "drag " + At(1, 1) + " " + At(2, 2), "show"), "First");
+            string[] board = merge("option ToggleSpecialBuildings true");
             Assert.Contains("  cell 2,2: building residential_6 Residential level 6", board);
             Assert.Matches("cell \\d,\\d: crate crate_residential of Residential level 1", Assert.Single(board, l => l.Contains("crate")));
+            Assert.DoesNotContain(merge("option ToggleSpecialBuildings false"), l => l.Contains("crate"));
         }
 
         [Fact]
@@ -159,7 +183,7 @@ namespace CityMerge.Tests
         [Fact]
         public void ResumingAfterMoreThanTwoMinutesPaysTheOfflineEarningsAndDropsTheCrates()
         {
-            string data = Saved("{}", "{}", Building(0, 2, 2, "residential_1", 1));
+            string data = Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(0, 2, 2, "residential_1", 1));
             string soon = Game.Play(data, "wait 2", "pause", "resume", "show", "pause");
             Assert.DoesNotContain("ui.popup.accumulated", soon);
             Assert.Single(Board(soon, "First"));
@@ -169,10 +193,12 @@ namespace CityMerge.Tests
             JObject prefs = JObject.Parse(File.ReadAllText(prefsFile));
             prefs["quit_time"] = DateTime.Now.AddMinutes(-10).ToBinary().ToString();
             File.WriteAllText(prefsFile, prefs.ToString());
-            string show = Game.Play(data, "wait 2", "resume", "show");
-            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 36\n", show);
-            Assert.Contains("\n    accumulated_currency_panel\n", show);
-            Assert.Equal(5, Board(show, "First").Count(l => !l.Contains("building")));
+            string[] shows = Shows(Game.Play(data, "wait 2", "resume", "show", "wait 1", "show"));
+            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 36\n", shows[0]);
+            Assert.Contains("\n    accumulated_currency_panel\n", shows[0]);
+            Assert.Equal(5, Board(shows[0], "First").Count(l => !l.Contains("building")));
+            // Sunsetland's crates drop a second later.
+            Assert.Equal(5, Board(shows[1], "Second").Length);
         }
 
         [Fact]

@@ -25,6 +25,15 @@ namespace CityMerge.Tests
         }
     
         [Fact]
+        public void MergingIntoTheMetropolisDoesItsAchievement()
+        {
+            string show = Game.Play(Saved("{}", "{}", Building(0, 1, 1, "residential_38", 38), Building(0, 2, 2, "residential_38", 38)),
+                "wait 2", "drag " + At(1, 1) + " " + At(2, 2), "click achievementsButton", "show");
+            Assert.Contains("gamedata achievements_item.4.Name = Metropolis\n", show);
+            Assert.Contains("gamedata achievements_item.4.progress = 1/1\n", show);
+        }
+
+        [Fact]
         public void PrestigeAtLevelTwentyRestartsTheLandsAndKeepsTheBonus()
         {
             string data = Saved("{NewWorldData: [{Exp: 100000, Currency: 500}, {Exp: 40}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 2, 2, "sunset_residential_1", 1));
@@ -73,12 +82,16 @@ namespace CityMerge.Tests
             frozen["FreezeCooldown"] = DateTime.Now.AddMinutes(-10).Ticks;
             frozen["FreezeBegin"] = DateTime.Now.AddMinutes(-8).Ticks;
             frozen["FreezeEnd"] = DateTime.Now.AddMinutes(-5).Ticks;
-            string[] shows = Shows(Game.Play(Saved("{}", "{}", frozen, Building(2, 2, 3, "winter_residential_1", 1), Building(2, 1, 1, "winter_residential_1", 1)),
-                "wait 2", "show", "wait 10", "show", "drag 62.5 -2 64.5 0", "show", "wait 10", "show"));
+            string data = Saved("{}", "{}", frozen, Building(2, 2, 3, "winter_residential_1", 1), Building(2, 1, 1, "winter_residential_1", 1));
+            string[] shows = Shows(Game.Play(data, "wait 2", "show", "wait 10", "show"));
             // Three level 1 houses earn 9 each every 5 seconds, the frozen one half.
             Assert.Equal(45, Coins(shows[1], "Third") - Coins(shows[0], "Third"));
+            // The freeze has ended, so one of the other lowest houses cools down.
+            JObject player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
+            Assert.Single(player["NewWorldData"][2]["Buildings"], b => (long)b["FreezeCooldown"] > 0 && (int)b["GridPosition"]["y"] != 2);
+            shows = Shows(Game.Play(data, "wait 2", "drag 62.5 -2 64.5 0", "show", "wait 10", "show"));
             // The merged level 2 house earns 27 and the other 9.
-            Assert.Equal(72, Coins(shows[3], "Third") - Coins(shows[2], "Third"));
+            Assert.Equal(72, Coins(shows[1], "Third") - Coins(shows[0], "Third"));
         }
     
         [Fact]
@@ -111,9 +124,9 @@ namespace CityMerge.Tests
         [Fact]
         public void TheWinterEventShowsItsStartPopupThenEntersWinterlandOnceTheConnectionAnswers()
         {
-            // The start popup shows once; after it, the stand-in server answers the connectivity
+            // The start popup shows once, as the default save has not seen it; after it, the stand-in server answers the connectivity
             // check and the player enters Winterland, where the event button shows the chest popup.
-            string[] shows = Shows(Game.Play(Saved("{WinterEventData: {HasSeenStartPopup: false}}", "{}"), "wait 2", "click winterEventButton", "show",
+            string[] shows = Shows(Game.Play(Saved("{}", "{}"), "wait 2", "click winterEventButton", "show",
                 "tap 9.5 5.5", "click winterEventButton", "wait 2", "show", "click winterEventButton", "show"));
             Assert.Contains("    event_panel\n", shows[0]);
             Assert.Contains("gamedata ui.eventpopup.state = go\n", shows[0]);

@@ -152,7 +152,7 @@ namespace CityMerge.Tests
         [Fact]
         public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
         {
-            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 30", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
                 "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
             Assert.Contains("panel double_gold_production_panel", shows[0]);
             Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);

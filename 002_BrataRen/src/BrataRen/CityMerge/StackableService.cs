@@ -77,10 +77,10 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
                     // The value can fall slightly below zero; the > 0 test on the next tick then
                     // treats it as used up.
                     RemainingTime[(int)worldType] -= timeElapsed;
-                    timeElapsed = 0;
                 }
                 else
                     EnableGoldProduction[(int)worldType] = false;
+                timeElapsed = 0;
 
                 // Fires the update for both worlds, so with two loops running, listeners hear each
                 // world about twice per tick.

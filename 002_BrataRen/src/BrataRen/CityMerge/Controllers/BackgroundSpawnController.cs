@@ -585,7 +585,7 @@ namespace BrataRen.CityMerge.Controllers
                 // reached, and failed spawns are not counted, so the result may be below total.
                 for (int i = 0; i < total; i++)
                 {
-                    if (dataProvider.GetSingleData<int>("crate_count") < gameConfig.maxCrates && crateSpawnController.SpawnWeightedCrate())
+                    if (_world.GetCrateCount(_world.Type) < gameConfig.maxCrates && crateSpawnController.SpawnWeightedCrate())
                         count++;
                 }
                 return count;

@@ -97,6 +97,11 @@ namespace BrataRen.CityMerge.Controllers
             GameObject fx = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("mergeFX");
             fx.transform.position = collided.view.view.transform.position;
             _world.WorldManager.PersistMapChanges();
+            if (dataProvider.AddUnlockedBuilding(next.id, _world.Type))
+            {
+                GameDataContext.Instance.SetDiscroveredBuilding(BuildingImageFactory.Instance.GetBuildingImage(next.level, next.worldType), next.displayName);
+                _world.NavigationController.PushView("new_building_panel", false);
+            }
             MergeTracker.Track(next.buildingType, next.id, next.level);
 
             if (BuildingMergeEvent != null)
@@ -108,7 +113,10 @@ namespace BrataRen.CityMerge.Controllers
                 OnTutorialMerge();
             }
             _world.WorldManager.DestroyEntity(dragged);
-            specialBuildingController.TrySpawn(mergeId);
+            if (dataProvider.GetCanSpawnSpecialBuilding())
+            {
+                specialBuildingController.TrySpawn(mergeId);
+            }
         }
 
         /// <summary>

@@ -56,7 +56,6 @@ namespace BrataRen.CityMerge.Data
         public UI.MergeCityNavigationController NavigationController { get; set; }
 
         private readonly Dictionary<string, object> cache = new Dictionary<string, object>();
-        private readonly System.Random random = new System.Random();
         private IDataStore dataStore;
 
         public void Awake()
@@ -425,11 +424,12 @@ namespace BrataRen.CityMerge.Data
         }
 
         /// <summary>
-        /// True with the box's spawn chance, in percent.
+        /// True with the spawn chance, in percent, of the box that was bought, else of the given one.
         /// </summary>
         public bool RollForMysteryBox(string id, WorldType world)
         {
-            return random.NextDouble() * 100 < GetMysteryBoxDataOfType(id).spawnChance;
+            string bought = HasPurchasedMoreMystery75() ? MYSTERY_BOX_SPAWN_ID75 : HasPurchasedMoreMystery() ? MYSTERY_BOX_SPAWN_ID2 : id;
+            return UnityEngine.Random.Range(0f, 100f) < GetMysteryBoxDataOfType(bought).spawnChance;
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace BrataRen.CityMerge.Data
             {
                 ids.Remove(previousId);
             }
-            return ids[random.Next(ids.Count)];
+            return ids[UnityEngine.Random.Range(0, ids.Count)];
         }
 
         private static string LandBuildingId(string id, WorldType world)
