@@ -89,7 +89,7 @@ namespace CityMerge.Tests
         [Fact]
         public void TheBoughtMysteryBoosterDropsMysteryBoxesAtItsChance()
         {
-            string show = Game.Play(Saved(MysteryBought, "{}"), "wait 80", "show");
+            string show = Game.Play(Saved(MysteryBought, "{}"), "seed 1", "wait 80", "show");
             // Fifteen crates over the three lands, each a mystery box at 75%.
             Assert.InRange(show.Split('\n').Count(l => l.Contains(": mystery box mystery_box_75")), 8, 15);
         }
