@@ -159,7 +159,7 @@ namespace CityMerge.Tests
         [Fact]
         public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
         {
-            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, ""), 70), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, ""), 70), "wait 30", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
                 "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
             Assert.Contains("panel double_gold_production_panel", shows[0]);
             Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);
