@@ -1,6 +1,7 @@
 // Stand-in for the Google Mobile Ads (AdMob) SDK: once the SDK is initialized, every ad asked for
 // loads, and a shown ad runs to its end (it opens, a rewarded video pays its reward, then it
-// closes); before that a load fails. As in the SDK, the callbacks come later, on the frame loop:
+// closes); before that a load fails. Only a test's own call may leave the next rewarded video
+// load unanswered. As in the SDK, the callbacks come later, on the frame loop:
 // one step a frame, from a hidden object's Update. What the screen shows is kept in MobileAds: the
 // interstitials shown so far and whether a banner is on screen.
 using System;
@@ -118,7 +119,7 @@ namespace GoogleMobileAds.Api
     public class RewardBasedVideoAd
     {
         public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
-        private bool loaded;
+        private bool loaded, leaveNextLoadUnanswered;
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -126,7 +127,14 @@ namespace GoogleMobileAds.Api
 
         private RewardBasedVideoAd() { }
 
-        public void LoadAd(AdRequest request, string adUnitId) { AdCallbacks.Load(this, ok => loaded = ok, () => OnAdLoaded, () => OnAdFailedToLoad); }
+        /// <summary>Only for a test's own call (the game and the host never call it): the next load gets no answer.</summary>
+        public void TestLeaveNextLoadUnanswered() { leaveNextLoadUnanswered = true; }
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            if (leaveNextLoadUnanswered) leaveNextLoadUnanswered = false;
+            else AdCallbacks.Load(this, ok => loaded = ok, () => OnAdLoaded, () => OnAdFailedToLoad);
+        }
 
         public bool IsLoaded() { return loaded; }
 

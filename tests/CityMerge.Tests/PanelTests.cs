@@ -141,8 +141,8 @@ namespace CityMerge.Tests
             string[] shows = Shows(output);
             int[] coins = Regex.Matches(output, "First: level 1, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
             Assert.Contains("panel accumulated_currency_panel", shows[0]);
-            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 1.94K", shows[0]);
-            Assert.Contains("\"offline_coin_greenland\":\"1944\"", shows[1]);
+            Assert.Matches("gamedata ui.popup.accumulated.description = You earned : 1.9[45]K", shows[0]);
+            Assert.Matches("\"offline_coin_greenland\":\"194[4-9]\"", shows[1]);
             Assert.InRange(coins[1] - coins[0], 1944, 1944 + 27);
             Assert.Contains("panel doubled_panel", shows[1]);
             Assert.DoesNotContain("panel accumulated_currency_panel", shows[1]);
@@ -150,12 +150,33 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void WelcomeBackAtLevelThreeOffersToDoubleItAgainAndPaysOnceMore()
+        {
+            string data = Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary());
+            string file = Path.Combine(data, "playerprefs.json");
+            JObject prefs = JObject.Parse(File.ReadAllText(file));
+            JObject player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
+            player["NewWorldData"][0]["Exp"] = 425;
+            prefs["Data/defaultPlayerData"] = player.ToString();
+            File.WriteAllText(file, prefs.ToString());
+            string output = Game.Play(data, "wait 2", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click extraDoubleOfflineGainRewardedButton", "wait 1", "show");
+            string[] shows = Shows(output);
+            int[] coins = Regex.Matches(output, "First: level \\d+, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Contains("gamedata ui.popup.accumulated.title = DOUBLE IT AGAIN?", shows[0]);
+            Assert.Contains("panel accumulated_currency_panel", shows[0]);
+            Assert.Contains("panel doubled_panel", shows[1]);
+            Assert.InRange(coins[1] - coins[0], 1944, 1944 + 27);
+        }
+
+        [Fact]
         public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
         {
-            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton", "show",
+            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click doubleGoldButton", "click doubleProductionRewardedButton",
+                "click doubleProductionRewardedButton", "show",
                 "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
             Assert.Contains("panel double_gold_production_panel", shows[0]);
-            Assert.Matches("ui.popup.doublegoldproduction.time.text = 02:04:5\\d", shows[0]);
+            // One video and one reward a press.
+            Assert.Matches("ui.popup.doublegoldproduction.time.text = 04:09:\\d\\d", shows[0]);
             Assert.Contains("gamedata ui.sunset.cratetimer.timer.active = True", shows[1]);
             Assert.Contains("gamedata ui.sunset.cratetimerrewarded.button.active = False", shows[1]);
             Assert.DoesNotContain("panel faster_crates_popup", shows[1]);

@@ -103,6 +103,20 @@ namespace CityMerge.Tests
             Assert.Matches("\"type\":\"leave\",\"duration\":\"[45]\\.", output);
         }
 
+        [Fact]
+        public void ARewardedVideoThatDoesNotLoadInFiveSecondsShowsTheErrorPanel()
+        {
+            Game.Start();
+            Player.Run(2);
+            Click("doubleGoldButton");
+            GoogleMobileAds.Api.RewardBasedVideoAd.Instance.TestLeaveNextLoadUnanswered();
+            Click("doubleProductionRewardedButton");
+            Player.Run(4);
+            Assert.False(Game.Find("error_panel").activeSelf);
+            Player.Run(1);
+            Assert.True(Game.Find("error_panel").activeSelf);
+        }
+
         /// <summary>Presses the shown button as the program's `click` does: the top open panel's first.</summary>
         private static void Click(string name)
         {

@@ -83,14 +83,13 @@ namespace BrataRen.CityMerge.UI
             Debug.Log("pressed rewarded button from doubleOfflineGainRewardedButton");
             if (AdsController.instance.rewardBasedVideo.IsLoaded() )
             {
-                // Both rewarded buttons grant the extra doubling.
-                AdsController.instance.ShowRewardVideo(OnGiveRewardExtraDoubleOffline);
+                AdsController.instance.ShowRewardVideo(OnGiveRewardDoubleOffline);
             }
             else
             {
                 _gameDataContext.SetRewardedButtonState("loadingVideo");
-                // After 5 seconds of loading, the loaded handler is removed whether or not loading
-                // succeeded.
+                // After 5 seconds, the error panel shows if no video has loaded, and the loaded
+                // handler is removed.
                 LeanTween.delayedCall(5f, ChangeRewardedState);
                 // These subscriptions add up if the button is pressed repeatedly; close and the
                 // load callbacks remove them again.
@@ -120,11 +119,14 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             // The failure handler is removed so a later failure cannot show an error after this
             // success.
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
-            AdsController.instance.ShowRewardVideo(OnGiveRewardExtraDoubleOffline);
+            // The popup's offer: the plain doubling, or the extra one once it asks "DOUBLE IT AGAIN?".
+            AdsController.instance.ShowRewardVideo(_gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_OFFLINE_GAIN_REWARDED_BUTTON_STATE) == "extraDoubleOffline"
+                ? (Action)OnGiveRewardExtraDoubleOffline : OnGiveRewardDoubleOffline);
         }
         
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -140,7 +142,7 @@ namespace BrataRen.CityMerge.UI
         
         private void ChangeRewardedState()
         {
-            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+            if (_gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_OFFLINE_GAIN_BUTTON_STATE) == "loadingVideo")
                 ErrorPanelController.Show(navigationController, _gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             _gameDataContext.SetRewardedButtonState("watchRewarded");

@@ -57,6 +57,7 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
             AdsController.instance.ShowRewardVideo(OnGiveReward);
@@ -74,7 +75,7 @@ namespace BrataRen.CityMerge.UI
  
         private void ChangeRewardedState()
         {
-            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+            if (_gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_GOLD_PRODUCTION_BUTTON_STATE) == "loadingVideo")
                 ErrorPanelController.Show(navigationController, _gameDataContext);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
             _gameDataContext.SetRewardedButtonState("watchRewarded");

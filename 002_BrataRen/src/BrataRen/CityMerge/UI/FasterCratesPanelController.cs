@@ -62,6 +62,7 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
             AdsController.instance.ShowRewardVideo(OnGiveReward);
@@ -79,12 +80,12 @@ namespace BrataRen.CityMerge.UI
 
         private void ChangeRewardedState()
         {
-            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+            if (_gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_FASTERCRATES_BUTTON_STATE) == "loadingVideo")
             {
                 ErrorPanelController.Show(navigationController, _gameDataContext);
-                AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
-                _gameDataContext.SetRewardedButtonState("watchRewarded");
             }
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
         }
 
         public void OnViewAppear()

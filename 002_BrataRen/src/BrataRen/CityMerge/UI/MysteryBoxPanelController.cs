@@ -115,6 +115,7 @@ namespace BrataRen.CityMerge.UI
         }
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             gameDataContext.SetRewardedButtonState("watchRewarded");
             AdsController.instance.ShowRewardVideo(OnGiveReward);
@@ -132,7 +133,7 @@ namespace BrataRen.CityMerge.UI
         }
         private void ChangeRewardedState()
         {
-            if (CityMergeServices.GetAdManager().HasLoadVideoEventHandler())
+            if (gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_MYSTERYBOX_RESPIN_BUTTON_STATE) == "loadingVideo")
                 ErrorPanelController.Show(this.navigationController, this.gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             gameDataContext.SetRewardedButtonState("watchRewarded");

@@ -143,6 +143,7 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             gameDataContext.SetRewardedButtonState("watchRewarded");
             ShowRewardVideo();
@@ -162,7 +163,8 @@ namespace BrataRen.CityMerge.UI
         private void ChangeRewardedState()
         {
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
-            if (!IsWatchingRewardingVideo)
+            // No video has loaded: the rewarded buttons still show their shared loading state.
+            if (gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_GOLD_PRODUCTION_BUTTON_STATE) == "loadingVideo")
             {
                 ErrorPanelController.Show(navigationController, gameDataContext);
             }
