@@ -29,7 +29,7 @@ namespace CityMerge.Host
         public static void Click(string name, int index)
         {
             var navigation = UnityEngine.Object.FindObjectOfType<UINavigationController>();
-            Button button = Open(navigation).Select(view => Find(view, name, index)).LastOrDefault(b => b != null)
+            Selectable button = Open(navigation).Select(view => Find(view, name, index)).LastOrDefault(b => b != null)
                 ?? (navigation == null ? null : Find(navigation, name, index));
             if (button == null)
             {
@@ -57,9 +57,9 @@ namespace CityMerge.Host
             if (open.Count > 0 && y > 0.1f && y < 0.9f) Device.UnderPointer.Add(open[open.Count - 1].gameObject);
         }
 
-        private static Button Find(Component root, string name, int index)
+        private static Selectable Find(Component root, string name, int index)
         {
-            return root.GetComponentsInChildren<Button>().Where(b => b.name == name).ElementAtOrDefault(index);
+            return root.GetComponentsInChildren<Selectable>().Where(b => b.name == name).ElementAtOrDefault(index);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace CityMerge.Host
         /// <summary>The scene's object of a camera or game type, if it holds one.</summary>
         private static Component Scene(Type type)
         {
-            if (type.Assembly == typeof(GameObject).Assembly && type != typeof(Camera)) return null;
+            if ((type.Assembly == typeof(GameObject).Assembly || type.Assembly == typeof(TMPro.TMP_Text).Assembly) && type != typeof(Camera)) return null;
             return Player.Objects.SelectMany(go => go.GetComponentsInChildren<Component>(true))
                 .FirstOrDefault(c => type.IsInstanceOfType(c));
         }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI) and the UI-side engine classes the game's code
 // calls: the values the game sets are kept so that they can be read back and shown; drawing is a
-// no-op. Button.onClick and Toggle.onValueChanged really call their listeners, and a RectTransform's
-// rect follows its size and anchors.
+// no-op. Button.onClick and Toggle.onValueChanged (a click flips a toggle) really call their
+// listeners, and a RectTransform's rect follows its size and anchors.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -150,7 +150,7 @@ namespace UnityEngine.UI
         public float value;
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
@@ -167,6 +167,12 @@ namespace UnityEngine.UI
                 on = value;
                 onValueChanged.Invoke(value);
             }
+        }
+
+        /// <summary>A click flips the toggle.</summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
         }
     }
 

@@ -208,6 +208,20 @@ namespace CityMerge.Tests
         }
 
         [Fact]
+        public void TheNotificationsToggleKeepsTheAnswerAndOnSchedulesTheRemindersOnPause()
+        {
+            string data = Save(0, "");
+            string[] shows = Shows(Game.Play(data, "wait 2", "click settingsButton", "click localNotificationsToggle", "pause", "show"));
+            Assert.Contains("  localNotificationsToggle = off\n", shows[0]);
+            Assert.Matches("  userIdText = [0-9a-f]{32}\n", shows[0]);
+            Assert.DoesNotContain("notification ", shows[0]);
+            shows = Shows(Game.Play(data, "wait 2", "click settingsButton", "show", "click localNotificationsToggle", "pause", "show"));
+            Assert.Contains("  localNotificationsToggle = off\n", shows[0]);
+            Assert.Contains("gamedata player.local_notifications = True", shows[1]);
+            Assert.Contains("notification 1 in 86400 s:", shows[1]);
+        }
+
+        [Fact]
         public void TheWarningPopupAsksBeforeARecreateAndCancelClosesIt()
         {
             string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click prestigeButton", "click DoItButton", "show", "click Cancel", "show"));
