@@ -159,6 +159,7 @@ public class Main : MonoBehaviour
         }
         var starterPackPanelController = new StarterPackPanelController(navigation, gameDataContext, starterPackController);
         tutorial.CurrencyShopPanelController = new CurrencyShopPanelController(gameDataContext);
+        tutorial.CurrencyShopPanelController.TutorialScriptLibrary = tutorial;
         new CurrencyShopPanelHelper(tutorial.CurrencyShopPanelController, worlds, starterPackPanelController, gameDataContext);
         navigation.ConnectionController = ConnectionController.Instance;
     }

@@ -1,13 +1,15 @@
 // Stand-in for the OpenIAB billing SDK (OnePF): a store that knows the products in billing.json
-// beside the program and takes no payment. A query answers with the details of the asked SKUs that
-// the store knows (through the store SKUs mapped to them) and no purchases; a purchase fails as a
-// store without payment would, unless a test has asked for the next one to be paid. The events
-// are raised at once, from inside the call.
+// beside the program and takes no payment. A query answers on the next frame, as the store does
+// through its events, with the details of the asked SKUs that the store knows (through the store
+// SKUs mapped to them) and the asked ones owned: those a test's own call paid for (nothing consumes
+// them); a purchase fails at once as a store without payment would, unless a test has asked for
+// the next one to be paid.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace OnePF
 {
@@ -76,6 +78,29 @@ namespace OnePF
         internal static void PurchaseFailed(int code, string error) { purchaseFailedEvent?.Invoke(code, error); }
     }
 
+    /// <summary>The hidden object whose Update raises the store's answers, one queued a frame.</summary>
+    internal class StoreCallbacks : MonoBehaviour
+    {
+        private static StoreCallbacks instance;
+        private readonly Queue<Action> pending = new Queue<Action>();
+
+        internal static void Later(Action callback)
+        {
+            if (instance == null)
+            {
+                var go = new GameObject("OpenIABCallbacks");
+                DontDestroyOnLoad(go);
+                instance = go.AddComponent<StoreCallbacks>();
+            }
+            instance.pending.Enqueue(callback);
+        }
+
+        private void Update()
+        {
+            if (pending.Count > 0) pending.Dequeue()();
+        }
+    }
+
     public static class OpenIAB
     {
         /// <summary>The billing response code of a purchase the store could not charge for.</summary>
@@ -83,6 +108,7 @@ namespace OnePF
 
         private static readonly Dictionary<string, string> storeSkus = new Dictionary<string, string>();
         private static Options options;
+        private static readonly List<Purchase> owned = new List<Purchase>();
         private static bool payNextPurchase;
         private static int orders;
 
@@ -98,14 +124,18 @@ namespace OnePF
 
         public static void queryInventory(string[] inAppSkus)
         {
-            string file = Path.Combine(AppContext.BaseDirectory, "billing.json");
-            if (!File.Exists(file))
+            StoreCallbacks.Later(() =>
             {
-                OpenIABEventManager.QueryFailed("Billing service unavailable");
-                return;
-            }
-            List<SkuDetails> catalogue = JsonConvert.DeserializeObject<List<SkuDetails>>(File.ReadAllText(file));
-            OpenIABEventManager.QuerySucceeded(new Inventory(catalogue.Where(s => inAppSkus.Select(StoreSku).Contains(s.Sku)).ToList(), new List<Purchase>()));
+                string file = Path.Combine(AppContext.BaseDirectory, "billing.json");
+                if (!File.Exists(file))
+                {
+                    OpenIABEventManager.QueryFailed("Billing service unavailable");
+                    return;
+                }
+                List<SkuDetails> catalogue = JsonConvert.DeserializeObject<List<SkuDetails>>(File.ReadAllText(file));
+                OpenIABEventManager.QuerySucceeded(new Inventory(catalogue.Where(s => inAppSkus.Select(StoreSku).Contains(s.Sku)).ToList(),
+                    owned.Where(p => inAppSkus.Contains(p.Sku)).ToList()));
+            });
         }
 
         public static void purchaseProduct(string sku, string developerPayload = "")
@@ -114,8 +144,10 @@ namespace OnePF
             {
                 payNextPurchase = false;
                 string orderId = "TEST." + ++orders;
-                OpenIABEventManager.PurchaseSucceeded(new Purchase { OrderId = orderId, Sku = sku, PurchaseState = 0, Signature = "",
-                    OriginalJson = JsonConvert.SerializeObject(new { orderId, productId = StoreSku(sku), developerPayload }) });
+                var purchase = new Purchase { OrderId = orderId, Sku = sku, PurchaseState = 0, Signature = "",
+                    OriginalJson = JsonConvert.SerializeObject(new { orderId, productId = StoreSku(sku), developerPayload }) };
+                owned.Add(purchase);
+                OpenIABEventManager.PurchaseSucceeded(purchase);
                 return;
             }
             OpenIABEventManager.PurchaseFailed(BILLING_RESPONSE_RESULT_ERROR, "No payment method: " + sku + " was not bought");

@@ -25,6 +25,8 @@ namespace CityMerge.Tests
             typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(StarterPackController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(GameDataContext).GetField("_dataProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GameDataContext.Instance, null);
+            // Each test a store account that owns nothing yet.
+            ((System.Collections.IList)typeof(OnePF.OpenIAB).GetField("owned", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             dataPath = dataPath ?? NewDataPath();
             Application.persistentDataPath = dataPath;
             Scenes.Register();

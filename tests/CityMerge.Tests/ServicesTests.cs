@@ -211,6 +211,7 @@ namespace CityMerge.Tests
             bool? fetched = null;
             var restored = new List<string>();
             store.FetchStoreItem(ok => fetched = ok, restored.Add);
+            RunUntil(() => fetched != null);
             Assert.True(fetched);
             Assert.Empty(restored);
             StoreItemData item = store.GetStoreItemWithID("mergegems_removeads");
@@ -225,6 +226,7 @@ namespace CityMerge.Tests
 
             StoreItemData[] restoredItems = null;
             store.RestorePurchases((ok, items) => restoredItems = items);
+            RunUntil(() => restoredItems != null);
             Assert.Empty(restoredItems);
         }
     }

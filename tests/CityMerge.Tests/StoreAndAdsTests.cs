@@ -8,6 +8,8 @@ using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.Store;
 using Newtonsoft.Json.Linq;
 using OnePF;
 using StandIn.Servers;
@@ -46,7 +48,8 @@ namespace CityMerge.Tests
         {
             string output = Game.Play(Game.NewDataPath(), "wait 2", "click dropIncreaseButton", "show", "click buyButton",
                 "click closeButton", "click removeAdsButton", "click buyRemoveAdsButton", "show");
-            Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1,", output);
+            // Only what the shop grants: at level 1 the next better crates.
+            Assert.Contains("gamedata currShop.items = store.currency_item.0\n", output);
             Assert.Contains("gamedata store.currency_item.0.id = mergegems_permanent_crate_tier2", output);
             // The price the store gives, not the one in the shop data.
             Assert.Contains("gamedata store.currency_item.0.priceText = $1.99", output);
@@ -54,6 +57,16 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata ui.popup.info.title = Purchase Failed!", output);
             Assert.DoesNotContain("SUCCESS", output);
             Assert.Equal(2, output.Split('\n').Count(l => l.Contains("\"type\":\"fail\"")));
+        }
+
+        [Fact]
+        public void TheStarterPackAndRemoveAdsPanelsLeaveNoLoadingPanelOnceTheStoreAnswers()
+        {
+            string output = Game.Play(Saved("{\"Welcome\":1,\"OpenSecondCrate\":1,\"Stepfff\":1,\"TapUICrate\":1,\"Shop\":1}"),
+                "wait 2", "click removeAdsButton", "wait 1", "show");
+            Assert.Contains("panel starter_pack_panel", output);
+            Assert.Contains("panel remove_ads_popup", output);
+            Assert.DoesNotContain("panel loading_panel", output);
         }
 
         [Fact]
@@ -115,6 +128,24 @@ namespace CityMerge.Tests
             Assert.False(Game.Find("error_panel").activeSelf);
             Player.Run(1);
             Assert.True(Game.Find("error_panel").activeSelf);
+        }
+
+        [Fact]
+        public void TheSettingsRestoreGrantsWhatTheStoreListsAsOwned()
+        {
+            Game.Start();
+            Player.Run(2);
+            Click("removeAdsButton");
+            OpenIAB.TestPayNextPurchase();
+            Click("buyRemoveAdsButton");
+            Click("closeButton");
+            // As on a new install: the store still lists the purchase, the save no longer has it.
+            ((IWDataStore)ServiceLocator.Instance.GetService<IDataStore>()).Remove("RemoveAds");
+            Click("settingsButton");
+            Click("restorePurchases");
+            Assert.True(ServiceLocator.Instance.GetService<DataProvider>().IsRemoveAds());
+            // The restored item ran its whole grant and the store went on.
+            Assert.False(ServiceLocator.Instance.GetService<StoreProvider>().isFetchingProducts);
         }
 
         /// <summary>Presses the shown button as the program's `click` does: the top open panel's first.</summary>

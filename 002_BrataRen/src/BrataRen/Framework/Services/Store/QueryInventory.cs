@@ -61,7 +61,7 @@ namespace BrataRen.Framework.Services.Store
                 {
                     foreach (OnePF.SkuDetails skuDetails in availableSkus)
                     {
-                        if (p.OrderId == skuDetails.Sku)
+                        if (p.Sku == skuDetails.Sku)
                         {
                             restoreItems.Add(p);
                         }
