@@ -176,6 +176,15 @@ namespace CityMerge.Tests
             new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
             RunUntil(() => verified != null);
             Assert.False(verified);
+
+            // A request the server does not answer is no refusal.
+            string url = ServerSettings.VerificationUrl;
+            ServerSettings.VerificationUrl = ServerSettings.ABTestUrl + "/down";
+            verified = null;
+            new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
+            RunUntil(() => verified != null);
+            ServerSettings.VerificationUrl = url;
+            Assert.True(verified);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace BrataRen.DungeonRaiders.Shopping
 {
     /// <summary>
     /// Sends the receipt of a finished store purchase to the verification server and tells the
-    /// caller whether the server accepted it.
+    /// caller whether the server accepted it; a request that fails (a Server error) is no refusal.
     /// </summary>
     public class PurchaseVerifier
     {
@@ -36,7 +36,7 @@ namespace BrataRen.DungeonRaiders.Shopping
                 {
                     GGLogger.GetLogWriter("Global").Warning("Purchase " + transactionId + " not verified: " + error.type + " " + error.message);
                 }
-                onResult(status == VerificationStatus.Ok);
+                onResult(status == VerificationStatus.Ok || error.type == VerificationErrorType.Server);
             });
         }
     }
