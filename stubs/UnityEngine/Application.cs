@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine: Time (game time advanced by StandIn.Player's frames and scaled by
-// timeScale), Application (a desktop player; persistentDataPath is the folder the host chooses),
+// timeScale), Application (a desktop player; persistentDataPath is the folder the host chooses; the
+// internet is reachable while the machine has a network interface up),
 // Debug (writes to standard error) and SceneManager/Scene (a load takes effect on the next frame).
 using System;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
@@ -36,8 +39,15 @@ namespace UnityEngine
 
         public static string identifier { get { return "com.BrataRen.CityMerge"; } }
 
-        /// <summary>The stand-in servers run on this machine, so they are always reachable.</summary>
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        /// <summary>From the machine's network state: reachable while a network interface other than loopback is up.</summary>
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                return NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                    ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            }
+        }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 

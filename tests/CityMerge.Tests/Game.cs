@@ -40,10 +40,22 @@ namespace CityMerge.Tests
         /// </summary>
         public static string Play(string dataPath, params string[] commands)
         {
-            var start = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "CityMerge.Host"), "--data " + dataPath)
-            {
-                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
-            };
+            return Run(new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "CityMerge.Host"), "--data " + dataPath), commands);
+        }
+
+        /// <summary>
+        /// As Play, on a machine whose only network is loopback: the program runs in a network
+        /// namespace of its own (unshare), where loopback is up, so the stand-in servers answer.
+        /// </summary>
+        public static string PlayOffline(string dataPath, params string[] commands)
+        {
+            return Run(new ProcessStartInfo("unshare", "-rn sh -c \"ip link set lo up && exec '"
+                + Path.Combine(AppContext.BaseDirectory, "CityMerge.Host") + "' --data '" + dataPath + "'\""), commands);
+        }
+
+        private static string Run(ProcessStartInfo start, string[] commands)
+        {
+            start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
             using (Process program = Process.Start(start))
             {
                 program.ErrorDataReceived += (sender, e) => { };

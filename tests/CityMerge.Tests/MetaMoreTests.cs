@@ -121,5 +121,13 @@ namespace CityMerge.Tests
             Assert.Contains("event event_funnel {\"event_name\":\"winterland\",\"step\":\"click\"}", shows[1]);
             Assert.Contains("gamedata ui.eventpopup.state = silvergold\n", shows[2]);
         }
+
+        [Fact]
+        public void OnAMachineWithNoNetworkTheWinterEventShowsItsErrorPanel()
+        {
+            string show = Game.PlayOffline(Saved("{WinterEventData: {HasSeenStartPopup: true}}", "{}"), "wait 2", "click winterEventButton", "wait 2", "show");
+            Assert.Contains("land First,", show);
+            Assert.Contains("panel event_error_panel", show);
+        }
     }
 }
