@@ -134,6 +134,15 @@ namespace CityMerge.Tests
             new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
             RunUntil(() => verified != null);
             Assert.False(verified);
+
+            // A request the server does not answer is no refusal.
+            string url = ServerSettings.VerificationUrl;
+            ServerSettings.VerificationUrl = ServerSettings.ABTestUrl + "/down";
+            verified = null;
+            new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
+            RunUntil(() => verified != null);
+            ServerSettings.VerificationUrl = url;
+            Assert.True(verified);
         }
 
         // Needs BrataRen.CityMerge.Data.DataProvider and Data/shop_data holding these two IAP items.
@@ -146,6 +155,7 @@ namespace CityMerge.Tests
             bool? fetched = null;
             var restored = new List<string>();
             store.FetchStoreItem(ok => fetched = ok, restored.Add);
+            RunUntil(() => fetched != null);
             Assert.True(fetched);
             Assert.Empty(restored);
             StoreItemData item = store.GetStoreItemWithID("mergegems_removeads");
@@ -160,6 +170,7 @@ namespace CityMerge.Tests
 
             StoreItemData[] restoredItems = null;
             store.RestorePurchases((ok, items) => restoredItems = items);
+            RunUntil(() => restoredItems != null);
             Assert.Empty(restoredItems);
         }
     }

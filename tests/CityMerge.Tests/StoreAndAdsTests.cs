@@ -9,6 +9,8 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.Services.Store;
 using Newtonsoft.Json.Linq;
 using OnePF;
 using StandIn.Servers;
@@ -48,7 +50,8 @@ namespace CityMerge.Tests
             // The store's button shows from level 5, the remove-ads button below it once the shop tutorial is done.
             string output = Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}"), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton 1", "show")
                 + Game.Play(Saved("{\"Shop\":1}"), "wait 2", "click removeAdsButton", "click buyRemoveAdsButton", "show");
-            Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1,", output);
+            // Only what the shop grants.
+            Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1\n", output);
             Assert.Contains("gamedata store.currency_item.1.id = mergegems_permanent_crate_tier2", output);
             // The price the store gives, not the one in the shop data.
             Assert.Contains("gamedata store.currency_item.1.priceText = $1.99", output);
@@ -69,6 +72,16 @@ namespace CityMerge.Tests
             Assert.Contains("gamedata ui.popup.info.title = ERROR", output);
             var player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
             Assert.False((bool)player["PurchasedDropIncreaseBooster"]);
+        }
+
+        [Fact]
+        public void TheStarterPackAndRemoveAdsPanelsLeaveNoLoadingPanelOnceTheStoreAnswers()
+        {
+            string output = Game.Play(Saved("{\"Welcome\":1,\"OpenSecondCrate\":1,\"Stepfff\":1,\"TapUICrate\":1,\"Shop\":1}"),
+                "wait 2", "click removeAdsButton", "wait 1", "show");
+            Assert.Contains("panel starter_pack_panel", output);
+            Assert.Contains("panel remove_ads_popup", output);
+            Assert.DoesNotContain("panel loading_panel", output);
         }
 
         [Fact]
@@ -116,6 +129,38 @@ namespace CityMerge.Tests
             Assert.Contains("event ui {\"type\":\"dropIncreaseButton\",\"step\":null}", output);
             // The play time up to the pause, counted each frame.
             Assert.Matches("\"type\":\"leave\",\"duration\":\"[45]\\.", output);
+        }
+
+        [Fact]
+        public void ARewardedVideoThatDoesNotLoadInFiveSecondsShowsTheErrorPanel()
+        {
+            Game.Start();
+            Player.Run(2);
+            Click("doubleGoldButton");
+            GoogleMobileAds.Api.RewardBasedVideoAd.Instance.TestLeaveNextLoadUnanswered();
+            Click("doubleProductionRewardedButton");
+            Player.Run(4);
+            Assert.False(Game.Find("error_panel").activeSelf);
+            Player.Run(1);
+            Assert.True(Game.Find("error_panel").activeSelf);
+        }
+
+        [Fact]
+        public void TheSettingsRestoreGrantsWhatTheStoreListsAsOwned()
+        {
+            Game.Start(Saved("{\"Shop\":1}"));
+            Player.Run(2);
+            Click("removeAdsButton");
+            OpenIAB.TestPayNextPurchase();
+            Click("buyRemoveAdsButton");
+            Click("closeButton");
+            // As on a new install: the store still lists the purchase, the save no longer has it.
+            ((IWDataStore)ServiceLocator.Instance.GetService<IDataStore>()).Remove("RemoveAds");
+            Click("settingsButton");
+            Click("restorePurchases");
+            Assert.True(ServiceLocator.Instance.GetService<DataProvider>().IsRemoveAds());
+            // The restored item ran its whole grant and the store went on.
+            Assert.False(ServiceLocator.Instance.GetService<StoreProvider>().isFetchingProducts);
         }
 
         /// <summary>Presses the shown button as the program's `click` does: the top open panel's first.</summary>
