@@ -187,9 +187,6 @@ namespace CityMerge.Host
         {
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
             Console.WriteLine("land " + World.ActiveWorld + ", gems " + dataProvider.GetPlayerHardCurrency());
-            Camera camera = Camera.main;
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera at {0:0.##},{1:0.##} size {2:0.##}",
-                camera.transform.position.x, camera.transform.position.y, camera.orthographicSize));
             foreach (WorldType type in Enum.GetValues(typeof(WorldType)))
             {
                 Console.WriteLine(type + ": level " + dataProvider.GetRealPlayerLevel(type) + ", coins " + dataProvider.GetPlayerSoftCurrency(type));

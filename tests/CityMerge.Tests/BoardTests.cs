@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.Framework.ConfigABTest;
@@ -106,14 +107,17 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void TappingACrateOpensItsBuildingWithExperienceAndADiscovery()
+        public void TappingACrateOpensItsBuildingWithExperienceAndADiscoveryWhosePopupStaysUntilItsCloseButton()
         {
-            string show = Game.Play(Saved("{}", "{}", Crate(2, 2, 1)), "wait 2", "tap " + At(2, 2), "show");
+            string[] shows = Shows(Game.Play(Saved("{}", "{}", Crate(2, 2, 1)), "wait 2", "tap " + At(2, 2), "show", "click closeButton", "show"));
+            string show = shows[0];
             Assert.Equal(new[] { "  cell 2,2: building residential_1 Residential level 1" }, Board(show, "First"));
             Assert.Contains("gamedata player.curr_level = 1\n", show);
             Assert.Contains("gamedata player.curr_experience = 0.4\n", show);
             Assert.Contains("gamedata player.curr_exp.text = 4/10\n", show);
             Assert.Contains("gamedata ui.popup.unlock.title = Hut\n", show);
+            Assert.Contains("panel new_building_panel", show);
+            Assert.DoesNotContain("panel new_building_panel", shows[1]);
         }
 
         [Fact]
@@ -167,25 +171,34 @@ namespace CityMerge.Tests
             Assert.Contains("  cell 1,1: building residential_0 Residential level 0", Board(shows[0], "First"));
             Assert.Contains("First: level 3,", shows[1]);
             Assert.Contains("gamedata player.curr_level = 3\n", shows[1]);
-            Assert.Contains("camera at 9.5,0 size 8\n", shows[1]);
+            Assert.Contains("camera 9.5 0 size 8\n", shows[1]);
             Assert.Contains("  cell 0,0: building residential_0 Residential level 0", Board(shows[1], "First"));
         }
 
         [Fact]
-        public void EachLandKeepsItsOwnBoardAndCameraFraming()
+        public void SideButtonsSwitchTheLandWithItsTransitionCameraAndMusicAndEachLandKeepsItsBoard()
         {
-            string[] shows = Shows(Game.Play(Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0)),
-                "wait 2", "show", "click changeSunsetWorldButton", "wait 1", "show", "click changeMainWorldButton", "wait 1", "show"));
-            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 8\n", shows[0]);
-            Assert.Contains("music backgroundMusic\n", shows[0]);
-            Assert.Contains("land Second, gems 0\ncamera at 37,0 size 6\n", shows[1]);
-            Assert.Contains("land First, gems 0\ncamera at 9.5,0 size 8\n", shows[2]);
+            string[] shows = Shows(Game.Play(Saved("{NewWorldData: [{Exp: 70}, {Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 1, 1, "sunset_residential_0", 0)),
+                "wait 2", "show", "click changeSunsetWorldButton", "show", "wait 1", "show", "click changeWinterWorldButton", "wait 1", "show",
+                "click changeMainWorldButton", "wait 1", "show"));
+            Assert.Contains("land First, gems 0\n", shows[0]);
+            Assert.Contains("camera 9.5 0 size 8\nmusic backgroundMusic\n", shows[0]);
+            Assert.Contains("land Second, gems 0\n", shows[1]);
+            Assert.Contains("panel transitions_panel", shows[1]);
+            Assert.Contains("gamedata ui.area.transitions = sunsetland", shows[1]);
+            Assert.Contains("music MusicSunsetLand", shows[1]);
+            Assert.Contains("camera 37 0 size 8\n", shows[2]);
+            Assert.DoesNotContain("panel transitions_panel", shows[2]);
+            Assert.Contains("land Third, gems 0\n", shows[3]);
+            Assert.Contains("camera 64.5 0 size 6\nmusic MusicWinterland\n", shows[3]);
+            Assert.Contains("land First, gems 0\n", shows[4]);
+            Assert.Contains("camera 9.5 0 size 8\n", shows[4]);
             Assert.All(shows, show => Assert.Equal(new[] { "  cell 2,2: building residential_1 Residential level 1" }, Board(show, "First")));
             Assert.All(shows, show => Assert.Equal(new[] { "  cell 1,1: building sunset_residential_0 Residential level 0" }, Board(show, "Second")));
         }
 
         [Fact]
-        public void ResumingAfterMoreThanTwoMinutesPaysTheOfflineEarningsAndDropsTheCrates()
+        public void ResumingAfterMoreThanTwoMinutesPaysTheOfflineEarningsARewardedVideoPaysThemAgainAndTheCratesDrop()
         {
             string data = Saved("{NewWorldData: [{}, {Exp: 30}]}", "{}", Building(0, 2, 2, "residential_1", 1));
             string soon = Game.Play(data, "wait 2", "pause", "resume", "show", "pause");
@@ -197,10 +210,18 @@ namespace CityMerge.Tests
             JObject prefs = JObject.Parse(File.ReadAllText(prefsFile));
             prefs["quit_time"] = DateTime.Now.AddMinutes(-10).ToBinary().ToString();
             File.WriteAllText(prefsFile, prefs.ToString());
-            string[] shows = Shows(Game.Play(data, "wait 2", "resume", "show", "wait 1", "show"));
+            string output = Game.Play(data, "wait 2", "resume", "show", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click closeButton", "show");
+            string[] shows = Shows(output);
+            int[] coins = Regex.Matches(output, "First: level \\d+, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
             Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 36\n", shows[0]);
-            Assert.Contains("\n    accumulated_currency_panel\n", shows[0]);
+            Assert.Contains("panel accumulated_currency_panel", shows[0]);
             Assert.Equal(5, Board(shows[0], "First").Count(l => !l.Contains("building")));
+            // A rewarded video pays it again, below level 3 with no offer to double it again.
+            Assert.Contains("\"offline_coin_greenland\":\"36\"", shows[1]);
+            Assert.InRange(coins[1] - coins[0], 36, 38);
+            Assert.Contains("panel doubled_panel", shows[1]);
+            Assert.DoesNotContain("panel accumulated_currency_panel", shows[1]);
+            Assert.DoesNotContain("panel doubled_panel", shows[2]);
             // Sunsetland's crates drop a second later.
             Assert.Equal(5, Board(shows[1], "Second").Length);
         }

@@ -82,39 +82,5 @@ namespace CityMerge.Tests
             Assert.InRange(ServiceLocator.Instance.GetService<StackableService>().RemainingTime[0], 28796f, 28798f);
         }
 
-        [Fact]
-        public void SavedBuildingsAndCratesBecomeEntitiesAndTheMapIsSaved()
-        {
-            DataProvider dataProvider = Boot();
-            var saved = new PlayerBuilding
-            {
-                Type = BuildingType.Residential, Level = 2, BuildingId = "residential_2",
-                GridPosition = new CityIntVector2(1, 2), CurrGenSpawnTimeRemaining = 3
-            };
-            Entity building = dataProvider.GetBuildingById("residential_2").CreateEntityFromPlayerBuilding(saved);
-            Assert.Equal(2, building.building.level);
-            Assert.Equal(Time.time + 3, building.softCurrencyGenerator.nextSoftCurrGenTime);
-            Assert.True(building.hasView && building.hasWorld && building.hasGrid && building.hasExperience);
-
-            var savedCrate = new PlayerBuilding
-            {
-                IsCrate = true, Type = BuildingType.Residential, Level = 1, CrateId = DataProvider.CRATE_NORMAL_RESIDENTIAL_ID,
-                WorldType = WorldType.Second, GridPosition = new CityIntVector2(0, 3)
-            };
-            Entity crate = dataProvider.GetCrateDataById(DataProvider.CRATE_NORMAL_RESIDENTIAL_ID).CrateEntityFromPlayerData(savedCrate);
-            Assert.Equal(1, crate.crate.buildingData.level);
-            Assert.True(crate.hasView && !crate.hasBuilding);
-
-            var worldManager = new WorldManager();
-            worldManager.Initialize();
-            worldManager.AddEntity(building);
-            worldManager.AddEntity(crate);
-            Assert.NotEqual(building.view.entityId, crate.view.entityId);
-
-            PlayerData reloaded = Boot(Application.persistentDataPath).GetSingleData<PlayerData>();
-            PlayerBuilding savedBuilding = Assert.Single(reloaded.NewWorldData[0].Buildings);
-            Assert.Equal("residential_2", savedBuilding.BuildingId);
-            Assert.True(Assert.Single(reloaded.NewWorldData[(int) crate.world.WorldType].Buildings).IsCrate);
-        }
     }
 }

@@ -39,9 +39,9 @@ namespace CityMerge.Tests
             string data = Saved("{NewWorldData: [{Exp: 100000, Currency: 500}, {Exp: 40}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 2, 2, "sunset_residential_1", 1));
             string[] shows = Shows(Game.Play(data, "wait 2", "show", "click prestigeButton", "click DoItButton", "click Accept", "show"));
             Assert.Contains("gamedata ui.button.world.prestige = True\n", shows[0]);
-            Assert.Contains("camera at 9.5,0 size 8\n", shows[0]);
+            Assert.Contains("camera 9.5 0 size 8\n", shows[0]);
             string show = shows[1];
-            Assert.Contains("camera at 9.5,0 size 6\n", show);
+            Assert.Contains("camera 9.5 0 size 6\n", show);
             Assert.Contains("First: level 1, coins 0\nSecond: level 1, coins 0\nThird: level 1, coins 0\n", show);
             Assert.Contains("    prestige_accept_panel\n", show);
             Assert.Contains("gamedata ui.topbar.prestige.badgeId = 1\n", show);
@@ -111,14 +111,14 @@ namespace CityMerge.Tests
         }
     
         [Fact]
-        public void TheTutorialGoesOnAsThePlayerOpensTheCratesMergesTapsAndThenMeetsTheShop()
+        public void ANewSaveStartsTheTutorialWhichGoesOnAsThePlayerTapsOpensTheCratesMergesAndThenMeetsTheShop()
         {
             string data = Game.NewDataPath();
             string output = Game.Play(data, "wait 2", "seed 1", "tap 9.5 0", "wait 1", "tap 7.5 0", "wait 1", "tap 11.5 0", "wait 1",
                 "drag 7.5 0 11.5 0", "wait 1", "tap 9.5 0", "show");
             Assert.Contains("  cell 3,2: building residential_1 Residential level 1\n", output);
             Assert.Contains("ads: interstitials shown 0, banner shown\n", output);
-            foreach (string step in new[] { "\"OpenSecondCrate\",\"step\":\"2", "\"Stepfff\",\"step\":\"3", "\"TapUICrate\",\"step\":\"4" })
+            foreach (string step in new[] { "\"Welcome\",\"step\":\"1", "\"OpenSecondCrate\",\"step\":\"2", "\"Stepfff\",\"step\":\"3", "\"TapUICrate\",\"step\":\"4" })
                 Assert.Contains("event eventName {\"type\":" + step, output);
 
             // With coins and a building to buy, the shop step comes; a tap ends it and crates drop again.

@@ -30,22 +30,16 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void NewSaveStartsTheCrateTutorialAndATapEndsItsWelcome()
-        {
-            string output = Game.Play(Game.NewDataPath(), "wait 2", "show", "tap 9.5 0", "show");
-            Assert.Contains("TutorialPanel(Clone)", output);
-            Assert.Contains("event eventName {\"type\":\"Welcome\",\"step\":\"1\"}", output);
-        }
-    
-        [Fact]
         public void WinterCurrencyUnlocksBronzeThenSilverThenGold()
         {
-            string output = Game.Play(Game.NewDataPath(), "wait 2", "option Add1000ThirdWorldCurrency", "show",
-                "option Add10000ThirdWorldCurrency", "option Add10000ThirdWorldCurrency", "show");
-            int second = output.LastIndexOf("scene 1");
-            Assert.Contains("gamedata ui.winter_chest_bonus.states = bronzeChestBonus", output.Substring(0, second));
-            Assert.DoesNotContain("gamedata ui.bottom.button.winter_chest.active = False", output.Substring(0, second));
-            Assert.Contains("gamedata ui.bottom.button.winter_chest.active = False", output.Substring(second));
+            // The chest panel shows the next chest to unlock.
+            string[] shows = BoardTests.Shows(Game.Play(Game.NewDataPath(), "wait 2", "option Add1000ThirdWorldCurrency", "click winterChestButton", "show",
+                "click CloseButton", "option Add10000ThirdWorldCurrency", "click winterChestButton", "show", "click CloseButton", "option Add10000ThirdWorldCurrency", "show"));
+            Assert.Contains("gamedata ui.winter_chest_bonus.states = bronzeChestBonus", shows[0]);
+            Assert.Contains("gamedata ui.popup.winter_chest.badge_text = Winterland Silver", shows[0]);
+            Assert.Contains("gamedata ui.popup.winter_chest.badge_text = Winterland Gold", shows[1]);
+            Assert.DoesNotContain("gamedata ui.bottom.button.winter_chest.active = False", shows[1]);
+            Assert.Contains("gamedata ui.bottom.button.winter_chest.active = False", shows[2]);
         }
 
         [Fact]

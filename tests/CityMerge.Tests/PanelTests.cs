@@ -55,16 +55,6 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void FirstDiscoveryShowsTheNewBuildingPopupUntilItsCloseButton()
-        {
-            string[] shows = Shows(Game.Play(Save(0, "", "crate_residential 1 2 2 0"), "wait 2", "tap 9.5 0", "show", "click closeButton", "show"));
-            Assert.Contains("cell 2,2: building residential_1", shows[0]);
-            Assert.Contains("panel new_building_panel", shows[0]);
-            Assert.Contains("gamedata ui.popup.unlock.title = Hut", shows[0]);
-            Assert.DoesNotContain("panel new_building_panel", shows[1]);
-        }
-
-        [Fact]
         public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
         {
             string output = Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "click rewardedButton", "show",
@@ -105,55 +95,32 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void TappingTheCrateBarBringsTheNextCrateSooner()
+        public void TappingTheCrateBarBringsTheNextCrateSoonerAndCountsTowardTheTapAchievementAcrossRuns()
         {
-            string[] shows = Shows(Game.Play(Save(0, ""), "wait 2", "click progressBarButton", "click progressBarButton", "click progressBarButton", "show"));
+            string data = Save(0, "");
+            string[] shows = Shows(Game.Play(data, "wait 2", "click progressBarButton", "click progressBarButton", "click progressBarButton", "show"));
             Assert.Contains("gamedata spawn.crateTimer = <color=#E58228FF>5</color>", shows[0]);
             Assert.Contains(" crateProgressTap crateProgressTap crateProgressTap\n", shows[0]);
+            Assert.Contains("gamedata achievements_item.0.progress = 3/10", Game.Play(data, "wait 2", "show"));
         }
 
         [Fact]
-        public void SideButtonsSwitchTheLandWithItsTransitionCameraAndMusic()
+        public void AnInterstitialOnALandChangeOffersTheTownSwitchBonusWhichPaysOnce()
         {
-            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, "", "crate_sunset 0 2 2 1"), 70, 70), "wait 2", "click changeSunsetWorldButton", "show", "wait 1", "tap 37 0", "show",
-                "click changeWinterWorldButton", "wait 1", "show"));
-            Assert.Contains("land Second", shows[0]);
-            Assert.Contains("panel transitions_panel", shows[0]);
-            Assert.Contains("gamedata ui.area.transitions = sunsetland", shows[0]);
-            Assert.Contains("music MusicSunsetLand", shows[0]);
-            Assert.Contains("camera 37 0 size 8", shows[1]);
-            Assert.DoesNotContain("panel transitions_panel", shows[1]);
-            Assert.Contains("cell 2,2: building sunset_residential_0", shows[1]);
-            Assert.Contains("land Third", shows[2]);
-            Assert.Contains("camera 64.5 0 size 6", shows[2]);
-            Assert.Contains("music MusicWinterland", shows[2]);
-            Assert.DoesNotContain("music MusicSunsetLand", shows[2]);
-        }
-
-        [Fact]
-        public void AnInterstitialOnALandChangeOffersTheTownSwitchBonus()
-        {
-            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1"), 70),
-                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show"));
+            string output = Game.Play(Game.WithExperience(Save(0, "", "FirstChangedWorld=1", "sunsetFirstEnter=1", "sunset_residential_0 0 1 1 1"), 70),
+                "wait 2", "click changeSunsetWorldButton", "wait 1", "show", "click townSwitchBonusButton", "show", "click townSwitchBonusButton", "show");
+            string[] shows = Shows(output);
+            int[] coins = Regex.Matches(output, "Second: level \\d+, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Contains("ads: interstitials shown 1", shows[0]);
             Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
+            Assert.Contains("gamedata ui.goldpersecond.Second = <color=#ffffff>.4</color>", shows[0]);
+            // 0.4 a second halved, for 20 seconds; the land may earn its own 2 meanwhile.
+            Assert.InRange(coins[1] - coins[0], 4, 6);
             Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
             Assert.Contains("played buildingUnlocked", shows[1]);
-        }
-
-        [Fact]
-        public void WelcomeBackPaysAnHourAwayAndARewardedAdPaysItAgain()
-        {
-            string output = Game.Play(Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary()),
-                "wait 2", "resume", "show", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click closeButton", "show");
-            string[] shows = Shows(output);
-            int[] coins = Regex.Matches(output, "First: level 1, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
-            Assert.Contains("panel accumulated_currency_panel", shows[0]);
-            Assert.Matches("gamedata ui.popup.accumulated.description = You earned : 1.9[45]K", shows[0]);
-            Assert.Matches("\"offline_coin_greenland\":\"194[4-9]\"", shows[1]);
-            Assert.InRange(coins[1] - coins[0], 1944, 1944 + 27);
-            Assert.Contains("panel doubled_panel", shows[1]);
-            Assert.DoesNotContain("panel accumulated_currency_panel", shows[1]);
-            Assert.DoesNotContain("panel doubled_panel", shows[2]);
+            // The paid button slid off the screen: a second press is refused.
+            Assert.Contains("? no button townSwitchBonusButton", output);
+            Assert.InRange(coins[2] - coins[1], 0, 1);
         }
 
         [Fact]

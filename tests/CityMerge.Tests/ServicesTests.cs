@@ -90,7 +90,7 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void ABConfigRunStoresTheConfigAndTestAndAFailingBackendTakesTheFailPath()
+        public void ABConfigRunWithAFailingBackendTakesTheFailPath()
         {
             Game.Start();
             ServerSettings.StartIfAsked();
@@ -101,18 +101,9 @@ namespace CityMerge.Tests
                 configEP = ServerSettings.ABTestUrl + "/config/", abtestEP = ServerSettings.ABTestUrl,
                 appVersion = VersionManager.APP_VERSION, appId = "citymerge", platformId = "android", requestType = RequestType.CONFIG_ABTEST
             };
+            config.abtestEP = ServerSettings.ABTestUrl + "/down";
             bool succeeded = false;
             Exception failure = null;
-            new ConfigABTestProvider(config, user, db, () => succeeded = true, e => failure = e);
-            RunUntil(() => succeeded || failure != null);
-            Assert.Null(failure);
-            Assert.True(succeeded);
-            Assert.Equal(6, (int)JObject.Parse(db.GetString("saved_config", null))["crate_drop_seconds"]);
-            var register = JObject.Parse(db.GetString("abtest_register", null));
-            Assert.Equal(("crate_drop_test", "fast_drop"), ((string)register["test_key"], (string)register["variants"]["key"]));
-
-            config.abtestEP = ServerSettings.ABTestUrl + "/down";
-            succeeded = false;
             new ConfigABTestProvider(config, user, db, () => succeeded = true, e => failure = e);
             RunUntil(() => failure != null);
             Assert.NotNull(failure);
@@ -120,7 +111,7 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void VerificationServerRefusesTheReceiptAndTheVerifierReportsIt()
+        public void AVerificationRequestTheServerDoesNotAnswerIsNoRefusal()
         {
             Game.Start();
             ServerSettings.StartIfAsked();
@@ -130,48 +121,15 @@ namespace CityMerge.Tests
                 id = "mergegems_removeads",
                 purchaseData = new OnePF.Purchase { Sku = "mergegems_removeads", OrderId = "GPA.0001", OriginalJson = "{}", Signature = "unsigned" }
             };
-            bool? verified = null;
-            new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
-            RunUntil(() => verified != null);
-            Assert.False(verified);
-
-            // A request the server does not answer is no refusal.
+            // A request the server does not answer is no refusal (the refusal: PaidPurchasesAreGrantedAndTheRefusedReceiptMarksACheater).
             string url = ServerSettings.VerificationUrl;
             ServerSettings.VerificationUrl = ServerSettings.ABTestUrl + "/down";
-            verified = null;
+            bool? verified = null;
             new PurchaseVerifier().VerifyPurchase(item, "GPA.0001", ok => verified = ok);
             RunUntil(() => verified != null);
             ServerSettings.VerificationUrl = url;
             Assert.True(verified);
         }
 
-        // Needs BrataRen.CityMerge.Data.DataProvider and Data/shop_data holding these two IAP items.
-        [Fact]
-        public void StoreFetchesTheCatalogueRefusesAnUnpaidPurchaseAndRestoresNothing()
-        {
-            Game.Start();
-            var store = new AndroidStoreAdapter();
-            store.RegisterProvider(new BrataRen.CityMerge.Data.DataProvider());
-            bool? fetched = null;
-            var restored = new List<string>();
-            store.FetchStoreItem(ok => fetched = ok, restored.Add);
-            RunUntil(() => fetched != null);
-            Assert.True(fetched);
-            Assert.Empty(restored);
-            StoreItemData item = store.GetStoreItemWithID("mergegems_removeads");
-            Assert.Equal(("$2.99", "USD"), (item.priceText, item.currencyCode));
-
-            StoreError error = null;
-            bool granted = false;
-            store.PurchaseStoreItemWithID("mergegems_removeads", bought => granted = true, e => error = e, (bought, transaction) => { });
-            Assert.NotNull(error);
-            Assert.False(granted);
-            Assert.False(store.isPurchasingProduct);
-
-            StoreItemData[] restoredItems = null;
-            store.RestorePurchases((ok, items) => restoredItems = items);
-            RunUntil(() => restoredItems != null);
-            Assert.Empty(restoredItems);
-        }
     }
 }

@@ -48,8 +48,15 @@ namespace CityMerge.Tests
         public void CurrencyShopListsTheStoreCatalogueAndAnUnpaidPurchaseIsRefused()
         {
             // The store's button shows from level 5, the remove-ads button below it once the shop tutorial is done.
-            string output = Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}"), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton 1", "show")
-                + Game.Play(Saved("{\"Shop\":1}"), "wait 2", "click removeAdsButton", "click buyRemoveAdsButton", "show");
+            string output = Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}"), "wait 2", "click dropIncreaseButton", "wait 3", "click buyButton 1",
+                "wait 1", "show", "click closeButton", "show");
+            // The failed purchase's info popup stays until its close button.
+            string[] shows = BoardTests.Shows(output);
+            Assert.Contains("panel info_panel", shows[0]);
+            Assert.DoesNotContain("panel info_panel", shows[1]);
+            Assert.Contains("panel currency_shop_view", shows[1]);
+            // Each show prints the events sent so far: the last show of each run.
+            output = shows[1] + Game.Play(Saved("{\"Shop\":1}"), "wait 2", "click removeAdsButton", "click buyRemoveAdsButton", "show");
             // Only what the shop grants.
             Assert.Contains("gamedata currShop.items = store.currency_item.0,store.currency_item.1\n", output);
             Assert.Contains("gamedata store.currency_item.1.id = mergegems_permanent_crate_tier2", output);
@@ -82,19 +89,6 @@ namespace CityMerge.Tests
             Assert.Contains("panel starter_pack_panel", output);
             Assert.Contains("panel remove_ads_popup", output);
             Assert.DoesNotContain("panel loading_panel", output);
-        }
-
-        [Fact]
-        public void RestoreFindsNothingOnTheUnpaidStore()
-        {
-            string data = BoardTests.Saved("{NewWorldData: [{Exp: 70}]}", "{}");
-            Game.Play(data, "wait 2", "click dropIncreaseButton", "wait 1");
-            var prefs = JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
-            var player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
-            Assert.Null(prefs["RemoveAds"]);
-            Assert.Equal(0, (int)player["BetterCrateType"]);
-            Assert.False((bool)player["PurchasedDropIncreaseBooster"]);
-            Assert.False((bool)player["PurchasedStarterpack"]);
         }
 
         [Fact]
@@ -132,11 +126,14 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void ARewardedVideoThatDoesNotLoadInFiveSecondsShowsTheErrorPanel()
+        public void ARewardedVideoShowsTheErrorPanelOnlyWhenItDoesNotLoadInFiveSeconds()
         {
             Game.Start();
             Player.Run(2);
             Click("doubleGoldButton");
+            Click("doubleProductionRewardedButton");
+            Player.Run(5);
+            Assert.False(Game.Find("error_panel").activeSelf);
             GoogleMobileAds.Api.RewardBasedVideoAd.Instance.TestLeaveNextLoadUnanswered();
             Click("doubleProductionRewardedButton");
             Player.Run(4);
@@ -150,6 +147,12 @@ namespace CityMerge.Tests
         {
             Game.Start(Saved("{\"Shop\":1}"));
             Player.Run(2);
+            var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+            // The unpaid store lists nothing as owned: restore grants nothing.
+            Click("settingsButton");
+            Click("restorePurchases");
+            Assert.False(dataProvider.IsRemoveAds());
+            Click("closeButton");
             Click("removeAdsButton");
             OpenIAB.TestPayNextPurchase();
             Click("buyRemoveAdsButton");
@@ -158,7 +161,7 @@ namespace CityMerge.Tests
             ((IWDataStore)ServiceLocator.Instance.GetService<IDataStore>()).Remove("RemoveAds");
             Click("settingsButton");
             Click("restorePurchases");
-            Assert.True(ServiceLocator.Instance.GetService<DataProvider>().IsRemoveAds());
+            Assert.True(dataProvider.IsRemoveAds());
             // The restored item ran its whole grant and the store went on.
             Assert.False(ServiceLocator.Instance.GetService<StoreProvider>().isFetchingProducts);
         }
