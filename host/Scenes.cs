@@ -7,7 +7,6 @@ using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.DataBinding.UnityComponents;
 using Game.Scripts.Controllers.UI.Panels;
 using UnityEngine.UI;
 using UnityEngine;

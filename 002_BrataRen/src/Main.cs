@@ -84,9 +84,17 @@ public class Main : MonoBehaviour
         StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
         systems.Add(starterPackController);
         TrackerPayload.Init(worlds);
-        StartGameTracker.Init(); EndGameTracker.Init(); MergeTracker.Init(); EconomyTracker.Init(); StoreFunnelTracker.Init();
-        DropBoostFunnelTracker.Init(); OffersGameTracker.Init(); EventFunnelTracker.Init(); EventRewardTracker.Init();
-        RestartGameTracker.Init(); TutorialTracker.Init();
+        StartGameTracker.Init();
+        EndGameTracker.Init();
+        MergeTracker.Init();
+        EconomyTracker.Init();
+        StoreFunnelTracker.Init();
+        DropBoostFunnelTracker.Init();
+        OffersGameTracker.Init();
+        EventFunnelTracker.Init();
+        EventRewardTracker.Init();
+        RestartGameTracker.Init();
+        TutorialTracker.Init();
         CreatePanelControllers(navigationController, gameDataContext, dataProvider, fasterCratesController, starterPackController);
 
         LoadBoards(dataProvider, worldManager);
@@ -218,7 +226,10 @@ public class Main : MonoBehaviour
 
     private void OnApplicationPause(bool paused)
     {
-        if (paused) SavePlayerData();
+        if (paused)
+        {
+            SavePlayerData();
+        }
     }
 
     private void OnApplicationQuit()
@@ -229,7 +240,10 @@ public class Main : MonoBehaviour
     private static void SavePlayerData()
     {
         DataProvider dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
-        if (dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").IsDirty) dataProvider.PersistPlayerData();
+        if (dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").IsDirty)
+        {
+            dataProvider.PersistPlayerData();
+        }
     }
 
     private void OnDestroy()

@@ -107,12 +107,12 @@ namespace OnePF
         public const int BILLING_RESPONSE_RESULT_ERROR = 6;
 
         private static readonly Dictionary<string, string> storeSkus = new Dictionary<string, string>();
-        private static Options options;
         private static readonly List<Purchase> owned = new List<Purchase>();
         private static bool payNextPurchase;
         private static int orders;
 
-        public static void init(Options options) { OpenIAB.options = options; }
+        /// <summary>The options choose among real stores and their keys; this store has no choice to make.</summary>
+        public static void init(Options options) { }
 
         /// <summary>Maps an app SKU to the SKU the store (here Google Play, the only one) sells it under.</summary>
         public static void mapSku(string sku, string storeName, string storeSku) { storeSkus[sku] = storeSku; }

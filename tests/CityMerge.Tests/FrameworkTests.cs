@@ -199,12 +199,16 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void UtilitiesGiveWhatTheirNamesPromise()
+        public void IsoTransformTurnsCartesianIntoIsometricAndBack()
         {
             var iso = new IsoTransform(1f, 30f);
             Assert.Equal(new Vector2(4, 1), iso.cartToIso(new Vector2(1, 3)));
             Assert.Equal(new Vector2(1, 3), iso.isoToCart(new Vector2(4, 1)));
+        }
 
+        [Fact]
+        public void KeyValueContainerKeepsTheFirstValueUnlessToldToReplaceIt()
+        {
             var container = new KeyValueContainer<string, int>();
             container.Put("a", 1);
             container.Put("a", 2);
@@ -213,12 +217,20 @@ namespace CityMerge.Tests
             Assert.Equal(3, container.Get("a"));
             container.Remove("a");
             Assert.False(container.Contains("a"));
+        }
 
+        [Fact]
+        public void ConcurrentQueueHandsOutInTheOrderPut()
+        {
             var queue = BrataRen.Framework.Collections.Concurrent.ConcurrentQueue<int>.InitFromArray(new[] { 1, 2 });
             queue.Enqueue(3);
             Assert.Equal(1, queue.Dequeue());
             Assert.Equal(new[] { 2, 3 }, queue.CopyToArray());
+        }
 
+        [Fact]
+        public void ThreadUtilsRunsTheActionOnAThread()
+        {
             int ran = 0;
             ThreadUtils.runOnThread(() => ran = 1).Join();
             Assert.Equal(1, ran);

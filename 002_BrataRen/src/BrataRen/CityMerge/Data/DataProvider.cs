@@ -481,31 +481,73 @@ namespace BrataRen.CityMerge.Data
 
         #region Purchases
 
-        public bool HasPurchasedDropIncrease() { return PlayerData.PurchasedDropIncreaseBooster; }
+        public bool HasPurchasedDropIncrease()
+        {
+            return PlayerData.PurchasedDropIncreaseBooster;
+        }
 
-        public void SetPurchasedDropIncrease(bool value) { PlayerData.PurchasedDropIncreaseBooster = value; PersistPlayerData(); }
+        public void SetPurchasedDropIncrease(bool value)
+        {
+            PlayerData.PurchasedDropIncreaseBooster = value;
+            PersistPlayerData();
+        }
 
-        public bool HasPurchasedDropIncrease4X() { return PlayerData.PurchasedDropIncrease4XBooster; }
+        public bool HasPurchasedDropIncrease4X()
+        {
+            return PlayerData.PurchasedDropIncrease4XBooster;
+        }
 
-        public void SetPurchasedDropIncrease4X(bool value) { PlayerData.PurchasedDropIncrease4XBooster = value; PersistPlayerData(); }
+        public void SetPurchasedDropIncrease4X(bool value)
+        {
+            PlayerData.PurchasedDropIncrease4XBooster = value;
+            PersistPlayerData();
+        }
 
-        public bool HasPurchasedMoreMystery() { return PlayerData.PurchasedMoreMysteryBooster; }
+        public bool HasPurchasedMoreMystery()
+        {
+            return PlayerData.PurchasedMoreMysteryBooster;
+        }
 
-        public bool HasPurchasedMoreMystery75() { return PlayerData.PurchasedMoreMysteryBooster75; }
+        public bool HasPurchasedMoreMystery75()
+        {
+            return PlayerData.PurchasedMoreMysteryBooster75;
+        }
 
-        public void SetPurchasedMoreMystery75(bool value) { PlayerData.PurchasedMoreMysteryBooster75 = value; PersistPlayerData(); }
+        public void SetPurchasedMoreMystery75(bool value)
+        {
+            PlayerData.PurchasedMoreMysteryBooster75 = value;
+            PersistPlayerData();
+        }
 
-        public bool HasPurchasedTierTwoBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierTwo; }
+        public bool HasPurchasedTierTwoBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierTwo;
+        }
 
-        public bool HasPurchasedTierThreeBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierThree; }
+        public bool HasPurchasedTierThreeBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierThree;
+        }
 
-        public bool HasPurchasedTierFourBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierFour; }
+        public bool HasPurchasedTierFourBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierFour;
+        }
 
-        public bool HasPurchasedTierFiveBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierFive; }
+        public bool HasPurchasedTierFiveBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierFive;
+        }
 
-        public bool HasPurchasedTierSixBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierSix; }
+        public bool HasPurchasedTierSixBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierSix;
+        }
 
-        public bool HasPurchasedTierSevenBetterCratesIncrease() { return PlayerData.BetterCrateType == BetterCrateType.TierSeven; }
+        public bool HasPurchasedTierSevenBetterCratesIncrease()
+        {
+            return PlayerData.BetterCrateType == BetterCrateType.TierSeven;
+        }
 
         /// <summary>
         /// Both drop increases and the better mystery box.
@@ -515,17 +557,38 @@ namespace BrataRen.CityMerge.Data
             return HasPurchasedDropIncrease() && HasPurchasedDropIncrease4X() && HasPurchasedMoreMystery75();
         }
 
-        public bool HasPurchasedStarterpack() { return PlayerData.PurchasedStarterpack; }
+        public bool HasPurchasedStarterpack()
+        {
+            return PlayerData.PurchasedStarterpack;
+        }
 
-        public void SetPurchasedStarterpack(bool value) { PlayerData.PurchasedStarterpack = value; PersistPlayerData(); }
+        public void SetPurchasedStarterpack(bool value)
+        {
+            PlayerData.PurchasedStarterpack = value;
+            PersistPlayerData();
+        }
 
-        public bool HasPurchasedCityPack() { return PlayerData.PurchasedCityPack; }
+        public bool HasPurchasedCityPack()
+        {
+            return PlayerData.PurchasedCityPack;
+        }
 
-        public void SetPurchasedCityPack(bool value) { PlayerData.PurchasedCityPack = value; PersistPlayerData(); }
+        public void SetPurchasedCityPack(bool value)
+        {
+            PlayerData.PurchasedCityPack = value;
+            PersistPlayerData();
+        }
 
-        public bool HasPurchasedMayorOffer() { return PlayerData.PurchasedMayorOffer; }
+        public bool HasPurchasedMayorOffer()
+        {
+            return PlayerData.PurchasedMayorOffer;
+        }
 
-        public void SetPurchasedMayorOffer(bool value) { PlayerData.PurchasedMayorOffer = value; PersistPlayerData(); }
+        public void SetPurchasedMayorOffer(bool value)
+        {
+            PlayerData.PurchasedMayorOffer = value;
+            PersistPlayerData();
+        }
 
         public void EnableRemoveAds()
         {
