@@ -245,5 +245,34 @@ namespace CityMerge.Tests
             CityMergeServices.Initialize();
             Assert.Equal(booted, named.Select(service));
         }
+
+        [Fact]
+        public void TwoOfTheLandsHighestBuildingsDoNotMerge()
+        {
+            // Greenland's line ends at the Metropolis, residential_39: the dragged one goes back.
+            string show = Game.Play(Saved("{}", "{}", Building(0, 1, 1, "residential_39", 39), Building(0, 2, 2, "residential_39", 39)),
+                "wait 2", "drag " + At(1, 1) + " " + At(2, 2), "show");
+            Assert.Equal(new[] { "  cell 1,1: building residential_39 Residential level 39", "  cell 2,2: building residential_39 Residential level 39" }, Board(show, "First"));
+            Assert.DoesNotContain("event merge ", show);
+        }
+
+        [Fact]
+        public void TheBuildingShopSpendsNothingWhenTheBoardIsFull()
+        {
+            // The land's nine open cells hold a Tent each (1 coin per 5 s); the Tent costs 10.
+            JObject[] full = Enumerable.Range(0, 9).Select(i => Building(0, 1 + i % 3, 1 + i / 3, "residential_0", 0)).ToArray();
+            string show = Game.Play(Saved("{NewWorldData: [{Currency: 15}], unlockedBuildingIds: ['residential_0', 'residential_1', 'residential_2']}", "{}", full),
+                "wait 2", "click shopButton", "click buyButton", "show");
+            Assert.Contains("First: level 1, coins 24\n", show);
+            Assert.Equal(9, Board(show, "First").Length);
+        }
+
+        [Fact]
+        public void OfflineEarningsStopAtTheConfiguredMaximumTime()
+        {
+            // Ten hours away pay as two (maxOfflineTime, 7200 s): twelve times the ten minutes' 36.
+            string show = Game.Play(Saved("{}", "{quit_time: '" + DateTime.Now.AddHours(-10).ToBinary() + "'}", Building(0, 2, 2, "residential_1", 1)), "wait 2", "show");
+            Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 432\n", show);
+        }
     }
 }

@@ -4,7 +4,13 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using BrataRen.CityMerge.WorldArea;
+using CityMerge.Host;
 using Newtonsoft.Json.Linq;
+using StandIn.Servers;
+using UnityEngine.StandIn;
 using Xunit;
 using static CityMerge.Tests.BoardTests;
 
@@ -157,6 +163,28 @@ namespace CityMerge.Tests
             string show = Game.PlayOffline(Saved("{WinterEventData: {HasSeenStartPopup: true}}", "{}"), "wait 2", "click winterEventButton", "wait 2", "show");
             Assert.Contains("land First,", show);
             Assert.Contains("panel event_error_panel", show);
+        }
+
+        [Fact]
+        public void WhenTheConnectivityCheckGoesUnansweredTheWinterEventShowsItsErrorPanel()
+        {
+            // In this process, with the network up: the check's address first takes the call and never answers, then refuses it.
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            string url = ServerSettings.ConnectivityUrl;
+            ServerSettings.ConnectivityUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port;
+            Game.Start(Saved("{WinterEventData: {HasSeenStartPopup: true}}", "{}"));
+            Player.Run(2);
+            Panels.Click("winterEventButton", 0);
+            Player.Run(5);
+            bool unanswered = Game.Find("event_error_panel").activeInHierarchy;
+            Panels.Click("closeButton", 0);
+            silent.Stop();
+            Panels.Click("winterEventButton", 0);
+            ServerSettings.ConnectivityUrl = url;
+            Assert.True(unanswered);
+            Assert.True(Game.Find("event_error_panel").activeInHierarchy);
+            Assert.Equal(WorldType.First, World.ActiveWorld);
         }
     }
 }

@@ -200,5 +200,18 @@ namespace CityMerge.Tests
             }
             Assert.Equal("True", TrackerPayload.IsRevenueCheater());
         }
+
+        [Fact]
+        public void ReturningToGreenlandShowsAnInterstitialFromItsLevelEight()
+        {
+            // Sunsetland's first entry shows none; the way back does, with the town-switch bonus, at Greenland's level 8 (190 experience).
+            string Back(int experience) => Game.Play(BoardTests.Saved("{NewWorldData: [{Exp: " + experience + "}]}", "{FirstChangedWorld: 1}"),
+                "wait 2", "click changeSunsetWorldButton", "wait 1", "click changeMainWorldButton", "wait 1", "show");
+            string show = Back(190);
+            Assert.Contains("land First,", show);
+            Assert.Contains("ads: interstitials shown 1,", show);
+            Assert.Contains("gamedata ui.townswitch.states = greenlandBonus\n", show);
+            Assert.Contains("ads: interstitials shown 0,", Back(140));
+        }
     }
 }
