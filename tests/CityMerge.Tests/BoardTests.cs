@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
-using BrataRen.Framework.ConfigABTest;
 using BrataRen.Framework.Notification;
 using BrataRen.Framework.Pooling;
 using BrataRen.Framework.Services;

@@ -1,10 +1,8 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Common;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.CoroutineController;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.Event;

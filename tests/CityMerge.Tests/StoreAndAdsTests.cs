@@ -2,9 +2,7 @@
 // purchases run in-process, where the test itself makes the billing stand-in pay.
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
-using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.WorldArea;
@@ -14,9 +12,7 @@ using BrataRen.Framework.Services.Store;
 using Newtonsoft.Json.Linq;
 using OnePF;
 using StandIn.Servers;
-using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace CityMerge.Tests
