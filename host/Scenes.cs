@@ -1,6 +1,7 @@
 // What each build index holds, as the Unity scenes would: scene 0 is the Loader, scene 1 the game.
 using BrataRen.CityMerge;
 using System;
+using System.Linq;
 using BrataRen.CityMerge.Controls;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.UI;
@@ -78,7 +79,10 @@ namespace CityMerge.Host
             ("changeWinterWorldButton", GameDataContext.UI_WINTER_WORLD_BUTTON_CHANGE), ("dropIncreaseButton", GameDataContext.UI_INGAME_SHOPBUTTON_ACTIVE),
             ("removeAdsButton", GameDataContext.UI_INGAME_REMOVEADS_ACTIVE), ("prestigeButton", GameDataContext.PRESTIGE_BUTTON_ACTIVE),
             ("winterChestBonusButton", GameDataContext.UI_WINTER_CHEST_BONUS_ACTIVE), ("StarterPackButton", GameDataContext.UI_STARTERPACK_BUTTON_ACTIVE),
-            ("sunsetCrateTimerRewardedButton", GameDataContext.SUNSET_CRATE_TIMER_REWARDED_BUTTON_ACTIVE)
+            ("sunsetCrateTimerRewardedButton", GameDataContext.SUNSET_CRATE_TIMER_REWARDED_BUTTON_ACTIVE),
+            // Each land's own buttons: the sunset crate timer's (under its own key too) and the double-gold ones.
+            ("sunsetCrateTimerRewardedButton", GameDataContext.UI_WORLD_SUNSET), ("doubleGoldButton", GameDataContext.UI_WORLD_MAIN),
+            ("winterlandDoubleGoldProduction", GameDataContext.UI_WORLD_WINTER)
         };
 
         /// <summary>
@@ -105,7 +109,9 @@ namespace CityMerge.Host
                 new GameObject(tag, typeof(RectTransform)) { tag = tag }.transform.SetParent(canvas.transform, false);
             foreach (UIView view in canvas.GetComponentsInChildren<UIView>(true)) Wiring.Fill(view);
             var mystery = canvas.GetComponentInChildren<MysteryBoxPanelView>(true);
-            mystery.rewardedButton.transform.SetParent(mystery.rewardedContainer.transform, false);
+            // The respin button lies in its text, in its container: the result's lock hides the text and so the button.
+            mystery.watchAdsText.transform.SetParent(mystery.rewardedContainer.transform, false);
+            mystery.rewardedButton.transform.SetParent(mystery.watchAdsText.transform, false);
             var currencyShop = canvas.GetComponentInChildren<CurrencyShopPanelView>(true);
             AddList<ShopItemController>(currencyShop, "currShop.items", currencyShop.shopItemRoot);
             var achievements = canvas.GetComponentInChildren<AchievementPanelView>(true);
@@ -140,15 +146,16 @@ namespace CityMerge.Host
             foreach (string name in new[] { "changeMainWorldButton", "changeSunsetWorldButton", "changeWinterWorldButton", "townSwitchBonusButton" })
                 ((RectTransform)canvas.transform.Find(name)).anchorMin = ((RectTransform)canvas.transform.Find(name)).anchorMax = new Vector2(1, 0.5f);
             // The main screen's buttons that the "gamedata" context shows and hides: each is the first child of a
-            // holder that fills the canvas and carries an ActiveBinding on the key.
+            // holder that fills its parent and carries an ActiveBinding on the key (a button of two keys, one in each).
             canvas.AddComponent<ContextComponent>().targetContextId = "gamedata";
             foreach ((string name, string key) in Shown)
             {
+                Transform button = canvas.GetComponentsInChildren<Transform>(true).First(t => t.name == name);
                 var holder = new GameObject(name + "Holder", typeof(RectTransform));
-                holder.transform.SetParent(canvas.transform, false);
+                holder.transform.SetParent(button.parent, false);
                 ((RectTransform)holder.transform).anchorMin = Vector2.zero;
                 ((RectTransform)holder.transform).anchorMax = new Vector2(1, 1);
-                canvas.transform.Find(name).SetParent(holder.transform, false);
+                button.SetParent(holder.transform, false);
                 holder.AddComponent<ActiveBinding>().path = key;
             }
             canvas.SetActive(true);

@@ -80,6 +80,7 @@ public class Main : MonoBehaviour
         }
 
         new WorldChangeController(gameDataContext, cameraSizeController.MainCamera, cameraSizeController);
+        gameDataContext.SetWorld(World.ActiveWorld);
         systems.Add(cameraSizeController);
         StarterPackController starterPackController = StarterPackController.CreateStarterpackController(gameDataContext, dataProvider, navigationController);
         systems.Add(starterPackController);

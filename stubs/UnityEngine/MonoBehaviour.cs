@@ -103,7 +103,19 @@ namespace UnityEngine
             while (!done && stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext())
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (System.Exception e)
+                {
+                    // The engine logs an exception thrown inside a coroutine and ends only that coroutine.
+                    Debug.LogException(e);
+                    Stop();
+                    return;
+                }
+                if (!moved)
                 {
                     stack.Pop();
                     continue;

@@ -154,12 +154,16 @@ namespace CityMerge.Tests
         public void ClaimingAReadyWinterChestPaysItsSecondsOfIncome()
         {
             // The ready chest's button shows on the next land change.
-            string show = Game.Play(Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1)), "wait 2", "option Add1000ThirdWorldCurrency",
+            string data = Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1));
+            string show = Game.Play(data, "wait 2", "option Add1000ThirdWorldCurrency",
                 "click winterChestBonusButton", "click changeSunsetWorldButton", "wait 1", "click changeMainWorldButton", "wait 1", "click winterChestBonusButton", "show");
             Assert.Contains("? no button winterChestBonusButton", show);
             // The bronze chest: 600 seconds of 0.6 coins, over the 3 the building earned.
             Assert.Contains("First: level 5, coins 363", show);
             Assert.Contains("gamedata ui.topbar.winter.badge.state.First = Bronze\n", show);
+            // The claim records its badge, and the save keeps the count.
+            Assert.Contains("gamedata ui.topbar.winter.badge.count.Bronze = 1\n", show);
+            Assert.Contains("\"WinterBadges\":[1,0,0]", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
         }
     
         [Fact]

@@ -57,7 +57,7 @@ namespace CityMerge.Tests
         [Fact]
         public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
         {
-            string output = Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "click rewardedButton", "show",
+            string output = Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "seed 5", "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "click rewardedButton", "show",
                 "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show");
             string[] shows = Shows(output);
             // The respin button hides with its container while the box spins.
@@ -70,6 +70,12 @@ namespace CityMerge.Tests
             Assert.Matches("cell 1,1: building residential_[1-4] ", shows[2]);
             Assert.DoesNotContain("panel mystery_panel", shows[2]);
             Assert.Contains("event ui {\"type\":\"mystery_box_take\"", shows[2]);
+
+            // The box's best building locks the respin: its button hides with the text it lies in.
+            output = Game.Play(BoardTests.Saved("{BetterCrateType: 4}", "{}", JObject.Parse("{CrateId: 'mystery_box', IsCrate: true, WorldType: 0, GridPosition: {x: 1, y: 1}, EntityId: 1}")),
+                "wait 2", "tap 7.5 -2", "wait 1.5", "click rewardedButton", "show");
+            Assert.Contains("? no button rewardedButton", output);
+            Assert.Contains("ui.popup.mystery_box.image_new = residential_4", output);
         }
 
         [Fact]
@@ -145,9 +151,13 @@ namespace CityMerge.Tests
         [Fact]
         public void RewardedAdsDoubleGoldProductionAndSpeedUpSunsetCrates()
         {
-            string[] shows = Shows(Game.Play(Game.WithExperience(Save(0, ""), 70), "wait 30", "click doubleGoldButton", "click doubleProductionRewardedButton",
-                "click doubleProductionRewardedButton", "wait 1", "show",
-                "click closeButton", "click changeSunsetWorldButton", "wait 1", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show"));
+            // Each land shows its own of these buttons.
+            string output = Game.Play(Game.WithExperience(Save(0, ""), 70), "wait 30", "click sunsetCrateTimerRewardedButton", "click winterlandDoubleGoldProduction",
+                "click doubleGoldButton", "click doubleProductionRewardedButton", "click doubleProductionRewardedButton", "wait 1", "show",
+                "click closeButton", "click changeSunsetWorldButton", "wait 1", "click doubleGoldButton", "click sunsetCrateTimerRewardedButton", "click fasterCratesRewardedButton", "show");
+            Assert.Contains("? no button sunsetCrateTimerRewardedButton\n? no button winterlandDoubleGoldProduction\n", output);
+            string[] shows = Shows(output);
+            Assert.Contains("? no button doubleGoldButton", shows[0]);
             Assert.Contains("panel double_gold_production_panel", shows[0]);
             // One video and one reward a press.
             Assert.Matches("ui.popup.doublegoldproduction.time.text = 04:09:5\\d", shows[0]);

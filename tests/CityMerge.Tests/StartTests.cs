@@ -28,6 +28,10 @@ namespace CityMerge.Tests
             Game.Start(data);
             Player.Run(1.1f);
             Assert.Single((JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "version.log")))["appVersions"]);
+
+            // An unreadable log throws in the loader's coroutine: the engine logs it and the game goes on.
+            File.WriteAllText(Path.Combine(data, "version.log"), "");
+            Assert.Contains("scene 1", Game.Play(data, "wait 2", "show"));
         }
 
         [Fact]

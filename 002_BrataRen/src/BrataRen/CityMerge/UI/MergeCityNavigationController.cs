@@ -806,6 +806,7 @@ namespace BrataRen.CityMerge.UI
             string stateKey = "ui.topbar.winter.badge.state." + World.ActiveWorld;
             // The top-bar badge is updated with the claimed (old) tier, not the next one.
             gameDataContext.SetValue(stateKey, oldState);
+            playerData.WinterBadgeData.SetWinterBadge(oldState);
             string keyCount = "ui.topbar.winter.badge.count." + oldState;
             gameDataContext.SetValue(keyCount, playerData.WinterBadgeData.GetWinterBadgeCount(oldState));
             dataProvider.PersistPlayerData();
