@@ -63,12 +63,19 @@ namespace CityMerge.Tests
                 var log = new StringBuilder();
                 program.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
                 program.BeginErrorReadLine();
-                foreach (string command in commands) program.StandardInput.WriteLine(command);
-                program.StandardInput.WriteLine("quit");
+                try
+                {
+                    foreach (string command in commands) program.StandardInput.WriteLine(command);
+                    program.StandardInput.WriteLine("quit");
+                }
+                catch (IOException)
+                {
+                    // The program ended early (or never started, as when unshare is refused): its log says why.
+                }
                 string output = program.StandardOutput.ReadToEnd();
                 program.WaitForExit();
                 Log = log.ToString();
-                Assert.Equal(0, program.ExitCode);
+                Assert.True(program.ExitCode == 0, "exit " + program.ExitCode + "\n" + Log);
                 return output;
             }
         }

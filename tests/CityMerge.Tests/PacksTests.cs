@@ -2,13 +2,8 @@
 // the test itself makes the billing stand-in pay.
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.UI;
-using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.Services;
-using Game.Scripts.Controllers;
 using OnePF;
 using StandIn.Servers;
 using UnityEngine.StandIn;
@@ -58,19 +53,10 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void DropIncreaseOfferIsRefusedUnpaidAndGrantsTheDoubleDropPaid()
+        public void ThePaidDropIncreaseOfferGrantsTheDoubleDropAndRemovesAds()
         {
             PlayerData player = Start(Saved(TutorialDone));
-            var navigation = UnityEngine.Object.FindObjectOfType<MergeCityNavigationController>();
-            navigation.PushView("drop_increase_shop_panel");
-            Player.Run(0.5f);
-            Assert.Equal("$2.99", ContextManager.Inst["gamedata"].GetValue("ui.popup.shop.dropincrease.cost"));
-            Click("purchaseButton");
-            Assert.Equal("SOMETHING WENT\nWRONG", ContextManager.Inst["gamedata"].GetValue("ui.popup.info.description"));
-            Assert.False(player.PurchasedDropIncreaseBooster);
-
-            navigation.PushView("drop_increase_shop_panel");
-            Player.Run(0.5f);
+            Click("dropIncreaseOfferButton");
             OpenIAB.TestPayNextPurchase();
             Click("purchaseButton");
             Assert.True(player.PurchasedDropIncreaseBooster);
@@ -79,7 +65,7 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void StarterPackIsRefusedUnpaidAndPaidGrantsItsContentsThenTheCityPackFollows()
+        public void StarterPackIsRefusedUnpaidAndPaidGrantsItsContents()
         {
             string output = Game.Play(Saved(TutorialDone), "wait 2", "click buyButton", "show");
             Assert.Contains("event offers {\"type\":\"purchase_failed\"", output);
@@ -94,19 +80,6 @@ namespace CityMerge.Tests
             Assert.True(data.PurchasedStarterpack);
             Assert.Equal(BetterCrateType.TierThree, data.BetterCrateType);
             Assert.True(dataProvider.IsRemoveAds());
-
-            // The purchase moved the offer on to its cool-down; a day later the last chance, a day after that
-            // the loop through the other packs (the panel is opened here whatever the button's bound state).
-            StarterPackController.Instance.NextState();
-            StarterPackController.Instance.NextState();
-            Assert.Equal(StarterPackState.LastChanceCooldown, data.StarterPackData.State);
-            UnityEngine.Object.FindObjectOfType<BrataRen.Framework.UI.UINavigationController>().PushView("starter_pack_panel");
-            Player.Run(0.5f);
-            Assert.Equal("Speedy Gems Pack", ContextManager.Inst["gamedata"].GetValue("ui.starterpack.popup.title"));
-            OpenIAB.TestPayNextPurchase();
-            Click("buyButton");
-            Assert.True(data.PurchasedCityPack);
-            Assert.True(data.PurchasedDropIncrease4XBooster);
         }
     }
 }

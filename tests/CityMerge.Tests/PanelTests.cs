@@ -132,13 +132,7 @@ namespace CityMerge.Tests
         [Fact]
         public void WelcomeBackAtLevelThreeOffersToDoubleItAgainAndPaysOnceMore()
         {
-            string data = Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary());
-            string file = Path.Combine(data, "playerprefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(file));
-            JObject player = JObject.Parse((string)prefs["Data/defaultPlayerData"]);
-            player["NewWorldData"][0]["Exp"] = 425;
-            prefs["Data/defaultPlayerData"] = player.ToString();
-            File.WriteAllText(file, prefs.ToString());
+            string data = Game.WithExperience(Save(0, "", "residential_3 3 2 2 0", "quit_time=" + DateTime.Now.AddHours(-1).ToBinary()), 425);
             string output = Game.Play(data, "wait 2", "click doubleOfflineGainRewardedButton", "wait 1", "show", "click extraDoubleOfflineGainRewardedButton", "wait 1", "show");
             string[] shows = Shows(output);
             int[] coins = Regex.Matches(output, "First: level \\d+, coins (\\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
