@@ -57,6 +57,7 @@ namespace CityMerge.Tests
         [Fact]
         public void MysteryBoxSpinsRespinsForARewardedAdAndGivesItsBuildingOnClose()
         {
+            // Seed 5: the first spin is not the box's best building, which would lock the respin.
             string output = Game.Play(Save(0, "", "mystery_box 0 1 1 0"), "seed 5", "wait 2", "tap 7.5 -2", "tap 9.5 5.5", "click rewardedButton", "show",
                 "wait 2", "click rewardedButton", "show", "wait 2", "click closeButton", "show");
             string[] shows = Shows(output);
