@@ -247,6 +247,9 @@ namespace CityMerge.Tests
             Assert.Equal("fast_drop", (string)prefs["variant_key"]);
             Assert.Equal("6", (string)prefs["crate_drop_seconds"]);
             Assert.Equal("True", (string)prefs["starter_pack_enabled"]);
+            // A later run checks the test's status and keeps the variant's value over the config's.
+            Game.Play(data, "wait 3");
+            Assert.Equal("6", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["crate_drop_seconds"]);
         }
 
         [Fact]
@@ -293,6 +296,14 @@ namespace CityMerge.Tests
             // Ten hours away pay as two (maxOfflineTime, 7200 s): twelve times the ten minutes' 36.
             string show = Game.Play(Saved("{}", "{quit_time: '" + DateTime.Now.AddHours(-10).ToBinary() + "'}", Building(0, 2, 2, "residential_1", 1)), "wait 2", "show");
             Assert.Contains("gamedata ui.popup.accumulated.description = You earned : 432\n", show);
+            // A frozen house is paid for the same two hours, though its freeze ended later.
+            JObject frozen = Building(2, 2, 2, "winter_residential_1", 1);
+            frozen["FreezeCooldown"] = DateTime.Now.AddHours(-12).Ticks;
+            frozen["FreezeBegin"] = DateTime.Now.AddHours(-11.5).Ticks;
+            frozen["FreezeEnd"] = DateTime.Now.AddHours(-5).Ticks;
+            show = Game.Play(Saved("{}", "{quit_time: '" + DateTime.Now.AddHours(-10).ToBinary() + "'}", frozen), "wait 2", "show");
+            // 1440 periods of 9 coins, a tenth paid, and the 4.5 its first frame may earn.
+            Assert.Matches("Third: level 1, coins 1(296|300.5)\n", show);
         }
     }
 }

@@ -75,11 +75,20 @@ namespace CityMerge.Tests
             Assert.InRange(stackable.RemainingTime[0], 28796f, 28798f);
             Assert.True(stackable.EnableGoldProduction[0]);
             Assert.False(stackable.EnableGoldProduction[2]);
+            // Time added after an idle spell counts from when it is added.
+            stackable.AddStackableTime(600, WorldType.Third);
+            Player.Run(1.5f);
+            Assert.InRange(stackable.RemainingTime[2], 598f, 600f);
+            // Stopped, neither land's time counts down.
+            stackable.KillCoroutine();
+            float first = stackable.RemainingTime[0], third = stackable.RemainingTime[2];
+            Player.Run(2);
+            Assert.Equal(new[] { first, third }, new[] { stackable.RemainingTime[0], stackable.RemainingTime[2] });
             stackable.SaveRemainingTime();
             Player.Quit();
 
             Boot(Application.persistentDataPath);
-            Assert.InRange(ServiceLocator.Instance.GetService<StackableService>().RemainingTime[0], 28796f, 28798f);
+            Assert.Equal(first, ServiceLocator.Instance.GetService<StackableService>().RemainingTime[0]);
         }
 
     }

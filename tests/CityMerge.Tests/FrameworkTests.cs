@@ -82,7 +82,15 @@ namespace CityMerge.Tests
             content.transform.SetParent(list.transform);
             list.GetComponent<ListComponentBinding>().prefab = item;
             list.GetComponent<ListComponentBinding>().scrollContent = content.transform;
-            foreach (GameObject go in new[] { text, image, fill, toggle, active, list, root }) go.SetActive(true);
+            GameObject label = Bound<TMPro.TextMeshProUGUI, TextMeshProBinding>(root, "label");
+            var labelContainer = new GameObject("labelContainer");
+            label.GetComponent<TextMeshProBinding>().container = labelContainer.transform;
+            label.GetComponent<TextMeshProBinding>().formatString = "@{0}";
+            // A binding under another binding takes that binding's context.
+            GameObject outer = Bound<Text, TextBinding>(new GameObject("Lone"), "shop.title");
+            outer.GetComponent<TextBinding>().ComponentContext = context;
+            GameObject inner = Bound<Text, TextBinding>(outer, "shop.gold");
+            foreach (GameObject go in new[] { text, image, fill, toggle, active, list, label, root, outer, inner }) go.SetActive(true);
             Player.Run(0.1f);
 
             context.SetValue("shop.gold", "120", WorldType.Second);
@@ -103,6 +111,20 @@ namespace CityMerge.Tests
             Assert.True(toggle.GetComponent<Toggle>().isOn);
             Assert.False(active.transform.GetChild(0).gameObject.activeSelf);
             Assert.Equal(new[] { "Farm", "Mill" }, content.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.Equal("75", inner.GetComponent<Text>().text);
+
+            // An emptied list is built again from the same paths; a label whose path led nowhere shows again.
+            context.SetValue("shop.items", "");
+            context.SetValue("shop.label", "shop.none");
+            Player.Run(0.1f);
+            Assert.Empty(content.GetComponentsInChildren<Text>());
+            Assert.False(labelContainer.activeSelf);
+            context.SetValue("shop.items", "farm,mill");
+            context.SetValue("shop.label", "shop.farm.name");
+            Player.Run(0.1f);
+            Assert.Equal(new[] { "Farm", "Mill" }, content.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.True(labelContainer.activeSelf);
+            Assert.Equal("Farm", label.GetComponent<TMPro.TextMeshProUGUI>().text);
             ContextManager.Inst.DeregisterContext("ui-test");
         }
 
@@ -151,7 +173,14 @@ namespace CityMerge.Tests
             var ping = new Ping();
             EventDispatcher.Dispatch(ping);
             Assert.Same(ping, handled);
+            // A queue's handler may register another queue for the event it is handed; that one gets the next.
+            EventQueue later = null;
+            queue.OnEvent += (q, e) => later = later ?? EventDispatcher.Register("ping");
+            EventDispatcher.Dispatch(new Ping());
+            EventDispatcher.Dispatch(ping);
+            Assert.Equal(1, later.pendingCount);
             EventDispatcher.Unregister(queue);
+            EventDispatcher.Unregister(later);
             EventDispatcher.Unregister(other);
         }
 

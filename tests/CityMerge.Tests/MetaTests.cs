@@ -134,7 +134,8 @@ namespace CityMerge.Tests
         [Fact]
         public void PrestigeAtLevelTwentyRestartsTheLandsAndKeepsTheBonus()
         {
-            string data = Saved("{NewWorldData: [{Exp: 100000, Currency: 500}, {Exp: 40}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 2, 2, "sunset_residential_1", 1));
+            string data = Saved("{NewWorldData: [{Exp: 100000, Currency: 500}, {Exp: 40}]}", "{}", Building(0, 2, 2, "residential_1", 1), Building(1, 2, 2, "sunset_residential_1", 1),
+                Building(2, 2, 2, "winter_residential_1", 1));
             string[] shows = Shows(Game.Play(data, "wait 2", "show", "click prestigeButton", "click DoItButton", "click Accept", "show"));
             Assert.Contains("gamedata ui.button.world.prestige = True\n", shows[0]);
             Assert.Contains("camera 9.5 0 size 8\n", shows[0]);
@@ -147,6 +148,7 @@ namespace CityMerge.Tests
             JObject player = JObject.Parse((string)JObject.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")))["Data/defaultPlayerData"]);
             // Level 21: 5% and 6% for the levels over 15.
             Assert.All(player["NewWorldData"], land => Assert.Equal(1.11, (double)land["PrestigeBonus"], 6));
+            Assert.All(player["NewWorldData"], land => Assert.Empty(land["Buildings"]));
             Assert.Contains("gamedata ui.topbar.prestige.badgeId = 1\n", Game.Play(data, "wait 2", "show"));
         }
     
@@ -155,7 +157,8 @@ namespace CityMerge.Tests
         {
             // The ready chest's button shows on the next land change.
             string data = Saved("{NewWorldData: [{Exp: 70}]}", "{}", Building(0, 2, 2, "residential_1", 1));
-            string show = Game.Play(data, "wait 2", "option Add1000ThirdWorldCurrency",
+            // The silver chest unlocks too, but the first land's ready chest is still the bronze one.
+            string show = Game.Play(data, "wait 2", "option Add1000ThirdWorldCurrency", "option Add10000ThirdWorldCurrency",
                 "click winterChestBonusButton", "click changeSunsetWorldButton", "wait 1", "click changeMainWorldButton", "wait 1", "click winterChestBonusButton", "show");
             Assert.Contains("? no button winterChestBonusButton", show);
             // The bronze chest: 600 seconds of 0.6 coins, over the 3 the building earned.

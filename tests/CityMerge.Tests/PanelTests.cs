@@ -121,8 +121,8 @@ namespace CityMerge.Tests
             Assert.Contains("ads: interstitials shown 1", shows[0]);
             Assert.Contains("gamedata ui.townswitch.states = sunsetlandBonus", shows[0]);
             Assert.Contains("gamedata ui.goldpersecond.Second = <color=#ffffff>.4</color>", shows[0]);
-            // 0.4 a second halved, for 20 seconds; the land may earn its own 2 meanwhile.
-            Assert.InRange(coins[1] - coins[0], 4, 6);
+            // 0.4 a second (no boost runs) for 20 seconds; the land may earn its own 2 meanwhile.
+            Assert.InRange(coins[1] - coins[0], 8, 10);
             Assert.Contains("gamedata ui.townswitch.states = disableBonus", shows[1]);
             Assert.Contains("played buildingUnlocked", shows[1]);
             // The paid button slid off the screen: a second press is refused.

@@ -130,6 +130,13 @@ namespace CityMerge.Tests
             Click("doubleProductionRewardedButton");
             Player.Run(5);
             Assert.False(Game.Find("error_panel").activeSelf);
+            // Nor when the panel is closed while its video is still loading.
+            GoogleMobileAds.Api.RewardBasedVideoAd.Instance.TestLeaveNextLoadUnanswered();
+            Click("doubleProductionRewardedButton");
+            Click("closeButton");
+            Player.Run(5);
+            Assert.False(Game.Find("error_panel").activeSelf);
+            Click("doubleGoldButton");
             GoogleMobileAds.Api.RewardBasedVideoAd.Instance.TestLeaveNextLoadUnanswered();
             Click("doubleProductionRewardedButton");
             Player.Run(4);

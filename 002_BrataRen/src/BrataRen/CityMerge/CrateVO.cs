@@ -41,13 +41,17 @@ namespace BrataRen.CityMerge
         public Entitas.Entity CrateEntityFromPlayerData(PlayerBuilding playerBuilding)
         {
             var buildingDataByTypeAndLevel = dataProvider.GetBuildingDataByTypeAndLevel(playerBuilding.Type,playerBuilding.WorldType, playerBuilding.Level, false);
-            // CreateEntity always adds a grid from the building data, so the hasGrid check below
-            // never adds the saved position.
+            // CreateEntity always adds a grid from the building data, so its position is replaced
+            // with the saved one.
             var entity = CreateEntity(buildingDataByTypeAndLevel, false);
 
             if (!entity.hasGrid)
             {
                 entity.AddGrid(buildingDataByTypeAndLevel.dimensions, playerBuilding.GridPosition);
+            }
+            else
+            {
+                entity.grid.gridPosition = playerBuilding.GridPosition;
             }
 
             return entity;

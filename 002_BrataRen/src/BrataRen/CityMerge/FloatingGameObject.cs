@@ -89,6 +89,7 @@ namespace BrataRen.CityMerge
             
             if (TMpro != null)
             {
+                LeanTween.cancel(TMpro.gameObject);
                 LeanTween.value(TMpro.gameObject, TMpro.alpha, 0,moveTime).setEase(LeanTweenType.easeInCubic).setOnUpdate(val =>
                 {
                     TMpro.alpha = val;
@@ -97,6 +98,7 @@ namespace BrataRen.CityMerge
             
             if (coin != null)
             {
+                LeanTween.cancel(coin.gameObject);
                 LeanTween.color(coin.gameObject, new Color(1,1,1,0), moveTime).setEase(LeanTweenType.easeInCubic);
             }
         }

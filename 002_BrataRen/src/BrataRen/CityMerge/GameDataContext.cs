@@ -439,11 +439,11 @@ namespace BrataRen.CityMerge
 			
             if (currRemainingTime > 0)
             {
-                return currGoldPerSecond[(int)worldType];
+                return currGoldPerSecond[(int)worldType] / 2.0;
             }
             
-            // With no time left the stored rate is halved.
-            return currGoldPerSecond[(int)worldType] / 2.0;
+            // With no time left the stored rate is the base rate.
+            return currGoldPerSecond[(int)worldType];
 
         }
 

@@ -29,6 +29,7 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
     /// </summary>
     public readonly float[] RemainingTime = new float[3];
     private Coroutine _timeCoroutine;
+    private Coroutine _thirdWorldTimeCoroutine;
     private Action _showCallback;
 
     private IDataStore _database;
@@ -54,7 +55,7 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
         //Handles the off time tracking
         int everySecond = 1;
         _timeCoroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(HandleTimeUpdate, everySecond, WorldType.First));
-        _timeCoroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(HandleTimeUpdate, everySecond, WorldType.Third));
+        _thirdWorldTimeCoroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(HandleTimeUpdate, everySecond, WorldType.Third));
     }
 
     /// <summary>
@@ -141,6 +142,11 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
         {
             SceneAttachment.KillCoroutine(_timeCoroutine);
             _timeCoroutine = null;
+        }
+        if (_thirdWorldTimeCoroutine != null)
+        {
+            SceneAttachment.KillCoroutine(_thirdWorldTimeCoroutine);
+            _thirdWorldTimeCoroutine = null;
         }
     }
 

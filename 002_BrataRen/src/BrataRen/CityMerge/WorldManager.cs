@@ -70,7 +70,8 @@ namespace BrataRen.CityMerge
 						id = entity.building.id;
 					}
 				}
-				LockId (Id);
+				// The entity's own id: a fresh one, or the one its view already held.
+				LockId (entity.view.entityId);
 				if (persistChange) {
 					PersistMapChanges ();
 				}
@@ -208,7 +209,9 @@ namespace BrataRen.CityMerge
 			List<Entity> resultEntities = new List<Entity>();
 			foreach (Entity entity in worldEntities)
 			{				
-				resultEntities.Add(entity);
+				if (entity.hasWorld && entity.world.WorldType == type) {
+					resultEntities.Add(entity);
+				}
 			}			
 			return resultEntities;
 		}

@@ -462,6 +462,7 @@ namespace BrataRen.CityMerge.Controllers
                         // If this world is inactive, the popup waits until the player switches to
                         // it.
                         totalEarnedAccumulated = total;
+                        World.WorldChangeEventHandler -= OnWorldChange;
                         World.WorldChangeEventHandler += OnWorldChange;
                     }
 
@@ -483,11 +484,13 @@ namespace BrataRen.CityMerge.Controllers
                 string quitTimeText = database.GetString(QUIT_TIME_KEY, DateTime.Now.ToBinary().ToString());
                 long quitTimeLong = System.Convert.ToInt64(quitTimeText);
                 DateTime quitTime = DateTime.FromBinary(quitTimeLong);
+                // The absence counts up to maxOfflineTime, as it does for the other buildings.
+                nowTime = quitTime.AddSeconds(Mathf.Clamp((float) nowTime.Subtract(quitTime).TotalSeconds, 0f, gameConfig.maxOfflineTime));
 
-                // Frozen periods from quit time to freeze end are paid at the full rate. Periods
-                // after the end are paid at half rate. If freezing ended before quitting, the
-                // whole absence is paid at the full rate.
-                double diffFrozenTime = endTime.Subtract(quitTime).TotalSeconds;
+                // Frozen periods from quit time to freeze end (or to now, if that comes first) are
+                // paid at the full rate. Periods after the end are paid at half rate. If freezing
+                // ended before quitting, the whole absence is paid at the full rate.
+                double diffFrozenTime = (endTime < nowTime ? endTime : nowTime).Subtract(quitTime).TotalSeconds;
 
                 if (diffFrozenTime>0)
                 {
@@ -552,7 +555,7 @@ namespace BrataRen.CityMerge.Controllers
                 string formatChar2x = Utils.GetFormattedValue(doubleCoinAmount * 4d, ref newVal2x);
                 gameDataContext.SetAccumulatedCurrencyPopup("DOUBLE IT AGAIN?", "You earned : <color=#FF8700FF>" + newVal.ToString("#.##") + "" + formatChar + "</color>", "Watch an ad to double it to",
                     "<color=#A266FBFF>" + newVal2x.ToString("#.##") + "</color>" + "<color=#A266FBFF>" + formatChar2x + "</color>", "extraDoubleOffline");
-                gameDataContext.SetTotalEarnedCoin(totalEarnedAccumulated);
+                gameDataContext.SetTotalEarnedCoin(totalSecondEarnedAccumulated);
                 PlayerPrefs.SetString("newValhack" , newVal.ToString("#.##"));
                 PlayerPrefs.SetString("formatCharhack" , formatChar);
                 uiNavigationController.PushView("accumulated_currency_panel", false);

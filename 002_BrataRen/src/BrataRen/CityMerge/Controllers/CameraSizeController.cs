@@ -83,8 +83,9 @@ namespace BrataRen.CityMerge.Controllers
             float cameraXPos = dataProvider.GetCameraXPosition(World.ActiveWorld);
             float cameraYPos = dataProvider.GetCameraYPosition(World.ActiveWorld);
 
-            // Only y is tweened; x jumps straight to the target value on the first update.
-            LeanTween.value(currYPos, cameraYPos, dataProvider.GetSingleData<GameConfig>("Data/gameConfig").cameraZoomOutTime)
+            // Only y is tweened; x jumps straight to the target value on the first update. The
+            // tween is tied to the camera, so the cancel above also ends an earlier one.
+            LeanTween.value(mainCamera.gameObject, currYPos, cameraYPos, dataProvider.GetSingleData<GameConfig>("Data/gameConfig").cameraZoomOutTime)
             .setOnUpdate(
                 (float value) =>
                 {
@@ -105,7 +106,8 @@ namespace BrataRen.CityMerge.Controllers
         /// </summary>
         public void UpdateSizeAndPositionInstant()
         {
-            
+            // Running tweens would go on overwriting what is set here.
+            LeanTween.cancel(mainCamera.gameObject);
             currCameraSize = dataProvider.GetCameraSize(World.ActiveWorld);
             float cameraSize = currCameraSize;
             mainCamera.orthographicSize = cameraSize;

@@ -171,9 +171,10 @@ namespace BrataRen.CityMerge.Controllers
                     return false;
                 }
 
-                // A temp-locked cell keeps the selection but reports the press as unhandled.
+                // A temp-locked cell drops the selection and reports the press as unhandled.
                 if (selectedObject != null && _world.GridController.IsCellTempLocked(selectedObject.grid.gridPosition))
                 {
+                    selectedObject = null;
                     return false;
                 }
 

@@ -109,10 +109,9 @@ namespace BrataRen.CityMerge.Data
             get => _type;
             set
             {
-                // The event is raised before the field is written, so handlers still read the old
-                // value. PlayerData's handler only sets its dirty flag.
-                if (_type != value) OnPropertyChanged();
-                _type = value;
+                // The event is raised after the field is written, so handlers read the new value.
+                // PlayerData's handler only sets its dirty flag.
+                if (_type != value) { _type = value; OnPropertyChanged(); }
             }
         }
 
@@ -121,8 +120,7 @@ namespace BrataRen.CityMerge.Data
             get => _level;
             set
             {
-                if (_level != value) OnPropertyChanged();
-                _level = value;
+                if (_level != value) { _level = value; OnPropertyChanged(); }
             }
         }
 
@@ -131,8 +129,7 @@ namespace BrataRen.CityMerge.Data
             get => _gridPosition;
             set
             {
-                if (_gridPosition != value) OnPropertyChanged();
-                _gridPosition = value;
+                if (_gridPosition != value) { _gridPosition = value; OnPropertyChanged(); }
             }
         }
 
@@ -141,8 +138,7 @@ namespace BrataRen.CityMerge.Data
             get => _isCrate;
             set
             {
-                if (_isCrate != value) OnPropertyChanged();
-                _isCrate = value;
+                if (_isCrate != value) { _isCrate = value; OnPropertyChanged(); }
             }
         }
 
@@ -153,7 +149,7 @@ namespace BrataRen.CityMerge.Data
             {
                 // Float times drift every frame, so changes of 1e-9 or less do not count as a
                 // change.
-                if (Math.Abs(_currGenSpawnTimeRemaining - value) > PlayerData.Tolerance) OnPropertyChanged();
+                if (Math.Abs(_currGenSpawnTimeRemaining - value) > PlayerData.Tolerance) { _currGenSpawnTimeRemaining = value; OnPropertyChanged(); }
                 _currGenSpawnTimeRemaining = value;
             }
         }
@@ -163,8 +159,7 @@ namespace BrataRen.CityMerge.Data
             get => _isMysteryBox;
             set
             {
-                if (_isMysteryBox != value) OnPropertyChanged();
-                _isMysteryBox = value;
+                if (_isMysteryBox != value) { _isMysteryBox = value; OnPropertyChanged(); }
             }
         }
 
@@ -175,8 +170,7 @@ namespace BrataRen.CityMerge.Data
             {
                 // String inequality compares contents, so assigning an equal string is not a
                 // change.
-                if (_crateId != value) OnPropertyChanged();
-                _crateId = value;
+                if (_crateId != value) { _crateId = value; OnPropertyChanged(); }
             }
         }
 
@@ -185,8 +179,7 @@ namespace BrataRen.CityMerge.Data
             get => _worldType;
             set
             {
-                if (_worldType != value) OnPropertyChanged();
-                _worldType = value;
+                if (_worldType != value) { _worldType = value; OnPropertyChanged(); }
             }
         }
 
@@ -195,8 +188,7 @@ namespace BrataRen.CityMerge.Data
             get => _buildingId;
             set
             {
-                if (_buildingId != value) OnPropertyChanged();
-                _buildingId = value;
+                if (_buildingId != value) { _buildingId = value; OnPropertyChanged(); }
             }
         }
 
@@ -205,8 +197,7 @@ namespace BrataRen.CityMerge.Data
             get => entityId;
             set
             {
-                if (entityId != value) OnPropertyChanged();
-                entityId = value;
+                if (entityId != value) { entityId = value; OnPropertyChanged(); }
             }
         }
 
@@ -215,8 +206,7 @@ namespace BrataRen.CityMerge.Data
             get => _mysteryBoxType;
             set
             {
-                if (_mysteryBoxType != value) OnPropertyChanged();
-                _mysteryBoxType = value;
+                if (_mysteryBoxType != value) { _mysteryBoxType = value; OnPropertyChanged(); }
             }
         }
 
@@ -225,8 +215,7 @@ namespace BrataRen.CityMerge.Data
             get => _havingFun;
             set
             {
-                if (_havingFun != value) OnPropertyChanged();
-                _havingFun = value;
+                if (_havingFun != value) { _havingFun = value; OnPropertyChanged(); }
             }
         }
 
@@ -235,8 +224,7 @@ namespace BrataRen.CityMerge.Data
             get => _isMaxLevel;
             set
             {
-                if (_isMaxLevel != value) OnPropertyChanged();
-                _isMaxLevel = value;
+                if (_isMaxLevel != value) { _isMaxLevel = value; OnPropertyChanged(); }
             }
         }
 
@@ -245,8 +233,7 @@ namespace BrataRen.CityMerge.Data
             get => _freezeBegin;
             set
             {
-                if (_freezeBegin != value) OnPropertyChanged();
-                _freezeBegin = value;
+                if (_freezeBegin != value) { _freezeBegin = value; OnPropertyChanged(); }
             }
         }
 
@@ -255,8 +242,7 @@ namespace BrataRen.CityMerge.Data
             get => _freezeEnd;
             set
             {
-                if (_freezeEnd != value) OnPropertyChanged();
-                _freezeEnd = value;
+                if (_freezeEnd != value) { _freezeEnd = value; OnPropertyChanged(); }
             }
         }
 
@@ -265,8 +251,7 @@ namespace BrataRen.CityMerge.Data
             get => _freezeCooldown;
             set
             {
-                if (_freezeCooldown != value) OnPropertyChanged();
-                _freezeCooldown = value;
+                if (_freezeCooldown != value) { _freezeCooldown = value; OnPropertyChanged(); }
             }
         }
 

@@ -6,11 +6,11 @@ namespace BrataRen.CityMerge.Logging
     public class DebugLogging
     {
         /// <summary>
-        /// Formats with no arguments, so braces in the log text can make string.Format throw.
+        /// There are no arguments to format, so the text is written as it is, braces included.
         /// </summary>
         public static void DebugFormat(string log)
         {
-            GGLogger.GetLogWriter("Global").Debug(string.Format(log, Array.Empty<object>()));
+            GGLogger.GetLogWriter("Global").Debug(log);
         }
     }
 }

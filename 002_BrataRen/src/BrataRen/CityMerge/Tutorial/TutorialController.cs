@@ -83,8 +83,8 @@ namespace BrataRen.CityMerge.Tutorial
         }
 
         /// <summary>
-        /// Steps the active tutorial's enumerator once per call; with nothing active or queued the
-        /// controller turns itself off.
+        /// Steps the active tutorial's enumerator once per call; with nothing active, queued or
+        /// awaiting completion the controller turns itself off.
         /// </summary>
         public void Update(float deltaTime)
         {
@@ -98,7 +98,7 @@ namespace BrataRen.CityMerge.Tutorial
                 {
                     CheckAwaitingTutorials();
                 }
-                else Disable();
+                else if (awaitingTutorials.Count == 0) Disable();
             }
         }
 

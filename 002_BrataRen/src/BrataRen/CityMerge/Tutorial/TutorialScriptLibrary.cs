@@ -106,9 +106,10 @@ namespace BrataRen.CityMerge.Tutorial
 				var validSpawningCells = crateSpawnController.GetFreeSpawnPoint(new CityIntVector2(1, 1));
 
 				// if enough cells to spawn and there's something to purchase and we're not showing any panel
+				// (nor has a building been discovered, which skips the shop stage)
 				if (gridController.IsValidX(validSpawningCells.x, 1) &&
 				    gridController.IsValidY(validSpawningCells.y, 1) &&
-				    canPurchase && !uiNavigationController.IsShowingPanel())
+				    canPurchase && !uiNavigationController.IsShowingPanel() && !NewBuildingPanelController.HasDiscover)
 				{
 					CrateSpawnController.Pause=true;
 					TriggerTutorial();

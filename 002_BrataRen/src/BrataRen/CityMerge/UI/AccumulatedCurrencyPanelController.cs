@@ -91,9 +91,11 @@ namespace BrataRen.CityMerge.UI
                 // After 5 seconds, the error panel shows if no video has loaded, and the loaded
                 // handler is removed.
                 LeanTween.delayedCall(5f, ChangeRewardedState);
-                // These subscriptions add up if the button is pressed repeatedly; close and the
+                // Removed first, so repeated presses keep one subscription each; close and the
                 // load callbacks remove them again.
+                AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
                 AdsController.instance.rewardBasedVideo.OnAdFailedToLoad += this.HandleRewardBasedVideoFailedToLoad;
+                AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
                 AdsController.instance.rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
                 AdsController.instance.RequestRewardedVideo();
             }
@@ -111,7 +113,9 @@ namespace BrataRen.CityMerge.UI
             {
                 _gameDataContext.SetRewardedButtonState("loadingVideo");
                 LeanTween.delayedCall(5f, ChangeRewardedState);
+                AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
                 AdsController.instance.rewardBasedVideo.OnAdFailedToLoad += this.HandleRewardBasedVideoFailedToLoad;
+                AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
                 AdsController.instance.rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
                 AdsController.instance.RequestRewardedVideo();
             }
@@ -131,6 +135,9 @@ namespace BrataRen.CityMerge.UI
         
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
             OnRewardedFailedToPlay();
         }
         
@@ -145,6 +152,7 @@ namespace BrataRen.CityMerge.UI
             if (_gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_OFFLINE_GAIN_BUTTON_STATE) == "loadingVideo")
                 ErrorPanelController.Show(navigationController, _gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
         }
 
@@ -152,6 +160,8 @@ namespace BrataRen.CityMerge.UI
         {
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            // The pending timeout then shows no error over the closed panel.
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
             navigationController.CloseView(panelView.viewId,false);
         }
         
@@ -162,6 +172,8 @@ namespace BrataRen.CityMerge.UI
             _gameDataContext.SetValue("ui.popup.accumulated.description.double.amount",string.Format("<color=#FF8700FF>{0}</color><color=#FF8700FF>{1}</color>",PlayerPrefs.GetString("newValhack", string.Empty), PlayerPrefs.GetString("formatCharhack", string.Empty)),WorldType.First);
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            // The pending timeout then shows no error over the closed panel.
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
             navigationController.CloseView(panelView.viewId,false);
             navigationController.PushView("doubled_panel",false);
         }

@@ -23,6 +23,10 @@ namespace BrataRen.CityMerge.UI
         private readonly GameDataContext _gameDataContext;
         private readonly UINavigationController _navigationController;
         private readonly AchievementPanelView _achievementPanelView;
+        /// <summary>
+        /// The controller whose handlers the singleton manager holds; a newer one takes them over.
+        /// </summary>
+        private static AchievementPanelController _current;
         
         public AchievementPanelController(GameDataContext gameDataContext)
         {
@@ -42,8 +46,14 @@ namespace BrataRen.CityMerge.UI
             _achievementPanelView.BindCloseButtonHandler(OnCloseButtonPressed);
             _achievementPanelView.BindOnItemClickedHandler(OnAchievementClaimed);
 
-            // The manager is a singleton and nothing here unsubscribes, so each new instance of
-            // this controller adds another pair of handlers.
+            // The manager is a singleton, so an earlier instance of this controller (from an earlier
+            // scene) gives up its pair of handlers to this one.
+            if (_current != null)
+            {
+                AchievementManager.Instance.CanClaimAchievement -= _current.CanClaimAchievementHandler;
+                AchievementManager.Instance.AchievementClaimEvent -= _current.ClaimAchievementHandler;
+            }
+            _current = this;
             AchievementManager.Instance.CanClaimAchievement += CanClaimAchievementHandler;
             AchievementManager.Instance.AchievementClaimEvent += ClaimAchievementHandler;
             // Called after subscribing so that any claimable state it reports reaches

@@ -32,6 +32,8 @@ namespace BrataRen.CityMerge.UI
         {
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
+            // The pending timeout then shows no error over the closed panel.
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
             navigationController.CloseView(panelView.viewId);
         }
 
@@ -54,7 +56,10 @@ namespace BrataRen.CityMerge.UI
             {
                 _gameDataContext.SetRewardedButtonState("loadingVideo");
                 LeanTween.delayedCall(5f, ChangeRewardedState);
+                // Removed first, so repeated presses keep one subscription each.
+                AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
                 AdsController.instance.rewardBasedVideo.OnAdFailedToLoad += this.HandleRewardBasedVideoFailedToLoad;
+                AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
                 AdsController.instance.rewardBasedVideo.OnAdLoaded += this.HandleRewardBasedVideoLoaded;
                 AdsController.instance.RequestRewardedVideo();
             }
@@ -70,6 +75,9 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
+            _gameDataContext.SetRewardedButtonState("watchRewarded");
             OnRewardedFailedToPlay();
         }
 
@@ -85,6 +93,7 @@ namespace BrataRen.CityMerge.UI
                 ErrorPanelController.Show(navigationController, _gameDataContext);
             }
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             _gameDataContext.SetRewardedButtonState("watchRewarded");
         }
 

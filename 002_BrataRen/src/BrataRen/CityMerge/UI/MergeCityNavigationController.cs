@@ -756,8 +756,8 @@ namespace BrataRen.CityMerge.UI
 
             List<WinterPrizeData> winterPrizeList = dataProvider.GetSingleData<WinterPrizeDataList>("Data/Buildings/winterPrizeData").WinterPrizeData;
             // WinterPrizeData is indexed by the chest state value, so the list order must match
-            // the WinterChestState enum.
-            WinterPrizeData winterForChest = winterPrizeList[(int)chestData.State];
+            // the WinterChestState enum. The row is the one of the chest claimed in this world.
+            WinterPrizeData winterForChest = winterPrizeList[(int)chestData.GetChestState(World.ActiveWorld)];
 
             // The First town pays CoinPrizeSec worth of seconds; any other town pays
             // BucksPrizeSec.
@@ -766,8 +766,6 @@ namespace BrataRen.CityMerge.UI
             double coinsToGive = CPS * secondsBonus;
             dataProvider.AddSoftCurrency(coinsToGive, World.ActiveWorld);
 
-            // The prize row above uses the global chestData.State, while the claim uses the
-            // per-world state.
             WinterChestState chestState = chestData.GetChestState(World.ActiveWorld);
             WinterChestState oldState = chestState;
             // The claim advances the per-world state. The new state is read again below to decide

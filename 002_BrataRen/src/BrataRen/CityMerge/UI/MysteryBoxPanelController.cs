@@ -49,6 +49,8 @@ namespace BrataRen.CityMerge.UI
         {
             AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            // The pending timeout then shows no error over the closed panel.
+            gameDataContext.SetRewardedButtonState("watchRewarded");
 
             string type =  "gift_box_take";
 
@@ -96,7 +98,10 @@ namespace BrataRen.CityMerge.UI
 
                 gameDataContext.SetRewardedButtonState("loadingVideo");
                 LeanTween.delayedCall(5.0f, ChangeRewardedState);
+                // Removed first, so repeated presses keep one subscription each.
+                AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
                 AdsController.instance.rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+                AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
                 AdsController.instance.rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
 
                 AdsController.instance.RequestRewardedVideo();
@@ -124,6 +129,9 @@ namespace BrataRen.CityMerge.UI
         }
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            gameDataContext.SetRewardedButtonState("watchRewarded");
             OnRewardedFailedToPlay();
         }
 
@@ -136,6 +144,7 @@ namespace BrataRen.CityMerge.UI
             if (gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_MYSTERYBOX_RESPIN_BUTTON_STATE) == "loadingVideo")
                 ErrorPanelController.Show(this.navigationController, this.gameDataContext, false);
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             gameDataContext.SetRewardedButtonState("watchRewarded");
         }
 

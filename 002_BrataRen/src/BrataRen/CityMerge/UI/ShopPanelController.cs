@@ -112,7 +112,10 @@ namespace BrataRen.CityMerge.UI
             {
                 gameDataContext.SetRewardedButtonState("loadingVideo");
                 LeanTween.delayedCall(5f, ChangeRewardedState);
+                // Removed first, so repeated presses keep one subscription each.
+                AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
                 AdsController.instance.rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+                AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
                 AdsController.instance.rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
                 AdsController.instance.RequestRewardedVideo();
             }
@@ -151,6 +154,9 @@ namespace BrataRen.CityMerge.UI
 
         public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+            AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            gameDataContext.SetRewardedButtonState("watchRewarded");
             ErrorPanelController.Show(navigationController, gameDataContext, true);
         }
 
@@ -163,6 +169,7 @@ namespace BrataRen.CityMerge.UI
         private void ChangeRewardedState()
         {
             AdsController.instance.rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            AdsController.instance.rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             // No video has loaded: the rewarded buttons still show their shared loading state.
             if (gameDataContext.GetValue<string>(GameDataContext.UI_REWARDED_DOUBLE_GOLD_PRODUCTION_BUTTON_STATE) == "loadingVideo")
             {

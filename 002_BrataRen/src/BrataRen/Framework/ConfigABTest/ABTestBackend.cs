@@ -9,7 +9,7 @@ namespace BrataRen.Framework.ConfigABTest
         /// <summary>
         /// Requests start in the constructor. On first run the player is registered, and then the
         /// server is told the variant was applied. Otherwise, while a test is stored, only its
-        /// status is checked.
+        /// status is checked; with none stored, success is called at once.
         /// </summary>
         public ABTestBackend (Action success, Action<Exception> fail, Action<float> progress = null) : base (progress)
         {
@@ -28,6 +28,11 @@ namespace BrataRen.Framework.ConfigABTest
                     .Then (s => ConfigABTestUtil.HandleABTestStatus (s))
                     .Then (a => success ())
                     .Catch (fail);
+            }
+            // NO A/B TEST: nothing to ask, so the caller goes on.
+            else
+            {
+                success ();
             }
         }
     }

@@ -26,6 +26,11 @@ namespace BrataRen.Framework.ConfigABTest
                     .Then (a => success ())
                     .Catch (fail);
             }
+            // NO A/B TEST: nothing to ask, so the caller goes on.
+            else
+            {
+                success ();
+            }
         }
 
         /// <summary>

@@ -86,6 +86,7 @@ namespace BrataRen.Framework.ConfigABTest
                 {
                     reject (new Exception (www.error));
                 }
+                www.Dispose ();
             }
         }
     }

@@ -25,12 +25,14 @@ namespace BrataRen.Framework.ConfigABTest
             // IS A/B TESTING
             else if (ConfigABTestUtil.IsABTesting)
             {
-                // Status is checked first, and if it throws the config is not fetched. Here the
-                // config is merged last, so its values overwrite variant values for shared keys.
+                // Status is checked first, and if it throws the config is not fetched. The stored
+                // variant is merged again after the config, so test values still win, as on the
+                // first run.
                 Request (ConfigABTestUtil.GetStatusPostUrl ())
                     .Then (s => ConfigABTestUtil.HandleABTestStatus (s))
                     .Then (s => Request (ConfigABTestUtil.ConfigEP))
                     .Then (s => ConfigABTestUtil.HandleGameConfig (s))
+                    .Then (s => ConfigABTestUtil.HandleABTestRegister (ConfigABTestUtil.multiBackendDatabase.GetString (ConfigABTestUtil.ABTEST_REGISTER_KEY, "{}")))
                     .Then (a => success ())
                     .Catch (fail);
             }

@@ -27,7 +27,7 @@ namespace BrataRen.Framework.ConfigABTest
         const string ABTEST_REGISTER_EP = "/ab/register";
         const string ABTEST_NOTIFY_EP = "/ab/notifyStatus";
         const string ABTEST_TEST_EP = "/ab/test/";
-        const string ABTEST_REGISTER_KEY = "abtest_register";
+        public const string ABTEST_REGISTER_KEY = "abtest_register";
 
         const string SAVED_CONFIG_KEY = "saved_config";
         const string SDK_VERSION = "1.1.0";

@@ -141,6 +141,7 @@ namespace BrataRen.Framework.Context
 					if (contextMap.ContainsKey(i_contextKey))
 					{
 						contextMap[i_contextKey].Put(i_dataKey, i_dataValue, i_updateIfExists);
+						flag = true;
 					}
 				}
 				else

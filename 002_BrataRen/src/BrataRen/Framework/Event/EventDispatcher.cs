@@ -17,10 +17,11 @@ namespace BrataRen.Framework.Event
 
         public static void Dispatch(EventBase evt)
         {
-            // Events with no registered queue are dropped.
+            // Events with no registered queue are dropped. A copy is walked, so a handler may
+            // register or unregister queues while the event reaches them.
             if (queues.ContainsKey(evt.name))
             {
-                foreach (var queue in queues[evt.name])
+                foreach (var queue in new List<EventQueue>(queues[evt.name]))
                 {
                     queue.QueueEvent(evt);
                 }

@@ -85,7 +85,7 @@ namespace BrataRen.Framework.Factory
         }
 
         /// <summary>
-        /// Always returns false, even when the entry is removed.
+        /// True when the entry was there and is removed.
         /// </summary>
         public static bool Remove(string i_factoryKey, bool i_destroyFactory)
         {
@@ -97,7 +97,7 @@ namespace BrataRen.Framework.Factory
                     IFactory factoryToDestory = factoryMap[i_factoryKey];
                     factoryToDestory.Destroy();
                 }
-                factoryMap.Remove(i_factoryKey);
+                success = factoryMap.Remove(i_factoryKey);
             }
             return success;
         }

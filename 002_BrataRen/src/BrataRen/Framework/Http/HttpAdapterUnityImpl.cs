@@ -40,9 +40,11 @@ namespace BrataRen.Framework.Http
             if (!www.isDone || www.error != null)
             {
                 callback(www.error, HttpError.Client);
+                www.Dispose();
                 yield break;
             }
             callback(www.text, HttpError.None);
+            www.Dispose();
         }
     }
 }

@@ -219,6 +219,7 @@ namespace Game.Scripts.Controllers
         public void Cleanup()
         {
             _isRunning = false;
+            SceneAttachment.RemovePauseListener(OnApplicationPause);
             if (_timer != null)
             {
                 _timer.Stop();

@@ -42,10 +42,12 @@ namespace Game.Scripts.Controllers
                 }
                 else
                 {
-                    // A gap longer than Timeout ends the streak. After Reset, the next merge
-                    // starts a new streak at count 1.
+                    // A gap longer than Timeout ends the streak, and this merge starts a new one
+                    // at count 1.
                     PersistComboPerks();
                     Reset();
+                    _comboCount = 1;
+                    _lastMergeTime = now.Ticks;
 
                     AudioController.Inst.PlayEffect("buildingsMerged");
                 }

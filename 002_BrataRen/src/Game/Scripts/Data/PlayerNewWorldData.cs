@@ -8,7 +8,7 @@ namespace Game.Scripts.Data
 {
     /// <summary>
     /// Per-world saved progress; each setter raises PropertyChanged with a null name, meaning "some
-    /// property changed", before the field is written.
+    /// property changed", after the field is written.
     /// </summary>
     [Serializable]
     public sealed class PlayerNewWorldData : INotifyPropertyChanged
@@ -37,8 +37,9 @@ namespace Game.Scripts.Data
                 // not raise change events; the value is stored either way.
                 if (Math.Abs(_currency - value) > PlayerData.Tolerance)
                 {
-                    // Listeners run before _currency is updated, so reading Currency inside a
-                    // handler still returns the old value.
+                    // Written before listeners run, so reading Currency inside a handler returns
+                    // the new value.
+                    _currency = value;
                     OnPropertyChanged();
                 }
 
@@ -56,6 +57,7 @@ namespace Game.Scripts.Data
                     // The previous bonus is kept only when the change is beyond the tolerance, so
                     // OldPrestigeBonus holds the value before the last real change.
                     _oldPrestigeBonus = _prestigeBonus;
+                    _prestigeBonus = value;
                     OnPropertyChanged();
                 }
 
@@ -76,10 +78,9 @@ namespace Game.Scripts.Data
             {
                 if (_exp != value)
                 {
+                    _exp = value;
                     OnPropertyChanged();
                 }
-
-                _exp = value;
             }
         }
 
@@ -93,10 +94,9 @@ namespace Game.Scripts.Data
             {
                 if (_progressionPath != value)
                 {
+                    _progressionPath = value;
                     OnPropertyChanged();
                 }
-
-                _progressionPath = value;
             }
         }
 
@@ -109,10 +109,9 @@ namespace Game.Scripts.Data
             {
                 if (_mysteryBoxTime != value)
                 {
+                    _mysteryBoxTime = value;
                     OnPropertyChanged();
                 }
-
-                _mysteryBoxTime = value;
             }
         }
 
@@ -123,10 +122,9 @@ namespace Game.Scripts.Data
             {
                 if (_rewardedState != value)
                 {
+                    _rewardedState = value;
                     OnPropertyChanged();
                 }
-
-                _rewardedState = value;
             }
         }
 
@@ -137,10 +135,9 @@ namespace Game.Scripts.Data
             {
                 if (_rewardedVideoTime != value)
                 {
+                    _rewardedVideoTime = value;
                     OnPropertyChanged();
                 }
-
-                _rewardedVideoTime = value;
             }
         }
 
@@ -151,10 +148,9 @@ namespace Game.Scripts.Data
             {
                 if (_hasRated != value)
                 {
+                    _hasRated = value;
                     OnPropertyChanged();
                 }
-
-                _hasRated = value;
             }
         }
 
@@ -165,10 +161,9 @@ namespace Game.Scripts.Data
             {
                 if (_hasTownSwitchBonus != value)
                 {
+                    _hasTownSwitchBonus = value;
                     OnPropertyChanged();
                 }
-
-                _hasTownSwitchBonus = value;
             }
         }
 
@@ -179,10 +174,9 @@ namespace Game.Scripts.Data
             {
                 if (_prestigeState != value)
                 {
+                    _prestigeState = value;
                     OnPropertyChanged();
                 }
-
-                _prestigeState = value;
             }
         }
 

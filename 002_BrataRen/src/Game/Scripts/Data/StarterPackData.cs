@@ -37,10 +37,9 @@ namespace Game.Scripts.Data
             {
                 if (_isShowStarterPack != value)
                 {
+                    _isShowStarterPack = value;
                     OnPropertyChanged();
                 }
-
-                _isShowStarterPack = value;
             }
         }
 
@@ -51,10 +50,9 @@ namespace Game.Scripts.Data
             {
                 if (_state != value)
                 {
+                    _state = value;
                     OnPropertyChanged();
                 }
-
-                _state = value;
             }
         }
 
@@ -65,10 +63,9 @@ namespace Game.Scripts.Data
             {
                 if (_endTime != value)
                 {
+                    _endTime = value;
                     OnPropertyChanged();
                 }
-
-                _endTime = value;
             }
         }
 
@@ -79,10 +76,9 @@ namespace Game.Scripts.Data
             {
                 if (_loopCount != value)
                 {
+                    _loopCount = value;
                     OnPropertyChanged();
                 }
-
-                _loopCount = value;
             }
         }
 

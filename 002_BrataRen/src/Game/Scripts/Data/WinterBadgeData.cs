@@ -25,10 +25,9 @@ namespace Game.Scripts.Data
                 // Compares references, so mutating the same array does not notify.
                 if (_winterBadges != value)
                 {
+                    _winterBadges = value;
                     OnPropertyChanged();
                 }
-
-                _winterBadges = value;
             }
         }
 

@@ -34,10 +34,9 @@ namespace Game.Scripts.Data
             {
                 if (_state != value)
                 {
+                    _state = value;
                     OnPropertyChanged();
                 }
-
-                _state = value;
             }
         }
 

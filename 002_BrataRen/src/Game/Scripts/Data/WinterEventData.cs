@@ -17,10 +17,9 @@ namespace Game.Scripts.Data
             {
                 if (_hasSeenStartPopup != value)
                 {
+                    _hasSeenStartPopup = value;
                     OnPropertyChanged();
                 }
-
-                _hasSeenStartPopup = value;
             }
         }
 

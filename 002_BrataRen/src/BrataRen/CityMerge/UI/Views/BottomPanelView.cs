@@ -52,6 +52,14 @@ namespace BrataRen.CityMerge.UI.Views
                 !(data.State == Game.Scripts.Controllers.UI.Panels.WinterChestState.Gold));
         }
 
+        /// <summary>
+        /// The static event lets go of a destroyed panel.
+        /// </summary>
+        private void OnDestroy()
+        {
+            World.WorldChangeEventHandler -= OnWorldChange;
+        }
+
         private void OnWorldChange(WorldType oldtype)
         {
             crate.SetActive(World.ActiveWorld == WorldType.First);

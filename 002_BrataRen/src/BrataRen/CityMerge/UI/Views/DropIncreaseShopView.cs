@@ -21,7 +21,7 @@ namespace BrataRen.CityMerge.UI.Views
         public void BindOnCloseButton(UnityAction callback)
         {
             // Plays the click sound while the close listener is being bound, not on press.
-            AudioController.inst.PlayEffect("buttonClicked");
+            AudioController.Inst.PlayEffect("buttonClicked");
             this.closeButton.onClick.AddListener(callback);
         }
 

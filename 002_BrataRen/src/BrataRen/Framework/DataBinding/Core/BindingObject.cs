@@ -67,7 +67,8 @@ namespace BrataRen.Framework.DataBinding.Core
             try
             {
                 if (value == null) return default(T);
-                return (T) GetValue(typeof(T));
+                // A failed conversion gives null, which stands for default(T) as well.
+                return (T) (GetValue(typeof(T)) ?? default(T));
             }
             catch (InvalidCastException e)
             {

@@ -23,7 +23,8 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
             if (value == component.sprite) return;
             component.sprite = value;
             
-            Debug.Log("aaaaaa "+value.name);
+            // A null value clears the image, and has no name to log.
+            Debug.Log("aaaaaa "+(value != null ? value.name : null));
             
             if (setNativeSize)
             {

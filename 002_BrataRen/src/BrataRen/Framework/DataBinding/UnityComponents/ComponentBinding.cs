@@ -142,9 +142,9 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 		{
 			if (ComponentContext == null)
 			{
-				// Unity's GetComponentInParent also checks this object itself, so the match can be
-				// this component.
-				parentComponent = transform.GetComponentInParent<ComponentBinding>();
+				// The search starts at the parent, since Unity's GetComponentInParent also checks
+				// this object itself and would find this component.
+				parentComponent = transform.parent.GetComponentInParent<ComponentBinding>();
 				if (parentComponent != null && parentComponent.context != null)
 				{
 					ComponentContext = parentComponent.context;

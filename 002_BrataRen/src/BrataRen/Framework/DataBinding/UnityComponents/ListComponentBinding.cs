@@ -89,9 +89,11 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
         /// <param name="newValue">CSV string</param>
         private void CreateListObjects(string newValue)
         {
-            // An empty value leaves the list cleared and oldValue unchanged.
+            // An empty value leaves the list cleared; it is kept as oldValue, so the same paths set
+            // again build the list again.
             if (string.IsNullOrEmpty(newValue))
             {
+                oldValue = newValue;
                 return;
             }
 
@@ -106,14 +108,15 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
                 {
                     rootPathComponent = listItemInstance.gameObject.AddComponent<RootPathComponent>();
                 }
-                // The root path must be set before RefreshChildPaths so child bindings resolve
-                // against it.
+                // The root path must be set, and the item placed under the list, before
+                // RefreshChildPaths so child bindings resolve against it and the list's own root
+                // paths (a pooled item's bindings resolve no more paths when they are shown).
+                listItemInstance.transform.SetParent(scrollContent.transform);
                 rootPathComponent.RootPath = rootPath;
                 rootPathComponent.RefreshChildPaths();
 
                 DBLogger.LogWarning("Root path set to: " + rootPathComponent.rootPath);
 
-                listItemInstance.transform.SetParent(scrollContent.transform);
                 listItems.Add(listItemInstance);
                 // Reset after reparenting, since a pooled item may keep an old transform.
                 listItemInstance.transform.localPosition = Vector3.zero;

@@ -45,13 +45,15 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
                 {
                     string resource = LoadResource(input.Substring(1));
 
-                    // With no container, an empty lookup is written as the text.
+                    // With no container, an empty lookup is written as the text. A container hidden
+                    // for an empty lookup shows again with the next text.
                     if (string.IsNullOrEmpty(resource) && container != null)
                     {
                         container.gameObject.SetActive(false);
                     }
                     else
                     {
+                        if (container != null) container.gameObject.SetActive(true);
                         component.text = resource;                        
                     }
                 }

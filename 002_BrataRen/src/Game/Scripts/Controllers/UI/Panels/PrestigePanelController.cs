@@ -144,7 +144,7 @@ namespace Game.Scripts.Controllers.UI.Panels
 
         private void CleanBuildings()
         {
-            for (var i = 0; i < 2; i++)
+            for (var i = 0; i < 3; i++)
             {
                 var world = this._worlds[i];
                 if (i == 1)
