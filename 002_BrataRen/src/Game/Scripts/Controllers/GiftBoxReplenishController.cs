@@ -219,7 +219,6 @@ namespace Game.Scripts.Controllers
         public void Cleanup()
         {
             _isRunning = false;
-            SceneAttachment.RemovePauseListener(OnApplicationPause);
             if (_timer != null)
             {
                 _timer.Stop();
