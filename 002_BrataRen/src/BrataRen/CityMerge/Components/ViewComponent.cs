@@ -121,10 +121,10 @@ namespace BrataRen.CityMerge.Components
             if (animator != null)
             {
                 SetPartyAnimation(false);
-                var particleSystempe = view.GetComponentInChildren<ParticleSystem>();
-                if (particleSystempe != null)
+                var particleSystem = view.GetComponentInChildren<ParticleSystem>();
+                if (particleSystem != null)
                 {
-                    var particleSystemGameObject = particleSystempe.gameObject;
+                    var particleSystemGameObject = particleSystem.gameObject;
                     particleSystemGameObject.SetActive(false);
                 }
             }

@@ -311,8 +311,8 @@ namespace BrataRen.CityMerge.Controllers
 
                 // PartyEndTime is read as DateTime ticks, not as ToBinary data.
                 var __endFestivityTime = playerData.PartyEndTime;
-                var _endFestivityTime = new DateTime(__endFestivityTime);
-                var partyRemainingDiff = _endFestivityTime.Subtract(DateTime.Now);
+                var partyEndTime = new DateTime(__endFestivityTime);
+                var partyRemainingDiff = partyEndTime.Subtract(DateTime.Now);
 
                 // The party bonus covers the whole absence if a max-level building exists or the
                 // party is still running. Otherwise it covers only the part before the party
@@ -327,7 +327,7 @@ namespace BrataRen.CityMerge.Controllers
                 }
                 else
                 {
-                    var partyDurationEarlierDiff = _endFestivityTime.Subtract(quitTime);
+                    var partyDurationEarlierDiff = partyEndTime.Subtract(quitTime);
                     partyDiff = partyDurationEarlierDiff.TotalMilliseconds > 0 ? (float) partyDurationEarlierDiff.TotalSeconds : 0;
                 }
 

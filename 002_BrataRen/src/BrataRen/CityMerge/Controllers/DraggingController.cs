@@ -200,25 +200,25 @@ namespace BrataRen.CityMerge.Controllers
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             // RaycastAll returns hits in no set order, so layerPriority decides which one is
             // chosen.
-            RaycastHit[] hit = Physics.RaycastAll(ray, float.PositiveInfinity, buildingLayerMask | draggingLayerMask);
+            RaycastHit[] hits = Physics.RaycastAll(ray, float.PositiveInfinity, buildingLayerMask | draggingLayerMask);
           
             foreach (string layer in layerPriority)
             {
                 
-                for (int i=0;i<hit.Length;i++)
+                for (int i=0;i<hits.Length;i++)
                 {
-                    var layerName = hit[i].collider.gameObject.layer;
+                    var hitLayer = hits[i].collider.gameObject.layer;
                     
                     
-                    if (layerName == LayerMask.NameToLayer(layer))
+                    if (hitLayer == LayerMask.NameToLayer(layer))
                     {
                         if (layer == "Buildings")
                         {
-                            return _world.WorldManager.GetEntityWithView(hit[i].transform.gameObject);
+                            return _world.WorldManager.GetEntityWithView(hits[i].transform.gameObject);
                         }
                         else if (layer == "DragLayer")
                         {
-                            return _world.WorldManager.GetEntityWithView(hit[i].transform.gameObject);
+                            return _world.WorldManager.GetEntityWithView(hits[i].transform.gameObject);
                         }
                     }
                 }

@@ -106,7 +106,7 @@ namespace BrataRen.CityMerge.Controllers
 					// The next payout is measured from now, not from the previous due time, so a
 					// late frame shifts the schedule rather than catching up.
 					softGenerator.nextSoftCurrGenTime = Time.time + softGenerator.softCurrencyGenPeriod; 
-					Color32 orange = new Color32 (255, 255, 255, 255);
+					Color32 white = new Color32 (255, 255, 255, 255);
 					switch (_world.Type) {
 					case WorldType.First:
 						fx = ServiceLocator.Instance.GetService<PoolProvider> ().RequestGameObject ("floatingCoinFX");
@@ -117,10 +117,10 @@ namespace BrataRen.CityMerge.Controllers
 						break;
 					case WorldType.Third:
 						bool snowBoost = CityMergeServices.GetStackableService ().RemainingTime [(int)_world.Type] > 0;
-						string key2 = entity.hasFrozenHouse && entity.frozenHouse.State == Components.FrozenHouseState.Frozen
+						string winterKey = entity.hasFrozenHouse && entity.frozenHouse.State == Components.FrozenHouseState.Frozen
 							? "floatingWinterCoinLowFX"
 							: snowBoost ? "floatingWinterCoinHighFX" : "floatingWinterCoinFX";
-						fx = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject(key2);
+						fx = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject(winterKey);
 						break;
 					}						
 					
@@ -136,7 +136,7 @@ namespace BrataRen.CityMerge.Controllers
 					string suffix = Utils.GetFormattedValue(quantity, ref number);
 					// GetFormattedValue shrinks number and returns its suffix; "#.##" would print
 					// an empty string for zero, hence the explicit 0.
-					floating.SetText((number != 0 ? number.ToString("#.##") : 0.ToString()) + suffix, orange);
+					floating.SetText((number != 0 ? number.ToString("#.##") : 0.ToString()) + suffix, white);
 					floating.Animate();
 				
 					entity.animator.animator.SetTrigger("CoinPop");
