@@ -190,9 +190,8 @@ namespace BrataRen.CityMerge.Controllers
         private void ScheduleGiftBoxNotification()
         {
             var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
-            bool HasGiftBefore = playerData.HasGiftBefore;
             
-            if (IsReadyForGiftNotificatin() && HasGiftBefore)
+            if (IsReadyForGiftNotificatin() && playerData.HasGiftBefore)
             {
                 if (!notificationManager.HasNotificationWithId(NotificationIdList.GiftBox))
                 {
@@ -310,8 +309,7 @@ namespace BrataRen.CityMerge.Controllers
                 bool isMaxLevelBuilding = playerData.HasMaxLevelBuilding(_world.Type);
 
                 // PartyEndTime is read as DateTime ticks, not as ToBinary data.
-                var __endFestivityTime = playerData.PartyEndTime;
-                var partyEndTime = new DateTime(__endFestivityTime);
+                var partyEndTime = new DateTime(playerData.PartyEndTime);
                 var partyRemainingDiff = partyEndTime.Subtract(DateTime.Now);
 
                 // The party bonus covers the whole absence if a max-level building exists or the

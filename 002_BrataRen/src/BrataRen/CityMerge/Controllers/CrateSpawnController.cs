@@ -278,8 +278,7 @@ namespace BrataRen.CityMerge.Controllers
         private BuildingVO GetWeightedCrate()
         {
             float totalWeight = 0.0f;
-            Cargo[] cargo = buildingSpawning.buildings;
-            foreach (Cargo crate in cargo)
+            foreach (Cargo crate in buildingSpawning.buildings)
             {
                 totalWeight += crate.weight;
             }
@@ -287,8 +286,7 @@ namespace BrataRen.CityMerge.Controllers
             float r = UnityEngine.Random.Range(0.0f, totalWeight);
 
             totalWeight = 0.0f;
-            Cargo[] cargoResp = buildingSpawning.buildings;
-            foreach (Cargo crate in cargoResp)
+            foreach (Cargo crate in buildingSpawning.buildings)
             {
                 totalWeight += crate.weight;
 

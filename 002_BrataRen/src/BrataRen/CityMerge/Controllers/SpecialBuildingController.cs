@@ -34,8 +34,7 @@ namespace BrataRen.CityMerge.Controllers
 		{	
 			foreach (var chance in buildingSpawnChance) {
 				if (string.Equals (mergeId, chance.mergeId) && chance.spawnChance > 0) {
-					var modifiedChance = chance.spawnChance;
-					if (modifiedChance > Random.Range(0f, 100f)) {
+					if (chance.spawnChance > Random.Range(0f, 100f)) {
 						ChooseSpecialBuilding(chance.mergeId);
 						break;
 					}
