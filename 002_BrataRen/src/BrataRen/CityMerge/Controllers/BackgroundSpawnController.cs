@@ -344,8 +344,8 @@ namespace BrataRen.CityMerge.Controllers
                         LeanTween.delayedCall(1f, () =>
                         {
                             StartGameTracker.Track(
-                                _worlds[0].BackgroundSpawnController.firstWorldOfllineCoin,
-                                _worlds[0].BackgroundSpawnController.firstWorldOfllineBox,
+                                _worlds[(int)WorldType.First].BackgroundSpawnController.firstWorldOfllineCoin,
+                                _worlds[(int)WorldType.First].BackgroundSpawnController.firstWorldOfllineBox,
                                 GiveAccumulatedSoftCurrency(diffSeconds, partyDiff),
                                 GiveAccumulatedCrates(diffSeconds));
                         });
