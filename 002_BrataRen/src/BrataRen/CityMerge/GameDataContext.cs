@@ -1234,10 +1234,10 @@ namespace BrataRen.CityMerge
         public void UpdateRemainingTimeContext(int value, WorldType worldType)
         {
             UpdateDoubleGoldProductionColor(value>0, worldType);
-            int seconds = (int)(value % 60);
+            int seconds = value % 60;
             // Example: 3725 seconds gives 01:02:05.
-            int minutes = (int)(value / 60) % 60;
-            int hours = (int)(value / 60 / 60);
+            int minutes = (value / 60) % 60;
+            int hours = value / 60 / 60;
             SetValue(DOUBLE_GOLD_PRODUCTION_TIME_TEXT, string.Format("{0:D2}:{1:D2}:{2:D2}", hours, minutes, seconds), worldType);
             // The fill is measured against 28800 seconds (eight hours); longer times give a fill
             // above 1.
