@@ -774,8 +774,7 @@ namespace BrataRen.CityMerge
         int GetPlayerRewardedState()
         {
             PlayerData playerData = DataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
-            int currState = playerData.NewWorldData[(int) World.ActiveWorld].RewardedState;
-            return currState;
+            return playerData.NewWorldData[(int) World.ActiveWorld].RewardedState;
         }
 
         public void NextPlayerRewardedState()
@@ -831,8 +830,7 @@ namespace BrataRen.CityMerge
             if (objects.Count <= 0)
                 return String.Empty;
             
-            var contextItems = objects.ToArray();
-            LoadObjectsIntoContext(rootPath, contextItems);
+            LoadObjectsIntoContext(rootPath, objects.ToArray());
             
             String myList = String.Empty;
             for (int i = 0; i < objects.Count; i++)

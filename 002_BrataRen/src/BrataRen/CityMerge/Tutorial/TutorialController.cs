@@ -189,8 +189,7 @@ namespace BrataRen.CityMerge.Tutorial
             panel.ignoreWeirdLoop = tutorial.ignoreWeirdLoop;
 
             panel.SetText(tutorial.text);
-            var popupPosition = tutorial.popupPosition;
-            panel.SetPopupPosition(popupPosition);
+            panel.SetPopupPosition(tutorial.popupPosition);
 
             if (tutorial.id == "AimShootTut")
             {
@@ -203,8 +202,7 @@ namespace BrataRen.CityMerge.Tutorial
 
             if (tutorial.showHighlight)
             {
-                Rect[] rects = tutorial.highlightRects;
-                foreach (Rect rect in rects)
+                foreach (Rect rect in tutorial.highlightRects)
                 {
                     Rect newRect = rect;
                     // Positions are authored for 1080x1920. Right alignment adds the full size
@@ -253,8 +251,7 @@ namespace BrataRen.CityMerge.Tutorial
             panel.SetArrowActive(tutorial.hasArrow);
             if (tutorial.hasArrow)
             {
-                Vector2 arrowPosition = tutorial.arrowPosition;
-                panel.SetArrowPosition(arrowPosition, tutorial.arrowRotation);
+                panel.SetArrowPosition(tutorial.arrowPosition, tutorial.arrowRotation);
             }
 
             GameObject[] hiddenUIs = new GameObject[0];
