@@ -44,10 +44,10 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
     public void HandleTimeUpdate()
     {
         if (OnTimeUpdate != null)
-        {            OnTimeUpdate((int)RemainingTime[0], WorldType.First);        }
+        {            OnTimeUpdate((int)RemainingTime[(int)WorldType.First], WorldType.First);        }
 
         if (OnTimeUpdate != null)
-        {            OnTimeUpdate((int)RemainingTime[2], WorldType.Third);        }
+        {            OnTimeUpdate((int)RemainingTime[(int)WorldType.Third], WorldType.Third);        }
     }
 
     private void StartTimeTracking()
@@ -170,10 +170,10 @@ public class StackableService : IProvider, IHasOPDependency<IDataStore>
     {
         _database = provider;
 
-        RemainingTime[0] = _database.GetFloat("remainingTime", 0);
-        RemainingTime[2] = _database.GetFloat("remainingTimeWinter", 0);
-        EnableGoldProduction[0] = RemainingTime[0] > 0;
-        EnableGoldProduction[2] = RemainingTime[2] > 0;
+        RemainingTime[(int)WorldType.First] = _database.GetFloat("remainingTime", 0);
+        RemainingTime[(int)WorldType.Third] = _database.GetFloat("remainingTimeWinter", 0);
+        EnableGoldProduction[(int)WorldType.First] = RemainingTime[(int)WorldType.First] > 0;
+        EnableGoldProduction[(int)WorldType.Third] = RemainingTime[(int)WorldType.Third] > 0;
     }
 }
 }

@@ -36,17 +36,17 @@ namespace BrataRen.CityMerge.Trackers
 
         private static string GetTotalBuildingGreenland()
         {
-            return _worlds[0].GameController.GetTotalBuilding();
+            return _worlds[(int)WorldType.First].GameController.GetTotalBuilding();
         }
 
         private static string GetTotalBuildingSunsetland()
         {
-            return _worlds[1].GameController.GetTotalBuilding();
+            return _worlds[(int)WorldType.Second].GameController.GetTotalBuilding();
         }
 
         private static string GetTotalBuildingWinterland()
         {
-            return _worlds[2].GameController.GetTotalBuilding();
+            return _worlds[(int)WorldType.Third].GameController.GetTotalBuilding();
         }
 
         /// <summary>
