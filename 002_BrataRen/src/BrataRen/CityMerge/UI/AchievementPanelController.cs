@@ -93,8 +93,8 @@ namespace BrataRen.CityMerge.UI
                 playerAchievementData,
                 allAchievement
             })
-            .Where(_3 => _3.allAchievement.Id == _3.playerAchievementData.Id && _3.allAchievement.World == WorldArea.World.ActiveWorld)
-            .Select(_3 => _3.allAchievement).ToList();
+            .Where(pair => pair.allAchievement.Id == pair.playerAchievementData.Id && pair.allAchievement.World == WorldArea.World.ActiveWorld)
+            .Select(pair => pair.allAchievement).ToList();
 
             // Walks backwards so RemoveAt does not shift entries that are still unchecked. A
             // definition whose prerequisites contain -1 is hidden until the player's record is in
@@ -143,8 +143,8 @@ namespace BrataRen.CityMerge.UI
                 playerAchievementData,
                 allAchievement
             })
-            .Where(_4 => _4.allAchievement.Id == _4.playerAchievementData.Id && _4.allAchievement.World == WorldArea.World.ActiveWorld)
-            .Select(_4 => _4.allAchievement).ToList();
+            .Where(pair => pair.allAchievement.Id == pair.playerAchievementData.Id && pair.allAchievement.World == WorldArea.World.ActiveWorld)
+            .Select(pair => pair.allAchievement).ToList();
 
             for (var i = achievements.Count - 1; i >= 0; i--)
             {
@@ -198,58 +198,58 @@ namespace BrataRen.CityMerge.UI
                 level = level != -1 ? level : 0;
                 var state = playerData.Where(playerAchievementData => playerAchievementData.Id == achievement.Id).Select(playerAchievementData => playerAchievementData.State).FirstOrDefault();
                 
-                var state1 = "unstarted";
-                var state2 = "first";
+                var badgeState = "unstarted";
+                var starEmptyState = "first";
                 
-                // state1 picks the badge from the tier position and state2 picks the empty-star
-                // art from the chain length. For example, the second of three tiers gives "first"
-                // and "third". Combinations not listed keep their defaults.
+                // badgeState picks the badge from the tier position and starEmptyState picks the
+                // empty-star art from the chain length. For example, the second of three tiers gives
+                // "first" and "third". Combinations not listed keep their defaults.
                 switch (achievementCounter)
                 {
                     case 1:
-                        state1 = level == 0 ? "unstarted" : "third";
+                        badgeState = level == 0 ? "unstarted" : "third";
                         break;
                     case 2:
                         switch (level)
                         {
                             case 1:
-                                state1 = "first";
+                                badgeState = "first";
                                 break;
                             case 2:
-                                state1 = "third";
+                                badgeState = "third";
                                 break;
                         }
-                        state2 = "second";
+                        starEmptyState = "second";
                         break;
                     case 3:
                         switch (level)
                         {
                             case 1:
-                                state1 = "first";
+                                badgeState = "first";
                                 break;
                             case 2:
-                                state1 = "second";
+                                badgeState = "second";
                                 break;
                             case 3:
-                                state1 = "third";
+                                badgeState = "third";
                                 break;
                         }
-                        state2 = "third";
+                        starEmptyState = "third";
                         break;
                 }
                                 
-                var badgeState = "unstarted";
+                var starFullState = "unstarted";
                         
                 switch (level)
                 {
                     case 1:
-                        badgeState = "first";
+                        starFullState = "first";
                         break;
                     case 2:
-                        badgeState = "second";
+                        starFullState = "second";
                         break;
                     case 3:
-                        badgeState = "third";
+                        starFullState = "third";
                         break;
                 }
 
@@ -257,13 +257,13 @@ namespace BrataRen.CityMerge.UI
                 // badge.
                 if (state == AchievementState.Done)
                 {
-                    badgeState = "third";
-                    state1 = "fourth";
+                    starFullState = "third";
+                    badgeState = "fourth";
                 }
                 
-                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".badgeState", state1, WorldArea.WorldType.First);
-                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".starEmptyState", state2, WorldArea.WorldType.First);
-                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".starFullState", badgeState, WorldArea.WorldType.First);
+                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".badgeState", badgeState, WorldArea.WorldType.First);
+                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".starEmptyState", starEmptyState, WorldArea.WorldType.First);
+                _gameDataContext.SetValue(achievementPropertyString + "." + i + ".starFullState", starFullState, WorldArea.WorldType.First);
                 _gameDataContext.SetValue(achievementPropertyString + "." + i + ".buttonState", state.ToString(), WorldArea.WorldType.First);
             }
 
