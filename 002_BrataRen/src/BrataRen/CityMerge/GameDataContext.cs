@@ -665,7 +665,7 @@ namespace BrataRen.CityMerge
 
         public int SetItemsAvailableInShop(BuildingType type)
         {
-            var numChoosengBuildings = new List<GGTuple<int, BuildingVO>>();
+            var chosenBuildings = new List<GGTuple<int, BuildingVO>>();
             
             List<BuildingVO> purchasables = DataProvider.GetAllPurchasableBuildingsOfType(type);
 
@@ -682,7 +682,7 @@ namespace BrataRen.CityMerge
                     SetValue(SHOP_BUILDING_LIST_KEY + "." + i + ".state", cost > DataProvider.GetPlayerSoftCurrency(World.ActiveWorld)
                         ? "unlockedNotPurchasable"
                         : "purchasable");
-					numChoosengBuildings.Add(new GGTuple<int, BuildingVO>(i, building));
+					chosenBuildings.Add(new GGTuple<int, BuildingVO>(i, building));
                 }
                 else
                 {
@@ -691,9 +691,9 @@ namespace BrataRen.CityMerge
             }
             // Runs after the states are written, so it can replace one building's state with the
             // rewarded video state.
-            UnlockRewardedVideos(numChoosengBuildings);
+            UnlockRewardedVideos(chosenBuildings);
 
-            return numChoosengBuildings.Count;
+            return chosenBuildings.Count;
         }
 
 		public List<BuildingVO> GetPurchasableBuildingsCount(BuildingType type, WorldType worldType)
