@@ -1595,10 +1595,10 @@ namespace BrataRen.CityMerge
                 
                 double valueToShow = GetTotalEarnedCoin();
                 double formattedShow = valueToShow;
-                string show = Utils.GetFormattedValue(valueToShow, ref formattedShow);
+                string suffix = Utils.GetFormattedValue(valueToShow, ref formattedShow);
                 
                 // "##.0" always shows one decimal, so zero prints as ".0".
-                string text = formattedShow.ToString("##.0") + show;
+                string text = formattedShow.ToString("##.0") + suffix;
                 // Clears the accumulated total once it has been turned into text, so the next
                 // bonus counts from zero.
                 SetTotalEarnedCoin(0);

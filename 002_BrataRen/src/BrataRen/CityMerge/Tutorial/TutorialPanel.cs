@@ -133,12 +133,12 @@ namespace BrataRen.CityMerge.Tutorial
 			var height = (int) rectTransform.rect.height;
 			if (highlightSprite == null)
 			{
-				var rect2 = new Rect(0, 0, width, height);
+				var spriteRect = new Rect(0, 0, width, height);
 				var pivot = new Vector2(0.5f, 0.5f);
 				// Alpha8 keeps only alpha, one byte per pixel; colour comes from the Image tint,
 				// which becomes black once a highlight is set.
 				var tex   = new Texture2D(width, height, TextureFormat.Alpha8, false, true);
-				highlightSprite = Sprite.Create(tex, rect2, pivot, 100f, 0, SpriteMeshType.FullRect, Vector4.zero);
+				highlightSprite = Sprite.Create(tex, spriteRect, pivot, 100f, 0, SpriteMeshType.FullRect, Vector4.zero);
 
 				var numPixels = width * height;
 
@@ -172,14 +172,14 @@ namespace BrataRen.CityMerge.Tutorial
 				var y   = Mathf.Clamp((int) rect.yMin, 0, (int) highlightSprite.rect.yMax);
 				var w   = Mathf.Clamp((int) rect.width, 0, (int) (highlightSprite.rect.xMax - x));
 				var h   = Mathf.Clamp((int) rect.height, 0, (int) (highlightSprite.rect.yMax - y));
-				var arr = highlightSprite.texture.GetPixels(x, y, w, h);
+				var pixels = highlightSprite.texture.GetPixels(x, y, w, h);
 
-				for (var i = 0; i < arr.Length; i++)
+				for (var i = 0; i < pixels.Length; i++)
 				{
-					arr[i] = color;
+					pixels[i] = color;
 				}
 
-				highlightSprite.texture.SetPixels(x, y, w, h, arr);
+				highlightSprite.texture.SetPixels(x, y, w, h, pixels);
 			}
 
 			highlightRect.Clear();
@@ -196,11 +196,11 @@ namespace BrataRen.CityMerge.Tutorial
 		{
 			highlightRectLocal.Add(highlightRect);
 
-			var tmpRect = highlightRect;
-			tmpRect.x = rectTransform.rect.x + highlightRect.x;
-			tmpRect.y = rectTransform.rect.y + highlightRect.y;
+			var worldRect = highlightRect;
+			worldRect.x = rectTransform.rect.x + highlightRect.x;
+			worldRect.y = rectTransform.rect.y + highlightRect.y;
 
-			highlightRectWorld.Add(tmpRect);
+			highlightRectWorld.Add(worldRect);
 
 			// Clamping keeps GetPixels and SetPixels inside the texture, where an out-of-range
 			// block would throw; a rect starting at x = -20 with width 200 clears columns 0 to
@@ -209,14 +209,14 @@ namespace BrataRen.CityMerge.Tutorial
 			var y   = Mathf.Clamp((int) highlightRect.yMin, 0, (int) highlightSprite.rect.yMax);
 			var w   = Mathf.Clamp((int) highlightRect.width, 0, (int) (highlightSprite.rect.xMax - x));
 			var h   = Mathf.Clamp((int) highlightRect.height, 0, (int) (highlightSprite.rect.yMax - y));
-			var arr = highlightSprite.texture.GetPixels(x, y, w, h);
+			var pixels = highlightSprite.texture.GetPixels(x, y, w, h);
 
-			for (var i = 0; i < arr.Length; i++)
+			for (var i = 0; i < pixels.Length; i++)
 			{
-				arr[i] = Color.clear;
+				pixels[i] = Color.clear;
 			}
 
-			highlightSprite.texture.SetPixels(x, y, w, h, arr);
+			highlightSprite.texture.SetPixels(x, y, w, h, pixels);
 
 			// Copies the 12x12 corners of the rounded sprite's alpha into each corner of the
 			// cut-out so the hole has rounded edges. The corner writes use unclamped coordinates,

@@ -34,8 +34,8 @@ namespace BrataRen.CityMerge.UI
         {
             get
             {
-                string[] temp = ContextPath.Split('.');
-                string idStr = temp[temp.Length - 1];
+                string[] pathSegments = ContextPath.Split('.');
+                string idStr = pathSegments[pathSegments.Length - 1];
                 int id = -1;
                 int.TryParse(idStr, out id);
                 return id;
