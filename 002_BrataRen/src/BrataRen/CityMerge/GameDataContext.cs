@@ -696,7 +696,7 @@ namespace BrataRen.CityMerge
             return chosenBuildings.Count;
         }
 
-		public List<BuildingVO> GetPurchasableBuildingsCount(BuildingType type, WorldType worldType)
+		public List<BuildingVO> GetPurchasableBuildings(BuildingType type, WorldType worldType)
 		{
 			List<BuildingVO> availableBuilding = new List<BuildingVO>();
 			List<BuildingVO> purchasables = DataProvider.GetAllPurchasableBuildingsOfType(type, worldType);

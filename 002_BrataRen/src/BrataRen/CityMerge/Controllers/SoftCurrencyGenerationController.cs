@@ -173,7 +173,7 @@ namespace BrataRen.CityMerge.Controllers
 		{
 			if (World.ActiveWorld == _world.Type)
 			{
-				List<BuildingVO> purchasableBuildings = gameDataContext.GetPurchasableBuildingsCount(BuildingType.Residential, _world.Type);
+				List<BuildingVO> purchasableBuildings = gameDataContext.GetPurchasableBuildings(BuildingType.Residential, _world.Type);
 				
 				// The first check only takes the baseline, so nothing counts as new until a later
 				// call.
@@ -224,7 +224,7 @@ namespace BrataRen.CityMerge.Controllers
 		/// </summary>
 		public void OnShopClosed()
 		{
-			_availableBuildings = gameDataContext.GetPurchasableBuildingsCount(BuildingType.Residential, _world.Type);
+			_availableBuildings = gameDataContext.GetPurchasableBuildings(BuildingType.Residential, _world.Type);
 			HasNewItemInShop = false;
 		}
 	}

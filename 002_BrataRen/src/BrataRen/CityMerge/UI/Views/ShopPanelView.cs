@@ -70,7 +70,7 @@ namespace BrataRen.CityMerge.UI.Views
         {
             var world = World.ActiveWorld;
             // Only Residential buildings are fetched, so items on other tabs find no match here.
-            var buildingsInWorld = GameDataContext.GetPurchasableBuildingsCount(BuildingType.Residential, World.ActiveWorld);
+            var buildingsInWorld = GameDataContext.GetPurchasableBuildings(BuildingType.Residential, World.ActiveWorld);
             foreach (var shopItem in shopItems)
             {
                 var buildingName = GameDataContext.GetValue<string>(shopItem.ContextPath + ".id");
