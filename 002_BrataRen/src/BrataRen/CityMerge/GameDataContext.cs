@@ -665,7 +665,7 @@ namespace BrataRen.CityMerge
 
         public int SetItemsAvailableInShop(BuildingType type)
         {
-            var numChoosengBuildings = new List<GGTuple<int, BuildingVO>>();
+            var chosenBuildings = new List<GGTuple<int, BuildingVO>>();
             
             List<BuildingVO> purchasables = DataProvider.GetAllPurchasableBuildingsOfType(type);
 
@@ -682,7 +682,7 @@ namespace BrataRen.CityMerge
                     SetValue(SHOP_BUILDING_LIST_KEY + "." + i + ".state", cost > DataProvider.GetPlayerSoftCurrency(World.ActiveWorld)
                         ? "unlockedNotPurchasable"
                         : "purchasable");
-					numChoosengBuildings.Add(new GGTuple<int, BuildingVO>(i, building));
+					chosenBuildings.Add(new GGTuple<int, BuildingVO>(i, building));
                 }
                 else
                 {
@@ -691,12 +691,12 @@ namespace BrataRen.CityMerge
             }
             // Runs after the states are written, so it can replace one building's state with the
             // rewarded video state.
-            UnlockRewardedVideos(numChoosengBuildings);
+            UnlockRewardedVideos(chosenBuildings);
 
-            return numChoosengBuildings.Count;
+            return chosenBuildings.Count;
         }
 
-		public List<BuildingVO> GetPurchasableBuildingsCount(BuildingType type, WorldType worldType)
+		public List<BuildingVO> GetPurchasableBuildings(BuildingType type, WorldType worldType)
 		{
 			List<BuildingVO> availableBuilding = new List<BuildingVO>();
 			List<BuildingVO> purchasables = DataProvider.GetAllPurchasableBuildingsOfType(type, worldType);
@@ -774,8 +774,7 @@ namespace BrataRen.CityMerge
         int GetPlayerRewardedState()
         {
             PlayerData playerData = DataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
-            int currState = playerData.NewWorldData[(int) World.ActiveWorld].RewardedState;
-            return currState;
+            return playerData.NewWorldData[(int) World.ActiveWorld].RewardedState;
         }
 
         public void NextPlayerRewardedState()
@@ -831,8 +830,7 @@ namespace BrataRen.CityMerge
             if (objects.Count <= 0)
                 return String.Empty;
             
-            var contextItems = objects.ToArray();
-            LoadObjectsIntoContext(rootPath, contextItems);
+            LoadObjectsIntoContext(rootPath, objects.ToArray());
             
             String myList = String.Empty;
             for (int i = 0; i < objects.Count; i++)
@@ -1234,10 +1232,10 @@ namespace BrataRen.CityMerge
         public void UpdateRemainingTimeContext(int value, WorldType worldType)
         {
             UpdateDoubleGoldProductionColor(value>0, worldType);
-            int seconds = (int)(value % 60);
+            int seconds = value % 60;
             // Example: 3725 seconds gives 01:02:05.
-            int minutes = (int)(value / 60) % 60;
-            int hours = (int)(value / 60 / 60);
+            int minutes = (value / 60) % 60;
+            int hours = value / 60 / 60;
             SetValue(DOUBLE_GOLD_PRODUCTION_TIME_TEXT, string.Format("{0:D2}:{1:D2}:{2:D2}", hours, minutes, seconds), worldType);
             // The fill is measured against 28800 seconds (eight hours); longer times give a fill
             // above 1.
@@ -1597,10 +1595,10 @@ namespace BrataRen.CityMerge
                 
                 double valueToShow = GetTotalEarnedCoin();
                 double formattedShow = valueToShow;
-                string show = Utils.GetFormattedValue(valueToShow, ref formattedShow);
+                string suffix = Utils.GetFormattedValue(valueToShow, ref formattedShow);
                 
                 // "##.0" always shows one decimal, so zero prints as ".0".
-                string text = formattedShow.ToString("##.0") + show;
+                string text = formattedShow.ToString("##.0") + suffix;
                 // Clears the accumulated total once it has been turned into text, so the next
                 // bonus counts from zero.
                 SetTotalEarnedCoin(0);
