@@ -70,7 +70,7 @@ namespace BrataRen.Framework.ConfigABTest
             set
             {
                 configDataMap = value;
-                ((IWDataStore)multiBackendDatabase).SetString(SAVED_CONFIG_KEY, JsonConvert.SerializeObject(configDataMap), true);
+                multiBackendDatabase.SetString(SAVED_CONFIG_KEY, JsonConvert.SerializeObject(configDataMap), true);
             }
         }
         public static void DiscardABTest()
@@ -204,7 +204,7 @@ namespace BrataRen.Framework.ConfigABTest
                 }
             }
 
-            ((IWDataStore)multiBackendDatabase).SetString(SAVED_CONFIG_KEY, JsonConvert.SerializeObject(configDataMap), true);
+            multiBackendDatabase.SetString(SAVED_CONFIG_KEY, JsonConvert.SerializeObject(configDataMap), true);
         }
 
         public static void HandleABTestRegister(string jsonString)
@@ -213,7 +213,7 @@ namespace BrataRen.Framework.ConfigABTest
             // still leaves IsABTesting true.
             try
             {
-                ((IWDataStore)multiBackendDatabase).SetString(ABTEST_REGISTER_KEY, jsonString, true);
+                multiBackendDatabase.SetString(ABTEST_REGISTER_KEY, jsonString, true);
                 RegisterSuccessResponse registerSuccessResponse = JsonConvert.DeserializeObject<RegisterSuccessResponse>(jsonString);
                 // Only the variant's data object is merged, with the same overwrite rules as
                 // HandleGameConfig.
@@ -231,7 +231,7 @@ namespace BrataRen.Framework.ConfigABTest
                 }
 
                 string json = JsonConvert.SerializeObject(configDataMap);
-                ((IWDataStore)multiBackendDatabase).SetString(SAVED_CONFIG_KEY, json, true);
+                multiBackendDatabase.SetString(SAVED_CONFIG_KEY, json, true);
             }
             catch (Exception e)
             {

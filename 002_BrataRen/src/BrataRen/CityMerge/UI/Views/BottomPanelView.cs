@@ -119,7 +119,7 @@ namespace BrataRen.CityMerge.UI.Views
         {
             // When maxCrates is false, the pointer shows again 5 s after the last tap; e.g. a tap
             // at 12 s shows it at 17 s.
-            if ((bool?)ContextManager.Inst["gamedata"].GetValue<bool>("maxCrates") == false)
+            if (ContextManager.Inst["gamedata"].GetValue<bool>("maxCrates") == false)
             {
                 if (Time.time >= this.lastTapTime + 5f)
                 {
