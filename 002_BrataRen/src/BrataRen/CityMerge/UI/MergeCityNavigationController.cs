@@ -89,8 +89,7 @@ namespace BrataRen.CityMerge.UI
         protected override void Start()
         {
             // A match value of 1 makes the CanvasScaler scale by screen height only.
-            float widthOrHeight = 1f;
-            base.gameObject.GetComponent<CanvasScaler>().matchWidthOrHeight = widthOrHeight;
+            base.gameObject.GetComponent<CanvasScaler>().matchWidthOrHeight = 1f;
             shopButton.onClick.AddListener(OnShopButtonPressed);
             settingsButton.onClick.AddListener(OnSettingsButtonPressed);
             dropIncreaseButton.onClick.AddListener(OnDropIncreaseButtonPressed);

@@ -160,8 +160,7 @@ namespace BrataRen.CityMerge.UI
 
             UpdateMysteryBoxUi();
 
-			Sprite sprite = null;
-			this.gameDataContext.SetMysteryBoxPanel(sprite,"Spinning...", string.Empty, _title);
+			this.gameDataContext.SetMysteryBoxPanel(null,"Spinning...", string.Empty, _title);
 		}
 
         void UpdateMysteryBoxUi()
