@@ -58,10 +58,10 @@ namespace BrataRen.CityMerge
 				worldEntities.Add (entity);
 
 				// Throws once all 1000 ids are taken.
-				int Id = GetAvailableId ();
+				int availableId = GetAvailableId ();
 				string id = "NONE";
 				if (entity.view.entityId == -1) {						
-					entity.view.entityId = Id;					
+					entity.view.entityId = availableId;					
 					if (entity.hasCrate) {
 						id = entity.crate.crateId;
 					} else if (entity.hasMysteryBox) {

@@ -721,9 +721,9 @@ namespace BrataRen.CityMerge.UI
         /// disableXPos. The town buttons use 19 and the bonus button uses 150 to hide it further
         /// off.
         /// </summary>
-        public void ButtonAnimation(Button obj, bool enable, float disableXPos = 19f)
+        public void ButtonAnimation(Button button, bool enable, float disableXPos = 19f)
         {
-            RectTransform changeWorldButtonRectTransform = obj.GetComponent<RectTransform>();
+            RectTransform changeWorldButtonRectTransform = button.GetComponent<RectTransform>();
             if (enable)
             {
                 LeanTween.moveX(changeWorldButtonRectTransform, -60f, 0.2f);
