@@ -594,8 +594,8 @@ namespace BrataRen.CityMerge.UI
         public void CheckProgressButtonIndicatorState()
         {
             // True when at least one booster is still unpurchased and the First-town level has
-            // reached showDropIncreaseLevel. The name reads the other way round.
-            var hasPurchasedAllBoostersAndIsUnlocked = !dataProvider.HasPurchasedAllBoosters() && !(dataProvider.GetPlayerLevel(WorldType.First) < dataProvider.GetSingleData<GameConfig>("Data/gameConfig").showDropIncreaseLevel);
+            // reached showDropIncreaseLevel.
+            var hasUnpurchasedBoosterAndIsUnlocked = !dataProvider.HasPurchasedAllBoosters() && !(dataProvider.GetPlayerLevel(WorldType.First) < dataProvider.GetSingleData<GameConfig>("Data/gameConfig").showDropIncreaseLevel);
 
             dropIncreaseIndicator.gameObject.SetActive(dataProvider.HasPurchasedDropIncrease());
             dropIncreaseIndicator4X.gameObject.SetActive(dataProvider.HasPurchasedDropIncrease4X());

@@ -140,12 +140,12 @@ namespace BrataRen.Framework.ConfigABTest
             }
         }
 
-        void Fail(Exception message)
+        void Fail(Exception exception)
         {
-            Debug.Log("internal: " + message.Message);
+            Debug.Log("internal: " + exception.Message);
             if (_fail != null)
             {
-                _fail(message);
+                _fail(exception);
             }
         }
         #endregion

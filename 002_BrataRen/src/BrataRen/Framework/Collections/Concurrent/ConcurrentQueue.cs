@@ -87,17 +87,17 @@ namespace BrataRen.Framework.Collections.Concurrent
     // Batch push new array into queue
     public static ConcurrentQueue<T> InitFromArray(IEnumerable<T> initValues)
     {
-      ConcurrentQueue<T> stack = new ConcurrentQueue<T>();
+      ConcurrentQueue<T> result = new ConcurrentQueue<T>();
 
       if (initValues == null)
-        return stack;
+        return result;
 
       foreach (T value in initValues)
       {
-        stack.Enqueue(value);
+        result.Enqueue(value);
       }
 
-      return stack;
+      return result;
     }
   }
 }
