@@ -89,8 +89,7 @@ namespace BrataRen.CityMerge.UI
         protected override void Start()
         {
             // A match value of 1 makes the CanvasScaler scale by screen height only.
-            float widthOrHeight = 1f;
-            base.gameObject.GetComponent<CanvasScaler>().matchWidthOrHeight = widthOrHeight;
+            base.gameObject.GetComponent<CanvasScaler>().matchWidthOrHeight = 1f;
             shopButton.onClick.AddListener(OnShopButtonPressed);
             settingsButton.onClick.AddListener(OnSettingsButtonPressed);
             dropIncreaseButton.onClick.AddListener(OnDropIncreaseButtonPressed);
@@ -595,8 +594,8 @@ namespace BrataRen.CityMerge.UI
         public void CheckProgressButtonIndicatorState()
         {
             // True when at least one booster is still unpurchased and the First-town level has
-            // reached showDropIncreaseLevel. The name reads the other way round.
-            var hasPurchasedAllBoostersAndIsUnlocked = !dataProvider.HasPurchasedAllBoosters() && !(dataProvider.GetPlayerLevel(WorldType.First) < dataProvider.GetSingleData<GameConfig>("Data/gameConfig").showDropIncreaseLevel);
+            // reached showDropIncreaseLevel.
+            var hasUnpurchasedBoosterAndIsUnlocked = !dataProvider.HasPurchasedAllBoosters() && !(dataProvider.GetPlayerLevel(WorldType.First) < dataProvider.GetSingleData<GameConfig>("Data/gameConfig").showDropIncreaseLevel);
 
             dropIncreaseIndicator.gameObject.SetActive(dataProvider.HasPurchasedDropIncrease());
             dropIncreaseIndicator4X.gameObject.SetActive(dataProvider.HasPurchasedDropIncrease4X());
@@ -722,9 +721,9 @@ namespace BrataRen.CityMerge.UI
         /// disableXPos. The town buttons use 19 and the bonus button uses 150 to hide it further
         /// off.
         /// </summary>
-        public void ButtonAnimation(Button obj, bool enable, float disableXPos = 19f)
+        public void ButtonAnimation(Button button, bool enable, float disableXPos = 19f)
         {
-            RectTransform changeWorldButtonRectTransform = obj.GetComponent<RectTransform>();
+            RectTransform changeWorldButtonRectTransform = button.GetComponent<RectTransform>();
             if (enable)
             {
                 LeanTween.moveX(changeWorldButtonRectTransform, -60f, 0.2f);
