@@ -30,16 +30,16 @@ namespace CityMerge.Tests
             LogWriter log = GGLogger.GetLogWriter("shop.items");
 
             log.Info("opened");
-            Assert.Equal("opened", collected.Pop().message);
+            Assert.Equal("opened", collected.Peek().message);
             log.Verbose("hidden");
-            Assert.Equal("opened", collected.Pop().message);
+            Assert.Equal("opened", collected.Peek().message);
 
             GGLogger.SetFilterRule("shop.items.info|verbose=false");
             log.Info("dropped");
-            Assert.Equal("opened", collected.Pop().message);
+            Assert.Equal("opened", collected.Peek().message);
             GGLogger.SetFilterRule("*.verbose=true");
             GGLogger.GetLogWriter("other").Verbose("now shown");
-            Assert.Equal("now shown", collected.Pop().message);
+            Assert.Equal("now shown", collected.Peek().message);
             Assert.Throws<System.Exception>(() => LoggerRuleProcessor.GetAffectedLogLevelsByRule("shop.items=maybe", "shop.items"));
             Assert.Throws<System.ArgumentException>(() => plugins.AddPlugin(new TestPlugin()));
             GGLogger.SetFilterRule("*.=true");

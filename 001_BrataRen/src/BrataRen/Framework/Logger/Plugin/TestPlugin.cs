@@ -18,7 +18,7 @@ namespace BrataRen.Framework.Logger.Plugin {
       /// <summary>
       /// Returns the most recent message without removing it, or null when none was collected.
       /// </summary>
-      public LogFormatter Pop() {
+      public LogFormatter Peek() {
 
          LogFormatter logFormatter = null;
 

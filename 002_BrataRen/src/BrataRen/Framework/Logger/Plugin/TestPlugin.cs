@@ -23,10 +23,9 @@ namespace BrataRen.Framework.Logger.Plugin
         }
 
         /// <summary>
-        /// Despite its name, this only peeks at the newest entry without removing it. It returns
-        /// null when the list is empty.
+        /// Peeks at the newest entry without removing it. It returns null when the list is empty.
         /// </summary>
-        public LogFormatter Pop()
+        public LogFormatter Peek()
         {
             LogFormatter last = null;
             if (stack.Count > 0)
