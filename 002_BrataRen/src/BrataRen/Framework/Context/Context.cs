@@ -133,7 +133,7 @@ namespace BrataRen.Framework.Context
 		/// </summary>
 		public bool PutData(string i_contextKey, string i_dataKey, object i_dataValue,bool i_updateIfExists = false)
 		{
-			bool flag = false;
+			bool stored = false;
 			if (initialized)
 			{
 				if (!string.IsNullOrEmpty(i_contextKey) && !string.IsNullOrEmpty(i_dataKey))
@@ -141,15 +141,15 @@ namespace BrataRen.Framework.Context
 					if (contextMap.ContainsKey(i_contextKey))
 					{
 						contextMap[i_contextKey].Put(i_dataKey, i_dataValue, i_updateIfExists);
-						flag = true;
+						stored = true;
 					}
 				}
 				else
 				{
-					flag = false;
+					stored = false;
 				}
 			}
-			return flag;
+			return stored;
 		}
 
 		public void RemoveData(string i_contextKey, string i_dataKey)

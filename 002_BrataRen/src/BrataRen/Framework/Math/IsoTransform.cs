@@ -166,10 +166,10 @@ namespace BrataRen.Framework.Math
 
         public Vector2 isoToServerCoords (float x, float y)
         {
-            Vector2 tmp = isoToCartCoords(x, y);
-            tmp.x = tmp.x / mTileSize * mGlobalTileSize;
-            tmp.y = tmp.y / mTileSize * (mGlobalTileSize);
-            return tmp;
+            Vector2 coords = isoToCartCoords(x, y);
+            coords.x = coords.x / mTileSize * mGlobalTileSize;
+            coords.y = coords.y / mTileSize * (mGlobalTileSize);
+            return coords;
         }
 
         public void isoToServerCoord (float x, float y, out Vector2 ret)

@@ -90,9 +90,9 @@ namespace BrataRen.Framework.Pooling
         /// </summary>
         public void Cleanup()
         {
-            foreach (var obj in pool)
+            foreach (var clone in pool)
             {
-                GameObject.Destroy(obj);
+                GameObject.Destroy(clone);
             }
             GameObject.Destroy(parent.gameObject);
             pool.Clear();

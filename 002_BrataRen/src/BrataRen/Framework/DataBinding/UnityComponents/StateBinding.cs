@@ -44,13 +44,13 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 
         private void SetState(string stateId)
         {
-            var ui = GetStateData(stateId);
+            var state = GetStateData(stateId);
             // An unknown id changes nothing.
-            if (ui != null)
+            if (state != null)
             {
                 // Enabled objects are set first, so an object in both lists ends up inactive.
-                SetActiveObjects(ui.enabledState, true);
-                SetActiveObjects(ui.disabledState, false);
+                SetActiveObjects(state.enabledState, true);
+                SetActiveObjects(state.disabledState, false);
             }
         }
 

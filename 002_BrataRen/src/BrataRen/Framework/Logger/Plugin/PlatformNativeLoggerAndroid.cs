@@ -30,7 +30,7 @@ namespace BrataRen.Framework.Logger.Plugin
         {
 			// Category formatting is switched off while writing, because the category already goes
 			// out as the Android tag. The flag is restored afterwards on the shared configuration.
-			bool temp = i_logFormatter.configuration.formatCategoryManually;
+			bool defaultFormatCategoryManually = i_logFormatter.configuration.formatCategoryManually;
 			i_logFormatter.configuration.formatCategoryManually = false;
 			switch (i_logFormatter.logLevel)
 			{
@@ -69,7 +69,7 @@ namespace BrataRen.Framework.Logger.Plugin
 				break;
 			}
 			// The restore is skipped if a call above throws, which leaves the flag false.
-			i_logFormatter.configuration.formatCategoryManually = temp;
+			i_logFormatter.configuration.formatCategoryManually = defaultFormatCategoryManually;
 		}
         #endregion Public/Interface Methods
 
