@@ -86,7 +86,6 @@ namespace BrataRen.Framework.Context
 		/// </summary>
 		public bool CreateContext(string i_contextKey, bool i_forceOverrideFlag)
 		{
-			bool flag = false;
 			if (contextMap == null)
 			{
 				contextMap = new Dictionary<string, KeyValueContainer<string, object>>();		
@@ -165,7 +164,6 @@ namespace BrataRen.Framework.Context
 
 		public bool ContainsData(string i_contextKey, string i_dataKey)
 		{
-			bool flag = false;
 			if (initialized && !string.IsNullOrEmpty(i_contextKey) && !string.IsNullOrEmpty(i_dataKey))
 			{
 				if (contextMap.ContainsKey(i_contextKey) && contextMap[i_contextKey].Contains(i_dataKey))

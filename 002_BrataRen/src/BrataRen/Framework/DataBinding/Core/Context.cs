@@ -170,14 +170,12 @@ namespace BrataRen.Framework.DataBinding.Core
         private void StoreEnumerableInContext(string path, object data, FieldInfo fieldInfo)
         {
             Debug.Log("şşşşş " + fieldInfo.Name);
-            string tempPath = string.Empty;
             IEnumerable enumerableData = data as IEnumerable;
             int index = 0;
             foreach (object o in enumerableData)
             {
                 //Itemleri contexte upsert et.
-                tempPath = path +  "." + index;
-                StoreFieldInContext(tempPath, o);
+                StoreFieldInContext(path +  "." + index, o);
                 index++;
             }
         }
