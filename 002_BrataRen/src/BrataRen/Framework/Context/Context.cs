@@ -86,7 +86,6 @@ namespace BrataRen.Framework.Context
 		/// </summary>
 		public bool CreateContext(string i_contextKey, bool i_forceOverrideFlag)
 		{
-			bool flag = false;
 			if (contextMap == null)
 			{
 				contextMap = new Dictionary<string, KeyValueContainer<string, object>>();		
@@ -133,7 +132,7 @@ namespace BrataRen.Framework.Context
 		/// </summary>
 		public bool PutData(string i_contextKey, string i_dataKey, object i_dataValue,bool i_updateIfExists = false)
 		{
-			bool flag = false;
+			bool stored = false;
 			if (initialized)
 			{
 				if (!string.IsNullOrEmpty(i_contextKey) && !string.IsNullOrEmpty(i_dataKey))
@@ -141,15 +140,15 @@ namespace BrataRen.Framework.Context
 					if (contextMap.ContainsKey(i_contextKey))
 					{
 						contextMap[i_contextKey].Put(i_dataKey, i_dataValue, i_updateIfExists);
-						flag = true;
+						stored = true;
 					}
 				}
 				else
 				{
-					flag = false;
+					stored = false;
 				}
 			}
-			return flag;
+			return stored;
 		}
 
 		public void RemoveData(string i_contextKey, string i_dataKey)
@@ -165,7 +164,6 @@ namespace BrataRen.Framework.Context
 
 		public bool ContainsData(string i_contextKey, string i_dataKey)
 		{
-			bool flag = false;
 			if (initialized && !string.IsNullOrEmpty(i_contextKey) && !string.IsNullOrEmpty(i_dataKey))
 			{
 				if (contextMap.ContainsKey(i_contextKey) && contextMap[i_contextKey].Contains(i_dataKey))

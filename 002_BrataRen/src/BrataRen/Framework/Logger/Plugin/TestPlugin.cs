@@ -23,8 +23,7 @@ namespace BrataRen.Framework.Logger.Plugin
         }
 
         /// <summary>
-        /// This only peeks at the newest entry without removing it. It returns
-        /// null when the list is empty.
+        /// Peeks at the newest entry without removing it. It returns null when the list is empty.
         /// </summary>
         public LogFormatter Peek()
         {
