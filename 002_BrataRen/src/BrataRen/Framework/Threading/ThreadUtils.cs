@@ -6,8 +6,6 @@ namespace BrataRen.Framework.Threading
 {
     public class ThreadUtils
     {
-        static ParameterizedThreadStart nw;
-
         /// <summary>
         /// Runs the action on a new thread and returns it without waiting; any exception thrown
         /// there is not caught.
