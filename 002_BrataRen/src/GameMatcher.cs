@@ -24,7 +24,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Animator {
         get {
             if (_matcherAnimator == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(0);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Animator);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherAnimator = matcher;
             }
@@ -36,7 +36,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Building {
         get {
             if (_matcherBuilding == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(1);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Building);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherBuilding = matcher;
             }
@@ -48,7 +48,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Crate {
         get {
             if (_matcherCrate == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(2);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Crate);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherCrate = matcher;
             }
@@ -60,7 +60,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Experience {
         get {
             if (_matcherExperience == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(3);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Experience);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherExperience = matcher;
             }
@@ -72,7 +72,7 @@ public class GameMatcher {
     public static Entitas.IMatcher FrozenHouse {
         get {
             if (_matcherFrozenHouse == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(4);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.FrozenHouse);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherFrozenHouse = matcher;
             }
@@ -84,7 +84,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Grid {
         get {
             if (_matcherGrid == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(5);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Grid);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherGrid = matcher;
             }
@@ -96,7 +96,7 @@ public class GameMatcher {
     public static Entitas.IMatcher MysteryBox {
         get {
             if (_matcherMysteryBox == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(6);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.MysteryBox);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherMysteryBox = matcher;
             }
@@ -108,7 +108,7 @@ public class GameMatcher {
     public static Entitas.IMatcher PartyHouse {
         get {
             if (_matcherPartyHouse == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(7);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.PartyHouse);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherPartyHouse = matcher;
             }
@@ -120,7 +120,7 @@ public class GameMatcher {
     public static Entitas.IMatcher Shake {
         get {
             if (_matcherShake == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(8);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.Shake);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherShake = matcher;
             }
@@ -132,7 +132,7 @@ public class GameMatcher {
     public static Entitas.IMatcher SoftCurrencyGenerator {
         get {
             if (_matcherSoftCurrencyGenerator == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(9);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.SoftCurrencyGenerator);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherSoftCurrencyGenerator = matcher;
             }
@@ -144,7 +144,7 @@ public class GameMatcher {
     public static Entitas.IMatcher View {
         get {
             if (_matcherView == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(10);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.View);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherView = matcher;
             }
@@ -156,7 +156,7 @@ public class GameMatcher {
     public static Entitas.IMatcher World {
         get {
             if (_matcherWorld == null) {
-                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(11);
+                var matcher = (Entitas.Matcher)Entitas.Matcher.AllOf(GameComponentIds.World);
                 matcher.componentNames = GameComponentIds.componentNames;
                 _matcherWorld = matcher;
             }
