@@ -181,12 +181,12 @@ namespace Game.Scripts.Controllers
                 AudioController.Inst.PlayEffect("break" + index);
 
                 var poolProvider = ServiceLocator.Instance.GetService<PoolProvider>();
-                var pb = poolProvider.RequestGameObject("breakFX");
+                var breakFx = poolProvider.RequestGameObject("breakFX");
 
-                pb.transform.position = collided.view.view.transform.position;
+                breakFx.transform.position = collided.view.view.transform.position;
                 // Scaled by the orthographic size so the effect keeps its on-screen size when
                 // zooming; a size of 8 gives a scale of 1.
-                pb.transform.localScale = Vector3.one / 8 * Camera.main.orthographicSize;
+                breakFx.transform.localScale = Vector3.one / 8 * Camera.main.orthographicSize;
 
                 FreezeBuilding(DateTime.Now);
             }

@@ -39,9 +39,9 @@ namespace Game.Scripts.Controllers {
     private bool IsActive {
       get { return _isActive; }
       set {
-        var tmp = _isActive;
+        var oldActive = _isActive;
         _isActive = value;
-        if (tmp == _isActive) return;
+        if (oldActive == _isActive) return;
         if (_isActive)
           UpdatePartyHouseTimer();
         else
@@ -158,10 +158,10 @@ namespace Game.Scripts.Controllers {
         var enumerable = result as Entity[] ?? result.ToArray();
         var entityInRange = GetInRangeBuildings(enumerable);
         foreach (var entity in enumerable) {
-          var hash = entityInRange.Contains(entity);
-          if (hash)
+          var inRange = entityInRange.Contains(entity);
+          if (inRange)
             entity.view.SetPartyAnimation(true);
-          entity.partyHouse.HavingFun = hash;
+          entity.partyHouse.HavingFun = inRange;
         }
 
         // Saved data is matched to live entities by EntityId so the flag survives a reload.
@@ -300,15 +300,15 @@ namespace Game.Scripts.Controllers {
       var buildings = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData")
         .NewWorldData[(int) _world.Type].Buildings;
       foreach (var entity in enumerable) {
-        var hash = entityInRange.Contains(entity);
-        if (hash) {
+        var inRange = entityInRange.Contains(entity);
+        if (inRange) {
           // Starts the animation only for buildings newly in range, so running ones are not
           // restarted.
           if (!entity.partyHouse.HavingFun) entity.view.SetPartyAnimation(true);
         }
         else { entity.view.SetPartyAnimation(false); }
 
-        entity.partyHouse.HavingFun = hash;
+        entity.partyHouse.HavingFun = inRange;
       }
 
       foreach (var building in buildings) {

@@ -175,9 +175,9 @@ namespace Game.Scripts.Controllers.UI.Panels
         {
             int green = this._dataProvider.GetRealPlayerLevel(WorldType.First);
             int sunset = this._dataProvider.GetRealPlayerLevel(WorldType.Second);
-            var p = (green >= MaxLevel || (sunset >= MaxLevel));
-            this._gameDataContext.SetValue("ui.button.world.prestige", p);
-            if (p)
+            var canPrestige = (green >= MaxLevel || (sunset >= MaxLevel));
+            this._gameDataContext.SetValue("ui.button.world.prestige", canPrestige);
+            if (canPrestige)
             {
                 IDataStore store = ServiceLocator.Instance.GetService<IDataStore>();
                 bool prestigeUnlocked = store.GetBool("prestigeTutorial");
