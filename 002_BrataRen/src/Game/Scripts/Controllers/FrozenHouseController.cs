@@ -253,9 +253,9 @@ namespace Game.Scripts.Controllers
                     return;
                 }
 
-                var isFreezingState = _freezingHouse.frozenHouse.State == FrozenHouseState.Frozen;
+                var isFrozenState = _freezingHouse.frozenHouse.State == FrozenHouseState.Frozen;
                 var isNoneState = _freezingHouse.frozenHouse.State == FrozenHouseState.None;
-                if (!isFreezingState && !isNoneState)
+                if (!isFrozenState && !isNoneState)
                 {
                     return;
                 }

@@ -194,7 +194,7 @@ namespace Game.Scripts.Controllers {
 
       // Elapsed time since the end tick: negative while the party still runs, so TotalMilliseconds
       // <= 0 means active.
-      var remainingTime = DateTime.Now.Subtract(new DateTime(ended));
+      var sinceEnd = DateTime.Now.Subtract(new DateTime(ended));
       var maxed = false;
       var oldActive = IsActive;
       if (_partyHouse != null && _partyHouse.hasBuilding && _partyHouse.hasPartyHouse) {
@@ -203,7 +203,7 @@ namespace Game.Scripts.Controllers {
       }
 
       // A max-level house keeps its state, so the timer cannot turn its party off.
-      if (_partyHouse == null || !maxed) IsActive = remainingTime.TotalMilliseconds <= 0;
+      if (_partyHouse == null || !maxed) IsActive = sinceEnd.TotalMilliseconds <= 0;
       // automatically party if max level
       if (IsActive != oldActive)
         _launchFireWorkTime = DateTime.UtcNow.Ticks;

@@ -317,18 +317,18 @@ namespace Game.Scripts.Controllers.UI.Panels
         {
             // Unlocked chests are drawn at alpha 100 of 255; locked ones at full opacity.
             var opacity = new Color32(255, 255, 255, 100);
-            var green = new Color32(255, 255, 255, 255);
+            var opaque = new Color32(255, 255, 255, 255);
             switch (winterChestState)
             {
                 case WinterChestState.Bronze:
                     _winterChestPanel.BronzeChestImage.color = opacity;
-                    _winterChestPanel.SilverChestImage.color = green;
-                    _winterChestPanel.GoldChestImage.color = green;
+                    _winterChestPanel.SilverChestImage.color = opaque;
+                    _winterChestPanel.GoldChestImage.color = opaque;
                     break;
                 case WinterChestState.Silver:
                     _winterChestPanel.BronzeChestImage.color = opacity;
                     _winterChestPanel.SilverChestImage.color = opacity;
-                    _winterChestPanel.GoldChestImage.color = green;
+                    _winterChestPanel.GoldChestImage.color = opaque;
                     break;
                 case WinterChestState.Gold:
                     _winterChestPanel.BronzeChestImage.color = opacity;
@@ -336,9 +336,9 @@ namespace Game.Scripts.Controllers.UI.Panels
                     _winterChestPanel.GoldChestImage.color = opacity;
                     break;
                 default:
-                    _winterChestPanel.BronzeChestImage.color = green;
-                    _winterChestPanel.SilverChestImage.color = green;
-                    _winterChestPanel.GoldChestImage.color = green;
+                    _winterChestPanel.BronzeChestImage.color = opaque;
+                    _winterChestPanel.SilverChestImage.color = opaque;
+                    _winterChestPanel.GoldChestImage.color = opaque;
                     break;
             }
 
