@@ -230,8 +230,7 @@ namespace Game.Scripts.Controllers
 
                         foreach (var building in BuildingEntities)
                         {
-                            var position = string.Format("---- [FREEZING STATE] id: {0}, state: {1}, cooldown: {2}", building.view.entityId, building.frozenHouse.State, new DateTime(building.frozenHouse.CoolDownTime));
-                            Debug.Log(position);
+                            Debug.Log(string.Format("---- [FREEZING STATE] id: {0}, state: {1}, cooldown: {2}", building.view.entityId, building.frozenHouse.State, new DateTime(building.frozenHouse.CoolDownTime)));
                         }
                         Debug.Log("---- [FREEZING STATE] -----------------------------------------------");
                     }
@@ -347,8 +346,7 @@ namespace Game.Scripts.Controllers
 
         private void UpdateFreezeAnimation()
         {
-            var list = BuildingEntities;
-            foreach (var building in list)
+            foreach (var building in BuildingEntities)
             {
                 var process = building.frozenHouse.Process;
                 // Only a positive Process drives the view.

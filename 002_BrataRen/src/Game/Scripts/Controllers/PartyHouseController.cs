@@ -69,8 +69,7 @@ namespace Game.Scripts.Controllers {
       var data = _world.GetAllBuildingEntities();
       if (data != null) {
         var buildingEntities = data as Entity[] ?? data.ToArray();
-        var enumerable = buildingEntities;
-        foreach (var entity in enumerable) {
+        foreach (var entity in buildingEntities) {
           // Strict comparison keeps the first building met at the highest level, and level 0
           // buildings are never picked.
           if (entity.building.level <= level) continue;
@@ -232,10 +231,9 @@ namespace Game.Scripts.Controllers {
         if (fx != null)
           icon = fx.GetComponent<FloatingGameObject>().partyNoteObj;
         if (icon != null) {
-          var o = origin;
           var partymerge = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("partyMergeFX");
 
-          var v = o;
+          var v = origin;
           // Places the effect 1 unit in front of the camera on z so it draws over the board.
           v.z = Camera.main.transform.position.z + 1.0f;
 
@@ -257,7 +255,7 @@ namespace Game.Scripts.Controllers {
 
           const float movementTime = 1.0f;
           var xpFX = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("noteFX");
-          xpFX.transform.position = o;
+          xpFX.transform.position = origin;
           xpFX.transform.localScale = (Vector3.one / 8.0f) * Camera.main.orthographicSize;
           LeanTween.move(xpFX, destination, movementTime).setOnComplete(() => {
             // Keeps the note visible for another movementTime after it arrives before returning

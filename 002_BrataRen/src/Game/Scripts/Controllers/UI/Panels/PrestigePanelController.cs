@@ -160,8 +160,7 @@ namespace Game.Scripts.Controllers.UI.Panels
 
                 for (var j = entities.Length - 1; j >= 0; j--)
                 {
-                    var entity = entities[j];
-                    world.WorldManager.DestroyEntity(entity);
+                    world.WorldManager.DestroyEntity(entities[j]);
                 }
             }
         }
