@@ -54,10 +54,7 @@ namespace BrataRen.Framework.UI
 
         private void PerformTransition(UIView view, TransitionParameters tParams)
         {
-            bool animate = false;
-
             GameObject viewObject = view.gameObject;
-            RectTransform rect = null;
             LTDescr tween = null;
 
             switch (tParams.transitionType)
