@@ -173,7 +173,7 @@ public class Main : MonoBehaviour
         new WinterChestPanelController(navigation, gameDataContext);
         InfoPanelController.Create(navigation, worlds[(int) WorldType.First].BackgroundSpawnController);
         DiamondPanelController.Create(navigation, gameDataContext);
-        WarningPanelController.CrateInstance(gameDataContext, navigation);
+        WarningPanelController.CreateInstance(gameDataContext, navigation);
         foreach (World world in worlds)
         {
             new ShopPanelController(navigation, world, gameDataContext, world.Systems.OfType<SoftCurrencyGenerationController>().First());

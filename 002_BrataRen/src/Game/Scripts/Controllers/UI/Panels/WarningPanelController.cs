@@ -30,7 +30,7 @@ namespace Game.Scripts.Controllers.UI.Panels
             navigationController.RegisterController(this, "warning_panel");
         }
 
-        public static WarningPanelController CrateInstance(GameDataContext gameDataContext, UINavigationController navigationController)
+        public static WarningPanelController CreateInstance(GameDataContext gameDataContext, UINavigationController navigationController)
         {
             _instance = new WarningPanelController(gameDataContext, navigationController);
             return _instance;
