@@ -181,12 +181,12 @@ namespace Game.Scripts.Controllers
                 AudioController.Inst.PlayEffect("break" + index);
 
                 var poolProvider = ServiceLocator.Instance.GetService<PoolProvider>();
-                var pb = poolProvider.RequestGameObject("breakFX");
+                var breakFx = poolProvider.RequestGameObject("breakFX");
 
-                pb.transform.position = collided.view.view.transform.position;
+                breakFx.transform.position = collided.view.view.transform.position;
                 // Scaled by the orthographic size so the effect keeps its on-screen size when
                 // zooming; a size of 8 gives a scale of 1.
-                pb.transform.localScale = Vector3.one / 8 * Camera.main.orthographicSize;
+                breakFx.transform.localScale = Vector3.one / 8 * Camera.main.orthographicSize;
 
                 FreezeBuilding(DateTime.Now);
             }
@@ -230,8 +230,7 @@ namespace Game.Scripts.Controllers
 
                         foreach (var building in BuildingEntities)
                         {
-                            var position = string.Format("---- [FREEZING STATE] id: {0}, state: {1}, cooldown: {2}", building.view.entityId, building.frozenHouse.State, new DateTime(building.frozenHouse.CoolDownTime));
-                            Debug.Log(position);
+                            Debug.Log(string.Format("---- [FREEZING STATE] id: {0}, state: {1}, cooldown: {2}", building.view.entityId, building.frozenHouse.State, new DateTime(building.frozenHouse.CoolDownTime)));
                         }
                         Debug.Log("---- [FREEZING STATE] -----------------------------------------------");
                     }
@@ -253,9 +252,9 @@ namespace Game.Scripts.Controllers
                     return;
                 }
 
-                var isFreezingState = _freezingHouse.frozenHouse.State == FrozenHouseState.Frozen;
+                var isFrozenState = _freezingHouse.frozenHouse.State == FrozenHouseState.Frozen;
                 var isNoneState = _freezingHouse.frozenHouse.State == FrozenHouseState.None;
-                if (!isFreezingState && !isNoneState)
+                if (!isFrozenState && !isNoneState)
                 {
                     return;
                 }
@@ -347,8 +346,7 @@ namespace Game.Scripts.Controllers
 
         private void UpdateFreezeAnimation()
         {
-            var list = BuildingEntities;
-            foreach (var building in list)
+            foreach (var building in BuildingEntities)
             {
                 var process = building.frozenHouse.Process;
                 // Only a positive Process drives the view.

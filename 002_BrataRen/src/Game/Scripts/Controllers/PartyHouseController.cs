@@ -39,9 +39,9 @@ namespace Game.Scripts.Controllers {
     private bool IsActive {
       get { return _isActive; }
       set {
-        var tmp = _isActive;
+        var oldActive = _isActive;
         _isActive = value;
-        if (tmp == _isActive) return;
+        if (oldActive == _isActive) return;
         if (_isActive)
           UpdatePartyHouseTimer();
         else
@@ -69,8 +69,7 @@ namespace Game.Scripts.Controllers {
       var data = _world.GetAllBuildingEntities();
       if (data != null) {
         var buildingEntities = data as Entity[] ?? data.ToArray();
-        var enumerable = buildingEntities;
-        foreach (var entity in enumerable) {
+        foreach (var entity in buildingEntities) {
           // Strict comparison keeps the first building met at the highest level, and level 0
           // buildings are never picked.
           if (entity.building.level <= level) continue;
@@ -158,10 +157,10 @@ namespace Game.Scripts.Controllers {
         var enumerable = result as Entity[] ?? result.ToArray();
         var entityInRange = GetInRangeBuildings(enumerable);
         foreach (var entity in enumerable) {
-          var hash = entityInRange.Contains(entity);
-          if (hash)
+          var inRange = entityInRange.Contains(entity);
+          if (inRange)
             entity.view.SetPartyAnimation(true);
-          entity.partyHouse.HavingFun = hash;
+          entity.partyHouse.HavingFun = inRange;
         }
 
         // Saved data is matched to live entities by EntityId so the flag survives a reload.
@@ -194,7 +193,7 @@ namespace Game.Scripts.Controllers {
 
       // Elapsed time since the end tick: negative while the party still runs, so TotalMilliseconds
       // <= 0 means active.
-      var remainingTime = DateTime.Now.Subtract(new DateTime(ended));
+      var sinceEnd = DateTime.Now.Subtract(new DateTime(ended));
       var maxed = false;
       var oldActive = IsActive;
       if (_partyHouse != null && _partyHouse.hasBuilding && _partyHouse.hasPartyHouse) {
@@ -203,7 +202,7 @@ namespace Game.Scripts.Controllers {
       }
 
       // A max-level house keeps its state, so the timer cannot turn its party off.
-      if (_partyHouse == null || !maxed) IsActive = remainingTime.TotalMilliseconds <= 0;
+      if (_partyHouse == null || !maxed) IsActive = sinceEnd.TotalMilliseconds <= 0;
       // automatically party if max level
       if (IsActive != oldActive)
         _launchFireWorkTime = DateTime.UtcNow.Ticks;
@@ -232,10 +231,9 @@ namespace Game.Scripts.Controllers {
         if (fx != null)
           icon = fx.GetComponent<FloatingGameObject>().partyNoteObj;
         if (icon != null) {
-          var o = origin;
           var partymerge = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("partyMergeFX");
 
-          var v = o;
+          var v = origin;
           // Places the effect 1 unit in front of the camera on z so it draws over the board.
           v.z = Camera.main.transform.position.z + 1.0f;
 
@@ -257,7 +255,7 @@ namespace Game.Scripts.Controllers {
 
           const float movementTime = 1.0f;
           var xpFX = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("noteFX");
-          xpFX.transform.position = o;
+          xpFX.transform.position = origin;
           xpFX.transform.localScale = (Vector3.one / 8.0f) * Camera.main.orthographicSize;
           LeanTween.move(xpFX, destination, movementTime).setOnComplete(() => {
             // Keeps the note visible for another movementTime after it arrives before returning
@@ -300,15 +298,15 @@ namespace Game.Scripts.Controllers {
       var buildings = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData")
         .NewWorldData[(int) _world.Type].Buildings;
       foreach (var entity in enumerable) {
-        var hash = entityInRange.Contains(entity);
-        if (hash) {
+        var inRange = entityInRange.Contains(entity);
+        if (inRange) {
           // Starts the animation only for buildings newly in range, so running ones are not
           // restarted.
           if (!entity.partyHouse.HavingFun) entity.view.SetPartyAnimation(true);
         }
         else { entity.view.SetPartyAnimation(false); }
 
-        entity.partyHouse.HavingFun = hash;
+        entity.partyHouse.HavingFun = inRange;
       }
 
       foreach (var building in buildings) {

@@ -160,8 +160,7 @@ namespace Game.Scripts.Controllers.UI.Panels
 
                 for (var j = entities.Length - 1; j >= 0; j--)
                 {
-                    var entity = entities[j];
-                    world.WorldManager.DestroyEntity(entity);
+                    world.WorldManager.DestroyEntity(entities[j]);
                 }
             }
         }
@@ -175,9 +174,9 @@ namespace Game.Scripts.Controllers.UI.Panels
         {
             int green = this._dataProvider.GetRealPlayerLevel(WorldType.First);
             int sunset = this._dataProvider.GetRealPlayerLevel(WorldType.Second);
-            var p = (green >= MaxLevel || (sunset >= MaxLevel));
-            this._gameDataContext.SetValue("ui.button.world.prestige", p);
-            if (p)
+            var canPrestige = (green >= MaxLevel || (sunset >= MaxLevel));
+            this._gameDataContext.SetValue("ui.button.world.prestige", canPrestige);
+            if (canPrestige)
             {
                 IDataStore store = ServiceLocator.Instance.GetService<IDataStore>();
                 bool prestigeUnlocked = store.GetBool("prestigeTutorial");
