@@ -118,14 +118,14 @@ namespace Game.Scripts.Controllers.UI.Panels
             switch (product.id)
             {
                 case "mergegems_starterpack":
-                    var text = "STARTER\nPACK";
+                    var starterPackTitle = "STARTER\nPACK";
                     if (playerData.StarterPackData.State >= StarterPackState.LastChanceCooldown)
                     {
                         var index = playerData.StarterPackData.LoopCount == 0 ? 0 : 3;
-                        text = this._lastChanceLoopTitles[index];
+                        starterPackTitle = this._lastChanceLoopTitles[index];
                     }
                     
-                    this._gameDataContext.SetInfoPopup("SUCCESS", text, "off");
+                    this._gameDataContext.SetInfoPopup("SUCCESS", starterPackTitle, "off");
                     OffersGameTracker.SendEvent("purchase_completed");
                     this._navigationController.PushView("info_panel");
                     this.GiveCurrency(playerData);
@@ -147,13 +147,13 @@ namespace Game.Scripts.Controllers.UI.Panels
                     this._gameDataContext.RemovePack(PackState.Starter);
                     break;
                 case "mergegems_speedygems":
-                    var text2 = "STARTER\nPACK";
+                    var cityPackTitle = "STARTER\nPACK";
                     if (playerData.StarterPackData.State >= StarterPackState.LastChanceCooldown)
                     {
-                        text2 = this._lastChanceLoopTitles[1];
+                        cityPackTitle = this._lastChanceLoopTitles[1];
                     }
 
-                    this._gameDataContext.SetInfoPopup("SUCCESS", text2, "off");
+                    this._gameDataContext.SetInfoPopup("SUCCESS", cityPackTitle, "off");
                     OffersGameTracker.SendEvent("purchase_completed");
                     this._navigationController.PushView("info_panel");
                     this.GiveCurrency(playerData);
@@ -167,13 +167,13 @@ namespace Game.Scripts.Controllers.UI.Panels
                     break;
 
                 case "mergegems_explorerpack":
-                    var text3 = "STARTER\nPACK";
+                    var mayorOfferTitle = "STARTER\nPACK";
                     if (playerData.StarterPackData.State >= StarterPackState.LastChanceCooldown)
                     {
-                        text3 = this._lastChanceLoopTitles[2];
+                        mayorOfferTitle = this._lastChanceLoopTitles[2];
                     }
 
-                    this._gameDataContext.SetInfoPopup("SUCCESS", text3, "off");
+                    this._gameDataContext.SetInfoPopup("SUCCESS", mayorOfferTitle, "off");
                     OffersGameTracker.SendEvent("purchase_completed");
                     this._navigationController.PushView("info_panel");
                     this.GiveCurrency(playerData);
