@@ -24,7 +24,6 @@ namespace BrataRen.CityMerge.UI
         string itemId = "mergegems_removeads";
         private StoreProvider storeProvider;
         private PurchaseVerifier verifier;
-        static Action<bool> mc;
 
         public RemoveAdsPanelController(UINavigationController navigationController, GameDataContext gameDataContext)
         {
