@@ -174,8 +174,8 @@ namespace BrataRen.CityMerge.Controllers
         {
             if (!notificationManager.HasNotificationWithId(NotificationIdList.Day1Retention))
             {
-                // The delay is in milliseconds: Ticks / 10000. For one day that is 86,400,000 ms.
-                notificationManager.Add(new NotificationData(NotificationIdList.Day1Retention, "Merge Candy!", "Its been a while. Those candies won’t merge themselves!", TimeSpan.FromDays(1).Ticks / 10000, null));
+                // The delay is in milliseconds: Ticks / TicksPerMillisecond. For one day that is 86,400,000 ms.
+                notificationManager.Add(new NotificationData(NotificationIdList.Day1Retention, "Merge Candy!", "Its been a while. Those candies won’t merge themselves!", TimeSpan.FromDays(1).Ticks / TimeSpan.TicksPerMillisecond, null));
             }
 
             notificationManager.Notify(NotificationIdList.Day1Retention);
@@ -205,7 +205,7 @@ namespace BrataRen.CityMerge.Controllers
         {
             if (!notificationManager.HasNotificationWithId(NotificationIdList.Day7Retention))
             {
-                notificationManager.Add(new NotificationData(NotificationIdList.Day7Retention, "Merge Canu!", "Your candies are losing their luster. Come back and tend to them!", TimeSpan.FromDays(7).Ticks / 10000, null));
+                notificationManager.Add(new NotificationData(NotificationIdList.Day7Retention, "Merge Canu!", "Your candies are losing their luster. Come back and tend to them!", TimeSpan.FromDays(7).Ticks / TimeSpan.TicksPerMillisecond, null));
             }
 
             notificationManager.Notify(NotificationIdList.Day7Retention);
@@ -217,7 +217,7 @@ namespace BrataRen.CityMerge.Controllers
             {
                 // Whole minutes are taken from maxOfflineTime in seconds. For example, 7,230 s
                 // becomes 120 min, and the fractional minute is dropped.
-                notificationManager.Add(new NotificationData(NotificationIdList.MaxGoldAway, Application.productName, "Your bank is full. Come back to spend your gold and discover new candies!", TimeSpan.FromMinutes((int)(gameConfig.maxOfflineTime / 60f)).Ticks / 10000, null));
+                notificationManager.Add(new NotificationData(NotificationIdList.MaxGoldAway, Application.productName, "Your bank is full. Come back to spend your gold and discover new candies!", TimeSpan.FromMinutes((int)(gameConfig.maxOfflineTime / 60f)).Ticks / TimeSpan.TicksPerMillisecond, null));
             }
 
             notificationManager.Notify(NotificationIdList.MaxGoldAway);
@@ -244,7 +244,7 @@ namespace BrataRen.CityMerge.Controllers
 
             if (!notificationManager.HasNotificationWithId(NotificationIdList.LandFull))
             {
-                notificationManager.Add(new NotificationData(NotificationIdList.LandFull, Application.productName, "Your board is full. So many candy boxes to open!", TimeSpan.FromSeconds(numEmptyCells * (int)spawnTime).Ticks / 10000));
+                notificationManager.Add(new NotificationData(NotificationIdList.LandFull, Application.productName, "Your board is full. So many candy boxes to open!", TimeSpan.FromSeconds(numEmptyCells * (int)spawnTime).Ticks / TimeSpan.TicksPerMillisecond));
             }
 
             notificationManager.Notify(NotificationIdList.LandFull);
@@ -258,7 +258,7 @@ namespace BrataRen.CityMerge.Controllers
             {
                 if (!notificationManager.HasNotificationWithId(NotificationIdList.DoubleCoinExpired))
                 {
-                    notificationManager.Add(new NotificationData(NotificationIdList.DoubleCoinExpired, Application.productName, "Your Double Coin Production Boost has expired! Activate it again for more coins!", TimeSpan.FromSeconds((int)remainingBoostTime).Ticks / 10000));
+                    notificationManager.Add(new NotificationData(NotificationIdList.DoubleCoinExpired, Application.productName, "Your Double Coin Production Boost has expired! Activate it again for more coins!", TimeSpan.FromSeconds((int)remainingBoostTime).Ticks / TimeSpan.TicksPerMillisecond));
                 }
 
                 notificationManager.Notify(NotificationIdList.DoubleCoinExpired);
