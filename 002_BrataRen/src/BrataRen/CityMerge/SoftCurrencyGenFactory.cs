@@ -46,8 +46,8 @@ namespace BrataRen.CityMerge
             int buildingLevel = entitiy.building.level;
 			// The party-house doubling applies only in the first and second worlds. The
 			// frozen-house halving applies only in the third.
-			int isPartyHouseHavingFun = (entitiy.hasPartyHouse && entitiy.partyHouse.HavingFun) ? 2 : 1;        
-			float isFrozenHouseFrozen = (entitiy.hasFrozenHouse && entitiy.frozenHouse.State == FrozenHouseState.Frozen) ? 0.5f:  1;
+			int partyMultiplier = (entitiy.hasPartyHouse && entitiy.partyHouse.HavingFun) ? 2 : 1;        
+			float frozenMultiplier = (entitiy.hasFrozenHouse && entitiy.frozenHouse.State == FrozenHouseState.Frozen) ? 0.5f:  1;
             DataProvider dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
             PlayerData playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
             double results = 0;
@@ -56,13 +56,13 @@ namespace BrataRen.CityMerge
             switch (worldType)
             {
                 case WorldArea.WorldType.First:
-                    results = softCurrencyGen[buildingLevel] * isPartyHouseHavingFun*prestigeBonus;
+                    results = softCurrencyGen[buildingLevel] * partyMultiplier*prestigeBonus;
 					break;
                 case WorldArea.WorldType.Second:
-					results = softCurrencyGenSecondWorld[buildingLevel] *isPartyHouseHavingFun*prestigeBonus;
+					results = softCurrencyGenSecondWorld[buildingLevel] *partyMultiplier*prestigeBonus;
                     break;
 				case WorldArea.WorldType.Third:
-					results = softCurrencyGenThirdWorld[buildingLevel]*isFrozenHouseFrozen*prestigeBonus;
+					results = softCurrencyGenThirdWorld[buildingLevel]*frozenMultiplier*prestigeBonus;
                     break;
             }
 
