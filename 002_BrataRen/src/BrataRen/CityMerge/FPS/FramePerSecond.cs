@@ -15,7 +15,6 @@ namespace BrataRen.CityMerge.FPS
             // Exponential moving average with weight 0.1. For example, an average of 0.02 s and a
             // 0.03 s frame give 0.021 s.
             deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
-            float ms = deltaTime * 1000.0f;
             // While deltaTime is still 0, this gives infinity.
             fps = 1.0f / deltaTime;
         }
