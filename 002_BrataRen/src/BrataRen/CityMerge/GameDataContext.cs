@@ -456,13 +456,13 @@ namespace BrataRen.CityMerge
 			// the number is already a string, so the width specifier has no effect.
 			string format = formattedValue < 1000.0 ? "{0}{1}" : "{0:F2}{1}";
 			// Green text while gold production is enabled for that world, white otherwise.
-			var result = CityMergeServices.GetStackableService().EnableGoldProduction[(int)worldType] == false ? 
+			var hexColour = CityMergeServices.GetStackableService().EnableGoldProduction[(int)worldType] == false ? 
 				"#ffffff" : "#03ca2e";
 			var amountText = string.Format("<color={0}>{1}</color>",
-				result, string.Format(format, formattedValue.ToString("#.##"), suffix));
+				hexColour, string.Format(format, formattedValue.ToString("#.##"), suffix));
 
             SetValue(GOLD_PER_SEC, amountText, worldType);
-            SetValue(GOLD_PER_SEC_TAG, string.Format("<color={0}>/sec</color>", result), worldType);
+            SetValue(GOLD_PER_SEC_TAG, string.Format("<color={0}>/sec</color>", hexColour), worldType);
 		}
 
         public void SetCurrPlayerSoftCurrency(double currency, WorldType worldType)

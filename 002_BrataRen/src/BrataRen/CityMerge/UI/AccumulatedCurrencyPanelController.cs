@@ -49,10 +49,10 @@ namespace BrataRen.CityMerge.UI
             // 425 experience in the first world is the threshold the code treats as level 3.
             bool itHasPassedLevel3 = playerExp >= 425;
             long ticks = playerData.GetExtraDoubleGoldTime(World.ActiveWorld);
-            DateTime d = new DateTime(ticks);
+            DateTime extraDoubleGoldTime = new DateTime(ticks);
             // The stored value is DateTime ticks in local time; a value of 0 gives year 1, so the
             // 12-hour check passes until the first extra reward is stored.
-            bool hasPassTwelveHours = (System.DateTime.Now - d).TotalHours >=12;
+            bool hasPassTwelveHours = (System.DateTime.Now - extraDoubleGoldTime).TotalHours >=12;
             Debug.Log("+% OnGiveRewardDoubleOffline");
             Debug.Log("+% OnGiveRewardDoubleOffline bool : "+(hasPassTwelveHours&&itHasPassedLevel3));
             if (itHasPassedLevel3 && hasPassTwelveHours)

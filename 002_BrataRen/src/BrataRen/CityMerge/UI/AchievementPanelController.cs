@@ -83,12 +83,12 @@ namespace BrataRen.CityMerge.UI
 
         private void OnAchievementClaimed(AchievementItemController achievementItemController)
         {
-            var playerData = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").Achievements;
+            var playerAchievements = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").Achievements;
             var allAchievements = _dataProvider.GetSingleData<AchievementList>(DataProvider.ACHIEVEMENTS_PATH).Achievements;
             // Joins player records with definitions by Id and keeps those of the active world. The
             // list follows player-data order and must be built exactly as in LoadAchievements,
             // because item ids are indexes into it.
-            var achievements = playerData.SelectMany(playerAchievementData => allAchievements, (playerAchievementData, allAchievement) => new
+            var achievements = playerAchievements.SelectMany(playerAchievementData => allAchievements, (playerAchievementData, allAchievement) => new
             {
                 playerAchievementData,
                 allAchievement
@@ -102,7 +102,7 @@ namespace BrataRen.CityMerge.UI
             for (var i = achievements.Count - 1; i >= 0; i--)
             {
                 var t = achievements[i];
-                if (t.Prerequisites.Contains(-1) && playerData.Any(playerAchievementData => playerAchievementData.Id == t.Id && playerAchievementData.State != AchievementState.Claim))
+                if (t.Prerequisites.Contains(-1) && playerAchievements.Any(playerAchievementData => playerAchievementData.Id == t.Id && playerAchievementData.State != AchievementState.Claim))
                 {
                     achievements.RemoveAt(i);
                 }
@@ -111,7 +111,7 @@ namespace BrataRen.CityMerge.UI
             // The clicked item's Id is taken as an index into the filtered list, so both lists
             // must have the same order and length.
             var achievement = achievements[achievementItemController.Id];
-            var achievementPlayerData = playerData.FirstOrDefault(playerAchievementData => playerAchievementData.Id == achievement.Id);
+            var achievementPlayerData = playerAchievements.FirstOrDefault(playerAchievementData => playerAchievementData.Id == achievement.Id);
 
             // Claims only when the player's record is in the Claim state, so tapping an unfinished
             // or already claimed row does nothing.
@@ -135,10 +135,10 @@ namespace BrataRen.CityMerge.UI
         private void LoadAchievements()
         {
             var achievementPropertyString = "achievements_item";
-            var playerData = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").Achievements;
+            var playerAchievements = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").Achievements;
             var allAchievements = _dataProvider.GetSingleData<AchievementList>(DataProvider.ACHIEVEMENTS_PATH).Achievements;
 
-            var achievements = playerData.SelectMany(playerAchievementData => allAchievements, (playerAchievementData, allAchievement) => new
+            var achievements = playerAchievements.SelectMany(playerAchievementData => allAchievements, (playerAchievementData, allAchievement) => new
             {
                 playerAchievementData,
                 allAchievement
@@ -149,7 +149,7 @@ namespace BrataRen.CityMerge.UI
             for (var i = achievements.Count - 1; i >= 0; i--)
             {
                 var t = achievements[i];
-                if (t.Prerequisites.Contains(-1) && playerData.Any(playerAchievementData => playerAchievementData.Id == t.Id && playerAchievementData.State != AchievementState.Claim))
+                if (t.Prerequisites.Contains(-1) && playerAchievements.Any(playerAchievementData => playerAchievementData.Id == t.Id && playerAchievementData.State != AchievementState.Claim))
                 {
                     achievements.RemoveAt(i);
                 }
@@ -196,7 +196,7 @@ namespace BrataRen.CityMerge.UI
                 
                 // level starts at 0 and only takes counter values, so it is never -1 here.
                 level = level != -1 ? level : 0;
-                var state = playerData.Where(playerAchievementData => playerAchievementData.Id == achievement.Id).Select(playerAchievementData => playerAchievementData.State).FirstOrDefault();
+                var state = playerAchievements.Where(playerAchievementData => playerAchievementData.Id == achievement.Id).Select(playerAchievementData => playerAchievementData.State).FirstOrDefault();
                 
                 var badgeState = "unstarted";
                 var starEmptyState = "first";
