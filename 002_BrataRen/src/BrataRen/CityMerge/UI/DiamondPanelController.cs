@@ -75,11 +75,11 @@ namespace BrataRen.CityMerge.UI
             _panelView.BindOnCloseButton(OnPanelClose);
 
             var hardCurrency = _dataProvider.GetPlayerHardCurrency();
-            var diamonds = ExchangeDiamonds(currentGoldPerMinuteCurrency);
+            var exchanged = ExchangeDiamonds(currentGoldPerMinuteCurrency);
             
-            if (diamonds > 0)
+            if (exchanged > 0)
             {
-                Show(hardCurrency, diamonds);
+                Show(hardCurrency, exchanged);
             }
             
             _isOpenedBefore = true;
