@@ -741,9 +741,9 @@ namespace BrataRen.CityMerge.UI
             dataProvider.SetTownSwitchBonus(World.ActiveWorld, false);
             gameDataContext.SetTownSwitchState("disableBonus");
             PlayWorldChangeBonusAnimation("bonus");
-            var getNoGoldPerSecond = gameDataContext.GetNoGoldPerSecond(World.ActiveWorld);
+            var baseGoldPerSecond = gameDataContext.GetNoGoldPerSecond(World.ActiveWorld);
             // The bonus is 20 seconds of production. For example, 3.5 per second gives 70.
-            var produce = getNoGoldPerSecond * 20;
+            var produce = baseGoldPerSecond * 20;
             dataProvider.AddSoftCurrency(produce, World.ActiveWorld);
         }
 
@@ -850,8 +850,8 @@ namespace BrataRen.CityMerge.UI
                 floatingBonus.transform.localScale = Vector3.one / 10 * Camera.main.orthographicSize;
 
                 var floatingBonusComponent = floatingBonus.GetComponent<FloatingGameObject>();
-                var getNoGoldPerSecond = gameDataContext.GetNoGoldPerSecond(World.ActiveWorld);
-                var produce = getNoGoldPerSecond * 20;
+                var baseGoldPerSecond = gameDataContext.GetNoGoldPerSecond(World.ActiveWorld);
+                var produce = baseGoldPerSecond * 20;
                 string numForm = string.Format("{0:0.00}", produce);
                 floatingBonusComponent.SetText(numForm, Color.white);
                 // The cast relies on FloatingGameObjectType using the same order as WorldType.
