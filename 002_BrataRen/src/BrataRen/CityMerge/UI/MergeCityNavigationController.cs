@@ -852,8 +852,7 @@ namespace BrataRen.CityMerge.UI
                 var floatingBonusComponent = floatingBonus.GetComponent<FloatingGameObject>();
                 var baseGoldPerSecond = gameDataContext.GetNoGoldPerSecond(World.ActiveWorld);
                 var produce = baseGoldPerSecond * 20;
-                string numForm = string.Format("{0:0.00}", produce);
-                floatingBonusComponent.SetText(numForm, Color.white);
+                floatingBonusComponent.SetText(string.Format("{0:0.00}", produce), Color.white);
                 // The cast relies on FloatingGameObjectType using the same order as WorldType.
                 floatingBonusComponent.SetImageType((FloatingGameObjectType)World.ActiveWorld);
                 floatingBonusComponent.Animate();

@@ -230,8 +230,7 @@ namespace BrataRen.Framework.ConfigABTest
                     }
                 }
 
-                string json = JsonConvert.SerializeObject(configDataMap);
-                multiBackendDatabase.SetString(SAVED_CONFIG_KEY, json, true);
+                multiBackendDatabase.SetString(SAVED_CONFIG_KEY, JsonConvert.SerializeObject(configDataMap), true);
             }
             catch (Exception e)
             {
