@@ -52,7 +52,7 @@ namespace BrataRen.Framework.Services.UserService
                     this.userId = GenerateUserId();
                 }
 
-                ((IWDataStore)this.provider).SetString(USERSERVICE_USERID_KEY, this.userId, true);
+                this.provider.SetString(USERSERVICE_USERID_KEY, this.userId, true);
             }
         }
 
