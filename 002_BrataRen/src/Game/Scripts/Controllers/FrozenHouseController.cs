@@ -367,11 +367,10 @@ namespace Game.Scripts.Controllers
             bool isBackFromOffline = (now - quitTime).TotalMilliseconds > 0;
             if (!isBackFromOffline) return;
 
-            var list = BuildingEntities;
             Entity candidate = null;
             bool freeze = false;
             FrozenHouseState state = FrozenHouseState.None;
-            foreach (var building in list)
+            foreach (var building in BuildingEntities)
             {
                 if (building.hasFrozenHouse)
                 {
