@@ -368,7 +368,7 @@ public class SROptions {
 			playerData.SetExperience(unlockExpRequirement, WorldType.First);
 			// Index 0 is the first world's entry; the value is written both through SetExperience
 			// and directly so the two stay equal.
-			playerData.NewWorldData[0].Exp = unlockExpRequirement;
+			playerData.NewWorldData[(int)WorldType.First].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.First);
 			Main.GetGridController(WorldType.First).TryUnlockCells();
 
@@ -386,7 +386,7 @@ public class SROptions {
 			var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
 			playerData.SetExperience(unlockExpRequirement, WorldType.Second);
 			// Index 1 matches WorldType.Second.
-			playerData.NewWorldData[1].Exp = unlockExpRequirement;
+			playerData.NewWorldData[(int)WorldType.Second].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.Second);
 			Main.GetGridController(WorldType.Second).TryUnlockCells();
 
@@ -403,7 +403,7 @@ public class SROptions {
 			var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
 			playerData.SetExperience(unlockExpRequirement, WorldType.Third);
 			// Index 2 matches WorldType.Third.
-			playerData.NewWorldData[2].Exp = unlockExpRequirement;
+			playerData.NewWorldData[(int)WorldType.Third].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.Third);
 			Main.GetGridController(WorldType.Third).TryUnlockCells();
 
