@@ -361,17 +361,17 @@ namespace BrataRen.CityMerge.Controllers
         }
 
         /// <summary>
-        /// quitTime here is the clamped number of seconds away, not a timestamp. Only the second
+        /// diffSeconds here is the clamped number of seconds away, not a timestamp. Only the second
         /// world passes a non-zero partyDiff.
         /// </summary>
-        private long GiveAccumulatedSoftCurrency(float quitTime, double partyDiff)// comes from case
+        private long GiveAccumulatedSoftCurrency(float diffSeconds, double partyDiff)// comes from case
         {
             float[] boostRemainingTimes = CityMergeServices.GetStackableService().RemainingTime;
             double total = 0;
             // Absences of 120 s or less pay nothing, and no popup is shown.
-            if (quitTime > 120)
+            if (diffSeconds > 120)
             {
-                Debug.Log("111111 quit time : " + _world.Type + " --> " + quitTime);
+                Debug.Log("111111 quit time : " + _world.Type + " --> " + diffSeconds);
 
                 foreach (var building in _world.GetAllBuildingEntities())
                 {
@@ -385,7 +385,7 @@ namespace BrataRen.CityMerge.Controllers
 
                     // Only whole generation periods count. For example, 250 s away with a 60 s
                     // period gives 4.
-                    int multiplication = (int)(quitTime / building.softCurrencyGenerator.softCurrencyGenPeriod);
+                    int multiplication = (int)(diffSeconds / building.softCurrencyGenerator.softCurrencyGenPeriod);
                     double rawBuildingEarning = SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, _world.Type);
                     // The base rate is halved for party buildings and doubled for frozen ones
                     // before the adjustments below.
@@ -397,7 +397,7 @@ namespace BrataRen.CityMerge.Controllers
                     // periods up to the remaining boost time.
                     if (boostRemainingTimes[(int)_world.Type] > 0 && _world.Type == WorldType.First)
                     {
-                        float boostedDiffSeconds = quitTime > boostRemainingTimes[(int) _world.Type] ? boostRemainingTimes[(int) _world.Type] : quitTime;
+                        float boostedDiffSeconds = diffSeconds > boostRemainingTimes[(int) _world.Type] ? boostRemainingTimes[(int) _world.Type] : diffSeconds;
                         buildingEarning += rawBuildingEarning * (boostedDiffSeconds / building.softCurrencyGenerator.softCurrencyGenPeriod);
                     }
                     if (isPartyBuilding)
@@ -569,7 +569,7 @@ namespace BrataRen.CityMerge.Controllers
             dataProvider.AddSoftCurrency((long)doubleCoinAmount, _world.Type);
         }
 
-        private int GiveAccumulatedCrates(float quitTime)
+        private int GiveAccumulatedCrates(float diffSeconds)
         {
             if (Tutorial.TutorialScriptLibrary.CanShowPopup())
             {
@@ -579,7 +579,7 @@ namespace BrataRen.CityMerge.Controllers
 
                 // The two drop purchases stack as halvings, the same as the land-full reminder.
                 crateSpawn /= !dataProvider.HasPurchasedDropIncrease4X() ? 1 : 2;
-                int total = (int) (quitTime / crateSpawn);
+                int total = (int) (diffSeconds / crateSpawn);
                 int count = 0;
                 
                 // Each attempt re-reads the crate count. Spawning stops adding once maxCrates is
