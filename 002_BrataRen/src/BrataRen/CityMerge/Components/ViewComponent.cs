@@ -124,8 +124,7 @@ namespace BrataRen.CityMerge.Components
                 var particleSystem = view.GetComponentInChildren<ParticleSystem>();
                 if (particleSystem != null)
                 {
-                    var particleSystemGameObject = particleSystem.gameObject;
-                    particleSystemGameObject.SetActive(false);
+                    particleSystem.gameObject.SetActive(false);
                 }
             }
         }

@@ -150,8 +150,7 @@ namespace BrataRen.CityMerge.Controllers
             // Local time is used, and GiveAccumulatedResources subtracts it from DateTime.Now. A
             // clock or timezone change while away therefore shifts the payout, which is clamped to
             // the range 0 to maxOfflineTime.
-            string data = DateTime.Now.ToBinary().ToString();
-            database.SetString(QUIT_TIME_KEY, data, false);
+            database.SetString(QUIT_TIME_KEY, DateTime.Now.ToBinary().ToString(), false);
             database.PersistData();
 
             // Old reminders are cleared first, so each pause schedules one fresh set and never
