@@ -175,7 +175,6 @@ public class AdsController : MonoBehaviour
     public bool CanShowInterstitial()
     {
         var dataStore = ServiceLocator.Instance.GetService<IDataStore>();
-        DataProvider _dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
         bool hasShopOpened = dataStore.GetBool("Shop", false);
         bool removedAds = dataStore.GetBool("RemoveAds", false);
 

@@ -17,7 +17,6 @@ public static class AppSettings
     #elif UNITY_ANDROID
     public static string version {
 			get {
-					string version = null;
 					AndroidJavaObject pkgInfo = GetPackageInfo ();
 					return pkgInfo.Get<String> ("versionName");
 			}
@@ -40,7 +39,6 @@ public static class AppSettings
     #elif UNITY_ANDROID
     public static int buildNumber {
 			get {
-					int buildCode = 0;
 					AndroidJavaObject pkgInfo = GetPackageInfo ();
 					return pkgInfo.Get<int> ("versionCode");
 
@@ -80,7 +78,6 @@ public static class AppSettings
     #elif UNITY_ANDROID
     public static string bundleIdentifier {
 			get {
-					string packageName = String.Empty;
 					return GetPackageInfo ().Get<String> ("packageName");
 			}
     }
