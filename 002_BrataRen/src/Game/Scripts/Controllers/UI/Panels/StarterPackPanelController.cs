@@ -143,7 +143,7 @@ namespace Game.Scripts.Controllers.UI.Panels
                     
                     mergeCityNavigationController.CheckProgressButtonIndicatorState();
                     this._dataProvider.EnableRemoveAds();
-                    ((IWDataStore)dataStore).SetBool("unlockMoreMysteryNotification", true);
+                    dataStore.SetBool("unlockMoreMysteryNotification", true);
                     this._gameDataContext.RemovePack(PackState.Starter);
                     break;
                 case "mergegems_speedygems":
@@ -323,13 +323,13 @@ namespace Game.Scripts.Controllers.UI.Panels
                 if (!dataStore.GetBool("firstStarterPackShow") && state == StarterPackState.FirstTime)
                 {
                     OffersGameTracker.SendEvent("first_pop_up");
-                    ((IWDataStore)dataStore).SetBool("firstStarterPackShow", true);
+                    dataStore.SetBool("firstStarterPackShow", true);
                 }
 
                 if (!dataStore.GetBool("firstLastChancePackShow") && state == StarterPackState.LastChance)
                 {
                     OffersGameTracker.SendEvent("first_pop_up");
-                    ((IWDataStore)dataStore).SetBool("firstLastChancePackShow", true);
+                    dataStore.SetBool("firstLastChancePackShow", true);
                 }
 
                 var removeAds = this._dataProvider.IsRemoveAds();
