@@ -366,8 +366,7 @@ public class SROptions {
 			int unlockExpRequirement = dataProvider.GetExperienceRequired(currentLevel + 1, WorldType.First);
 			var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
 			playerData.SetExperience(unlockExpRequirement, WorldType.First);
-			// Index 0 is the first world's entry; the value is written both through SetExperience
-			// and directly so the two stay equal.
+			// The value is written both through SetExperience and directly so the two stay equal.
 			playerData.NewWorldData[(int)WorldType.First].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.First);
 			Main.GetGridController(WorldType.First).TryUnlockCells();
@@ -385,7 +384,6 @@ public class SROptions {
 			int unlockExpRequirement = dataProvider.GetExperienceRequired(currentLevel + 1, WorldType.Second);
 			var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
 			playerData.SetExperience(unlockExpRequirement, WorldType.Second);
-			// Index 1 matches WorldType.Second.
 			playerData.NewWorldData[(int)WorldType.Second].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.Second);
 			Main.GetGridController(WorldType.Second).TryUnlockCells();
@@ -402,7 +400,6 @@ public class SROptions {
 			int unlockExpRequirement = dataProvider.GetExperienceRequired(currentLevel + 1, WorldType.Third);
 			var playerData = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData");
 			playerData.SetExperience(unlockExpRequirement, WorldType.Third);
-			// Index 2 matches WorldType.Third.
 			playerData.NewWorldData[(int)WorldType.Third].Exp = unlockExpRequirement;
 			Context.SetCurrPlayerExperience(unlockExpRequirement, WorldType.Third);
 			Main.GetGridController(WorldType.Third).TryUnlockCells();

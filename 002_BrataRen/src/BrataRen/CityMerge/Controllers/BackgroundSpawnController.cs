@@ -173,7 +173,7 @@ namespace BrataRen.CityMerge.Controllers
         {
             if (!notificationManager.HasNotificationWithId(NotificationIdList.Day1Retention))
             {
-                // The delay is in milliseconds: Ticks / TicksPerMillisecond. For one day that is 86,400,000 ms.
+                // The delay is in milliseconds. For one day that is 86,400,000 ms.
                 notificationManager.Add(new NotificationData(NotificationIdList.Day1Retention, "Merge Candy!", "Its been a while. Those candies won’t merge themselves!", TimeSpan.FromDays(1).Ticks / TimeSpan.TicksPerMillisecond, null));
             }
 

@@ -63,7 +63,7 @@ namespace BrataRen.CityMerge.UI
 
         private void ClaimAchievementHandler(Achievement achievement, double achievementReward)
         {
-            // World 0 pays in coins and every other world pays in bucks.
+            // The first world pays in coins and every other world pays in bucks.
             var currency = WorldArea.World.ActiveWorld == WorldArea.WorldType.First ? "coin" : "bucks";
             Analytics.CustomEvent("achievements", new Dictionary<string, object>
             {
